@@ -1,0 +1,219 @@
+using Telreto.FxR;
+using Telreto.FxR.GUI;
+using System;
+using System.Collections;
+
+public static class ErrorHandleUtil {
+	/// <summary>
+	/// Always returns true; each case shows a popup, except 999, which is silently accepted.
+	/// Unknown codes show the raw code.
+	/// </summary>
+	public static bool ApiErrorHandler(int errorCode, string errorMsg, Hashtable param, Action action) {
+
+		switch (errorCode) {
+			case 206:
+				return ErrHandle00(param, action);
+			case 212:
+				return ErrHandle01(action);
+			case 218:
+				return ErrHandle02();
+			case 102:
+				return ErrHandle03();
+			case 103:
+				return ErrHandle04();
+			case 104:
+				return ErrHandle05();
+			case 105:
+				return ErrHandle06();
+			case 107:
+				return ErrHandle07();
+			case 108:
+				return ErrHandle08();
+			case 109:
+				return ErrHandle09();
+			case 110:
+				return ErrHandle10();
+			case 101:
+				return ErrHandle_101();
+			case 112:
+				return ErrHandle_112();
+			case -1:
+				return ErrHandle_1();
+			case 300:
+				return ErrHandle300();
+			case 999:
+				return true;
+			default:
+				return ErrHandle_default(errorCode, action);
+		}
+	}
+
+	private static bool ErrHandle_1() {
+		PopupUtil.ShowAlertPopupTextKey("Error.NetworkFailed", null);
+		return true;
+	}
+
+	/// <summary>
+	/// param must hold NotEnoughType, otherwise ToString on the missing entry throws; types not
+	/// listed show no popup.
+	/// </summary>
+	private static bool ErrHandle00(Hashtable param, Action action) {
+		if (param == null || action == null) {
+			PopupUtil.ShowAlertPopupTextKey("Error.NotEnoughErrorPopup.", null);
+			return true;
+		}
+
+		var NotEnoughType = param["NotEnoughType"].ToString();
+
+		if (NotEnoughType.Equals("mileage")) {
+			string title = TextManager.Instance["Error.NotEnougMileagePopup.Title"];
+			string massage = string.Format(TextManager.Instance["Error.NotEnougMileagePopup.Contents"]);
+
+			PopupUtil.ShowAlertPopup(title, massage);
+		} else if (NotEnoughType.Equals("ruby") || NotEnoughType.Equals("crystal")) {
+			// Only ruby and crystal pass the action as the OK handler, so the player can be sent
+			// to the shop.
+			string title = TextManager.Instance[NotEnoughType.Equals("ruby") ? "Error.NotEnoughErrorPopupRuby.Title" : "Error.NotEnoughErrorPopupCrystal.Title"];
+			string massage = string.Format(TextManager.Instance[NotEnoughType.Equals("ruby") ? "Error.NotEnoughErrorPopupRuby.Contents" : "Error.NotEnoughErrorPopupCrystal.Contents"]);
+
+			PopupUtil.ShowAlertPopupOKCancel(title, massage, action);
+		} else if (NotEnoughType.Equals("SummonStone_Ruby") || NotEnoughType.Equals("SummonStone_Silver") || NotEnoughType.Equals("SummonStone_Gold")) {
+			string SummonStoneName = null;
+			if (NotEnoughType.Equals("SummonStone_Ruby")) {
+				SummonStoneName = TextManager.Instance["Gotcha.StableLabels.Gotcha.SummonStone_Ruby"];
+			} else if (NotEnoughType.Equals("SummonStone_Silver")) {
+				SummonStoneName = TextManager.Instance["Gotcha.StableLabels.Gotcha.SummonStone_Silver"];
+			} else if (NotEnoughType.Equals("SummonStone_Gold")) {
+				SummonStoneName = TextManager.Instance["Gotcha.StableLabels.Gotcha.SummonStone_Gold"];
+			}
+
+			string title = TextManager.Instance["Error.NotEnoughErrorPopupSummonStone.Title"];
+			string massage = string.Format(TextManager.Instance["Error.NotEnoughErrorPopupSummonStone.Contents"], SummonStoneName);
+
+			PopupUtil.ShowAlertPopupOKCancel(title, massage, action);
+		}
+	
+		return true;
+	}
+
+	private static bool ErrHandle01(Action action) {
+
+		string title = TextManager.Instance["Error.InventoryFullErrorPopup.Title"];
+		string massage = string.Format(TextManager.Instance["Error.InventoryFullErrorPopup.Contents"]);
+		PopupUtil.ShowAlertPopup(title, massage, action);
+
+		return true;
+	}
+
+	private static bool ErrHandle02() {
+		string title = TextManager.Instance["Inventory.NoEquipPopup.Title"];
+		string massage = string.Format(TextManager.Instance["Inventory.NoEquipPopup.Contents"]);
+		PopupUtil.ShowAlertPopup(title, massage, null);
+
+		return true;
+	}
+
+	private static bool ErrHandle03() {
+		PopupUtil.ShowAlertPopupTextKey("Error.InvalidPresentErrorPopup", null);
+
+		return true;
+	}
+
+	private static bool ErrHandle04() {
+		PopupUtil.ShowAlertPopupTextKey("Error.InvalidCouponErrorPopup", null);
+
+		return true;
+	}
+
+	private static bool ErrHandle05() {
+		PopupUtil.ShowAlertPopupTextKey("Settings.UserIdSettingFailed", null);
+		return true;
+	}
+
+	private static bool ErrHandle06() {
+		PopupUtil.ShowAlertPopupTextKey("Error.COUPON_ALREADY_USING_COUPON", null);
+		return true;
+	}
+
+	private static bool ErrHandle07() {
+		PopupUtil.ShowAlertPopupTextKey("Error.COUPON_USING_COUNT_OVER", null);
+		return true;
+	}
+
+
+	private static bool ErrHandle08() {
+		PopupUtil.ShowAlertPopupTextKey("Error.COUPON_USING_ONLY_OWNER", null);
+		return true;
+	}
+
+
+	private static bool ErrHandle09() {
+		PopupUtil.ShowAlertPopupTextKey("Error.COUPON_NOT_USING_TIME", null);
+		return true;
+	}
+
+	private static bool ErrHandle10() {
+		PopupUtil.ShowAlertPopupTextKey("Error.ALREADY_TAKE_BACKUP_DATA", null);
+		return true;
+	}
+
+	private static bool ErrHandle_101() {
+		PopupUtil.ShowAlertPopupTextKey("Settings.SaveDataInNumberFailedPop", null);
+		return true;
+	}
+
+	private static bool ErrHandle_112() {
+		PopupUtil.ShowAlertPopupTextKey("UserinformationMessage.UserInfoLoadingFailedPopup", null);
+		return true;
+	}
+
+	private static bool ErrHandle300() {
+		PopupUtil.ShowAlertPopupTextKey("Error.SaveDataOutFailedPop", null);
+		return true;
+	}
+
+	private static bool ErrHandle_default(int errorCode, Action action) {
+		PopupUtil.ShowAlertPopup("Err Code not fix", "code index : " + errorCode, action);
+		return true;
+	}
+
+
+	/// <summary>
+	/// 결제금액 부족 관련 에러 핸들링 (재화 key, 숫자 들어감)
+	/// </summary>
+	/// <param name="val">Value.</param>
+	public static bool Call_NOT_ENOUGH_PAYMENT(string val) {
+		int errorCde = 206;
+		Hashtable param = new Hashtable();
+		param.Add("NotEnoughType", val);
+
+		return ErrorHandleUtil.ApiErrorHandler(errorCde, null, param, () => {
+			// crystal, ruby
+			if (val.Equals("ruby") || val.Equals("crystal")) {
+				PopupEntityMetaData popupEntityMetaData = new PopupEntityMetaData();
+				// Ruby maps to the "ruby2" shop key, crystal keeps its own name.
+				popupEntityMetaData.PressedPlus = (val.Equals("ruby")) ? "ruby2" : "crystal" ;
+				popupEntityMetaData.SoundType = SoundType.NORMAL_POPUP.ToString();
+
+				PageInfoUtil.LoadShopInfo(ShopInfoMatch.Reverse((val.Equals("ruby")) ? "ruby2" : "crystal"), () => {
+					GUIController.Instance.OpenEntityShopPopup(popupEntityMetaData);
+				});
+			} else if (val.Equals("SummonStone_Ruby") || val.Equals("SummonStone_Silver") || val.Equals("SummonStone_Gold")) {
+				// Tab order in the summon stone shop: Gold 0, Silver 1, Ruby 2.
+				int tapPos = 0;
+
+				if (val.Equals("SummonStone_Silver")) {
+					tapPos = 1;
+				}
+				if (val.Equals("SummonStone_Ruby")) {
+					tapPos = 2;
+				}
+
+				var obj = new PopupEntityMetaData() { { "TapPos", tapPos } };
+
+				GUIController.Instance.OpenEntityPopup("Popup/SmShopPopupPanel", obj);
+			}
+
+		});
+	}
+}

@@ -1,0 +1,20 @@
+using System;
+using UnityEngine;
+
+
+	
+/// <summary>
+/// String - Object Pair
+/// </summary>
+[Serializable]
+public class NameMaterialPair {
+	/// <summary>
+	/// Table Key
+	/// </summary>
+	public string name;
+
+	/// <summary>
+	/// Table Value
+	/// </summary>
+	public Material material;
+}

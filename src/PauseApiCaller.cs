@@ -1,0 +1,7 @@
+using Telreto.FxR.Api;
+using UnityEngine;
+
+public class PauseApiCaller : MonoBehaviour
+{
+
+}

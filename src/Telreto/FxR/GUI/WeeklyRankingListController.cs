@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Telreto.FxR.GUI {
+	/// <summary>
+	/// Ranking list with no behaviour beyond its base class.
+	/// </summary>
+	public class WeeklyRankingListController : ListControllerBase2 {
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Telreto.FxR.GUI {
+	/// <summary>
+	/// Ranking list item with no behaviour beyond ControllerBase.
+	/// </summary>
+	public class WeeklyRankingListItemController : ControllerBase {
+	}
+}

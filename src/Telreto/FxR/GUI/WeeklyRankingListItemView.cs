@@ -1,0 +1,13 @@
+using UnityEngine;
+using Ndoori;
+using Telreto.FxR.GUI;
+
+namespace Telreto.FxR.GUI
+{
+	/// <summary>
+	/// An empty view; a list item has no fields of its own.
+	/// </summary>
+	public class WeeklyRankingListItemView : ViewBase
+    {
+    }
+}
