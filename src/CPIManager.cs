@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.Collections;
 using System.Collections.Generic;
 using Telreto.FxR;
-using Telreto.FxR.Quest;
 public class CPIManager : MonoBehaviour
 {
 	static bool didFindBefore = false;

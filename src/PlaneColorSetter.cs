@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Telreto.EasyMotion.Wrapper;
 
 /// <summary>
 /// Blends the vertex colours of a plane. The from and to arrays are sized for four vertices.

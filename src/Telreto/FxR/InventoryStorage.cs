@@ -6,7 +6,7 @@ using UnityEngine;
 
 using Telreto.FxR.Common;
 using Telreto.FxR.Api;
-using Telreto.FxR.Sorters;
+using static Telreto.FxR.Sorters;
 namespace Telreto.FxR{
 	/// <summary>
 	/// Holds the player's actor, weapon and slot models as child GameObjects under three parents,

@@ -1,10 +1,5 @@
 using UnityEngine;
 
-using Telreto.FxR.Purchase;
-using Telreto.FxR.Actors;
-using Telreto.FxR.Core;
-using Telreto.FxR.Actors.Forcast;
-using Telreto.FxR.Quest;
 using Telreto.FxR.Api;
 using Telreto.FxR.Util;
 using Telreto.FxR.Common;

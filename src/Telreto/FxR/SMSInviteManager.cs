@@ -1,5 +1,4 @@
 using UnityEngine;
-using Spine;
 using System;
 using Telreto.FxR;
 using LitJson;

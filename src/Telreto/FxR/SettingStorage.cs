@@ -1,7 +1,4 @@
 using Telreto.FxR.Util;
-using Telreto.FxR.Dialog;
-using Telreto.FxR.GooglePurchase;
-using Telreto.FxR.SoundPlugin;
 using System;
 using System.Collections;
 using System.Collections.Generic;

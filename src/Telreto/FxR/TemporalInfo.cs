@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using ICSharpCode.SharpZipLib.Zip;
 using Telreto.FxR.Api;
-using Telreto.FxR.Api.RestApi;
 using Telreto.FxR.Common;
 using Telreto.FxR.Util;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Telreto.FxR.GUI;
-using Spine;
 namespace Telreto.FxR
 {
 	public class TooltipView : ViewBase

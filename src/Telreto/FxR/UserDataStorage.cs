@@ -4,11 +4,8 @@ using System.Collections;
 using System.Collections.Generic;
 using ICSharpCode.SharpZipLib.Zip;
 using Telreto.FxR.Api;
-using Telreto.FxR.Api.RestApi;
 using Telreto.FxR.Common;
-using Telreto.FxR.Exceptions;
 using Telreto.FxR.GUI;
-using Telreto.FxR.Social;
 using Telreto.FxR.Util;
 
 namespace Telreto.FxR

@@ -2,7 +2,6 @@ namespace Telreto.FxR.GUI
 {
     using System.Collections.Generic;
     using UnityEngine;
-    using Telreto.ServerTime;
 
     /// <summary>
     /// Bottom bar with the button labels, the page title and sub label, and the present and quest

@@ -1,4 +1,3 @@
-using Telreto.FxR.ByteBuf;
 using UnityEngine;
 
 namespace Telreto.FxR.GUI

@@ -1,6 +1,4 @@
 using System.Linq;
-using Telreto.FxR.ByteBuf;
-using Telreto.FxR.Table;
 using UnityEngine;
 using EasyMotion2D;
 

@@ -1,7 +1,6 @@
 using Telreto.FxR;
 using System;
 using UnityEngine;
-using UnityEngine.UI;
 using Telreto.FxR.Api;
 using Telreto.FxR.Common;
 

@@ -1,7 +1,6 @@
 using Telreto.FxR;
 using UnityEngine;
 using System.Collections;
-using UnityEngine.UI;
 using Telreto.FxR.Api;
 using Telreto.FxR.Common;
 

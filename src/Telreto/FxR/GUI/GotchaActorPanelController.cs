@@ -1,7 +1,6 @@
 using Telreto.FxR;
 using UnityEngine;
 using Telreto.FxR.Api;
-using Telreto.FxR.Popup;
 using System;
 using Telreto.FxR.GUI;
 

@@ -2,9 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Telreto.FxR.Api;
 using Telreto.FxR.Common;
-using Telreto.FxR.Data;
 using UnityEngine;
-using Common;
 
 namespace Telreto.FxR.GUI{
 

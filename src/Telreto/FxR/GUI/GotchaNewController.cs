@@ -3,7 +3,6 @@ using Telreto.FxR.Common;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using Telreto.FxR.View;
 using UnityEngine;
 
 namespace Telreto.FxR.GUI

@@ -1,6 +1,4 @@
 using System;
-using Telreto.FxR.ByteBuf;
-using Telreto.FxR.Table;
 using UnityEngine;
 
 namespace Telreto.FxR.GUI

@@ -1,4 +1,3 @@
-using Telreto.FxR.View;
 using UnityEngine;
 
 namespace Telreto.FxR.GUI

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Lean;
-using NGUIPlus;
 using UnityEngine;
 
 namespace Telreto.FxR.GUI

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using ModelUtil = Telreto.FxR.Common.ModelUtil;
+using ModelUtil = Telreto.FxR.ModelUtil;
 
 
 namespace Telreto.FxR.GUI

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using Holoville.HOTween;
-using Holoville.HOTween.Plugins;
 using System.Collections.Generic;
 
 namespace Telreto.FxR.GUI

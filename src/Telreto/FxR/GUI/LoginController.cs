@@ -5,7 +5,6 @@ using UnityEngine;
 using Telreto.FxR.Api;
 using Telreto.FxR.Common;
 using Telreto.FxR.Util;
-using Telreto.FxR.Sound;
 
 
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using Holoville.HOTween;
-using Holoville.HOTween.Core;
 
 namespace Telreto.FxR.GUI
 {

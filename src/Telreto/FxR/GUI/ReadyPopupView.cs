@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using System.Linq;
-using Wooz.PopupBook;
-using Telreto.GameData;
 
 namespace Telreto.FxR.GUI
 {

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Telreto.FxR.GUI;
 using Telreto.FxR.Api;
-using Chat;
 
 namespace Telreto.FxR.GUI
 {

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using System.Collections;
-using Telreto.FxR.Model.Upgrade;
 
 namespace Telreto.FxR.GUI {
     public class ReportController : MonoBehaviour {

@@ -1,9 +1,7 @@
 using UnityEngine;
-using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
 using Telreto.FxR.GUI;
-using Telreto.Network;
 using Telreto.FxR.Api;
 using System;
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Telreto.FxR;
 
 using Holoville.HOTween;
-using Holoville.HOTween.Core;
 
 namespace Telreto.FxR.GUI{
     /// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Holoville.HOTween;
-using Holoville.HOTween.Plugins;
 
 namespace Telreto.FxR.GUI
 {

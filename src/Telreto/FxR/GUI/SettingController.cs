@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 
-using AppAdvisory.Translator;
 using Telreto.FxR.Api;
 using Telreto.FxR.Util;
 

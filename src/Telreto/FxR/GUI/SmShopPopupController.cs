@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using SimpleJSON;
 using Telreto.FxR.Common;
 using Telreto.FxR.Api;
 using Telreto.FxR;

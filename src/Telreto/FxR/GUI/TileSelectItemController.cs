@@ -1,6 +1,5 @@
 namespace Telreto.FxR.GUI
 {
-    using Telreto.ApplicationTools;
     using UnityEngine;
 
     /// <summary>

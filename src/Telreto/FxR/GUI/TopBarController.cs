@@ -2,7 +2,6 @@ namespace Telreto.FxR.GUI
 {
     using System.Collections;
     using UnityEngine;
-    using Telreto.IAP;
     using Telreto.FileSystem;
 
     /// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Ndoori;
 using Telreto.FxR.GUI;
 
 namespace Telreto.FxR.GUI

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Ndoori;
 using Telreto.FxR.GUI;
 using Telreto.FxR.Api;
 

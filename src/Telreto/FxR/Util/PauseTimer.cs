@@ -1,4 +1,3 @@
-using Telreto.EasyMotion.Wrapper;
 
 using UnityEngine;
 
