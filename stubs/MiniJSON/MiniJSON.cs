@@ -1,7 +1,7 @@
 // Stand-in for the MiniJSON library: jsonDecode/jsonEncode over Hashtable, ArrayList, double, string, bool and null,
 // parsed with System.Text.Json. The game uses it as Telreto.MiniJSON; two of its global-namespace files
 // (BackupManager.cs, PlayStoreMarketBinding.cs) and the toJson() call in StatisticsBindings.cs use the copy that
-// the Prime31 plug-in kept in the global namespace, so that copy and its extension are here as well.
+// a store plug-in kept in the global namespace, so that copy and its extension are here as well.
 using System;
 using System.Collections;
 using System.Collections.Generic;
