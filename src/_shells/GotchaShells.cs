@@ -1,0 +1,3 @@
+// Temporary shell (scaffold only).
+using UnityEngine;
+public class GotchaStorage : MonoBehaviour { public enum GotchaTableType {A} }
