@@ -311,7 +311,7 @@ public class ActionAddAttackActor : ActionAddActor
 				particleObject.StopAnimation();
 			}
 			particleObject.AnimationName = this.additionalVisualPath;
-			particleObject.LoadResource();
+			particleObject.LoadResource(null);
 			particleObject.StartAnimation();
 		}
 		

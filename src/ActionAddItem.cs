@@ -41,7 +41,7 @@ public class ActionAddItem : ActionBase
 				
 				// The effect is applied in every phase. Outside ACTION, only the HUD shown
 				// changes, to the ignored notice.
-				if(PhaseController.Instance.CurrentGamePhase != GamePhase.ACTION) {
+				if(PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY) {
 					VisualizationController.Instance.ShowIgnoredHUD();
 				} else {
 					VisualizationController.Instance.ShowBerserkerHUD();
@@ -52,7 +52,7 @@ public class ActionAddItem : ActionBase
 			if(!HeroController.Instance.HeroEffect.IsBerserk) {
 				HeroController.Instance.HeroEffect.ProcessMagnet();
 				
-				if(PhaseController.Instance.CurrentGamePhase != GamePhase.ACTION) {
+				if(PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY) {
 					VisualizationController.Instance.ShowIgnoredHUD();
 				} else {
 					VisualizationController.Instance.ShowMagnetHUD();
@@ -64,7 +64,7 @@ public class ActionAddItem : ActionBase
 				
 				// The HUD shows ignored outside ACTION and TELEPORT or when every hero slot is
 				// filled. Resurrection is processed either way.
-				if( (PhaseController.Instance.CurrentGamePhase != GamePhase.ACTION && PhaseController.Instance.CurrentGamePhase != GamePhase.TELEPORT) ||
+				if( (PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY && PhaseController.Instance.CurrentGamePhase != GamePhase.TELEPORT) ||
 				   HeroController.Instance.ActiveHeroCount == HeroController.Instance.CurrentMaxHeroesCount) {
 					VisualizationController.Instance.ShowIgnoredHUD();
 				} else {
@@ -77,7 +77,7 @@ public class ActionAddItem : ActionBase
 			if(!HeroController.Instance.HeroEffect.IsBerserk) {
 				HeroController.Instance.HeroEffect.ProcessAttackRaise();
 				
-				if(PhaseController.Instance.CurrentGamePhase != GamePhase.ACTION) {
+				if(PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY) {
 					VisualizationController.Instance.ShowIgnoredHUD();
 				} else {
 					VisualizationController.Instance.ShowAttackRaiseHUD();
@@ -88,7 +88,7 @@ public class ActionAddItem : ActionBase
 			if(!HeroController.Instance.HeroEffect.IsBerserk) {
 				HeroController.Instance.HeroEffect.ProcessCooltimeDecrease();
 				
-				if(PhaseController.Instance.CurrentGamePhase != GamePhase.ACTION) {
+				if(PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY) {
 					VisualizationController.Instance.ShowIgnoredHUD();
 				} else {
 					VisualizationController.Instance.ShowCooltimeDecreaseHUD();
@@ -99,7 +99,7 @@ public class ActionAddItem : ActionBase
 			if(!HeroController.Instance.HeroEffect.IsBerserk) {
 				HeroController.Instance.HeroEffect.ProcessInvisible();
 				
-				if(PhaseController.Instance.CurrentGamePhase != GamePhase.ACTION) {
+				if(PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY) {
 					VisualizationController.Instance.ShowIgnoredHUD();
 				} else {
 					VisualizationController.Instance.ShowInvisibleHUD();
@@ -110,7 +110,7 @@ public class ActionAddItem : ActionBase
 			if(!HeroController.Instance.HeroEffect.IsBerserk) {
 				HeroController.Instance.HeroEffect.ProcessTime();
 				
-				if(PhaseController.Instance.CurrentGamePhase != GamePhase.ACTION) {
+				if(PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY) {
 					VisualizationController.Instance.ShowIgnoredHUD();
 				} else {
 					VisualizationController.Instance.ShowTimeHUD();
@@ -122,7 +122,7 @@ public class ActionAddItem : ActionBase
 				
 				// Unlike the other power-ups, lightning is not processed outside ACTION or while
 				// already active.
-				if( PhaseController.Instance.CurrentGamePhase != GamePhase.ACTION ||
+				if( PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY ||
 				   HeroController.Instance.HeroEffect.IsLightning) {
 					VisualizationController.Instance.ShowIgnoredHUD();
 				} else {
@@ -135,7 +135,7 @@ public class ActionAddItem : ActionBase
 			if(!HeroController.Instance.HeroEffect.IsBerserk) {
 				HeroController.Instance.HeroEffect.ProcessChangedPosition();
 				
-				if(PhaseController.Instance.CurrentGamePhase != GamePhase.ACTION) {
+				if(PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY) {
 					VisualizationController.Instance.ShowIgnoredHUD();
 				} else {
 					VisualizationController.Instance.ShowChangedPositionHUD();

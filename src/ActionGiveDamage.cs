@@ -294,7 +294,7 @@ public class ActionGiveDamage : ActionBase
             {
                 targetActor.OnAttacked(-1, true, strongerAgainstList, killBonusList, knockBackDegree);
 
-                if (PhaseController.Instance.CurrentGamePhase != GamePhase.GAME)
+                if (PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY)
                 {
                     VisualizationController.Instance.ShowIgnoredHUD();
                 }

@@ -214,6 +214,23 @@ public partial class BackupManager : MonoBehaviour
     }
 
     /// <summary>
+    /// Writes the PlayerPrefs part of a backup back, the reverse of MakeUnityBackupData: keys in
+    /// cryptoList are encrypted again.
+    /// </summary>
+    private void SetPlayerPrefsData(Hashtable data)
+    {
+        var prefData = data[PLAYERPER_KEY] as Hashtable;
+        if (prefData == null)
+            return;
+
+        foreach (DictionaryEntry entry in prefData)
+        {
+            string key = entry.Key.ToString();
+            FxRPlayerPrefs.SetString(key, entry.Value as string, cryptoList.Find(param => param.Equals(key)) != null, true);
+        }
+    }
+
+    /// <summary>
     /// 백업 데이터 정보 생성
     /// </summary>
     /// <returns></returns>

@@ -48,7 +48,7 @@ public class CacheTextFromListNames : MonoBehaviour
 		cacheTextListNamese = cacheTextListNames;
 		resultString = string.Empty;
 
-		if(TutorialManager.Instance.currenPhaseType != TutorialManager.TutorialPhaseType.NONE)
+		if(TutorialManager.Instance.currenPhaseType != TutorialManager.PhaseType.NONE)
 		{
 			foreach(string cacheTextListName in cacheTextListNamese)
 			{

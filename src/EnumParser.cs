@@ -26,7 +26,7 @@ public static class EnumParser
     /// <summary>
     /// Falls back to defaultvalue on any input that does not name a member.
     /// </summary>
-    public static T Parse<T>(string input, T defaultvalue)
+    public static T Parse<T>(this string input, T defaultvalue)
         where T : struct
     {
         T? returnvalue = Parse<T>(input);

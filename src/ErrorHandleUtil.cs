@@ -8,13 +8,13 @@ public static class ErrorHandleUtil {
 	/// Always returns true; each case shows a popup, except 999, which is silently accepted.
 	/// Unknown codes show the raw code.
 	/// </summary>
-	public static bool ApiErrorHandler(int errorCode, string errorMsg, Hashtable param, Action action) {
+	public static bool ApiErrorHandler(int errorCode, string message = null, Hashtable param = null, Action callback = null) {
 
 		switch (errorCode) {
 			case 206:
-				return ErrHandle00(param, action);
+				return ErrHandle00(param, callback);
 			case 212:
-				return ErrHandle01(action);
+				return ErrHandle01(callback);
 			case 218:
 				return ErrHandle02();
 			case 102:
@@ -44,7 +44,7 @@ public static class ErrorHandleUtil {
 			case 999:
 				return true;
 			default:
-				return ErrHandle_default(errorCode, action);
+				return ErrHandle_default(errorCode, callback);
 		}
 	}
 

@@ -570,7 +570,7 @@ public class HeroController : MonoBehaviour
 		// dodge.
 		if (heroEffect.IsEvade && random < 10) {
 			heroEffect.ShieldBreak();
-			if (PhaseController.Instance.CurrentGamePhase != GamePhase.IN_GAME_PLAYING) {
+			if (PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY) {
 				VisualizationController.Instance.ShowIgnoredHUD();
 			} else {
 				VisualizationController.Instance.ShowEvadeHUD();
@@ -590,7 +590,7 @@ public class HeroController : MonoBehaviour
 				firstHero.Die(dieReason);
 				if (dieReason == EventTypeForAction.DYING_BARRIER || dieReason == EventTypeForAction.DYING_ATTACKED) {
 					if (heroEffect.IsSelfExplosion) {
-						if (PhaseController.Instance.CurrentGamePhase != GamePhase.IN_GAME_PLAYING ||
+						if (PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY ||
 							Instance.HeroEffect.IsExplosion) {
 							VisualizationController.Instance.ShowIgnoredHUD();
 						} else {
@@ -976,14 +976,14 @@ public class HeroController : MonoBehaviour
 	public void TeleportInput() {
 		// The cost grows with money already spent in this run; int.MaxValue marks that teleporting
 		// is unavailable.
-		if (PhaseController.Instance.CurrentGamePhase == GamePhase.IN_GAME_PLAYING && ModelManager.Instance.UserDataStorage.Money >= ScoreController.Instance.MoneyForTeleport + ScoreController.Instance.ScoreModel.MoneyUse && ScoreController.Instance.MoneyForTeleport != int.MaxValue) {
+		if (PhaseController.Instance.CurrentGamePhase == GamePhase.PLAY && ModelManager.Instance.UserDataStorage.Money >= ScoreController.Instance.MoneyForTeleport + ScoreController.Instance.ScoreModel.MoneyUse && ScoreController.Instance.MoneyForTeleport != int.MaxValue) {
 			ScoreController.Instance.UseMoneyForTeleport();
 			PhaseController.Instance.SetTeleport();
 		}
 	}
 	
 	public void TeleportJumpStageInput() {
-		if (PhaseController.Instance.CurrentGamePhase == GamePhase.IN_GAME_PLAYING &&
+		if (PhaseController.Instance.CurrentGamePhase == GamePhase.PLAY &&
 				ScoreController.Instance.ScoreModel.Stage < ModelManager.Instance.SettingStorage.UserRecord.BestStage &&
 				OfflineManager.Instance.Crystal >= ScoreController.Instance.MoneyForBestTeleport &&
 				ScoreController.Instance.MoneyForBestTeleport != int.MaxValue) {

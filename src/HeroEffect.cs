@@ -281,7 +281,7 @@ public class HeroEffect : MonoBehaviour {
 
   void IgnoredScore()
   {
-    if(PhaseController.Instance.CurrentGamePhase != GamePhase.IN_GAME_NORMAL)
+    if(PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY)
       ScoreController.Instance.AddScore(100);
   }
 
@@ -382,7 +382,7 @@ public class HeroEffect : MonoBehaviour {
     // Adds 100 points outside the normal in-game phase, which is the only case where the early
     // return below follows.
     IgnoredScore();
-    if(PhaseController.Instance.CurrentGamePhase != GamePhase.IN_GAME_NORMAL)
+    if(PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY)
       return;
     if(!IsBerserk || duration == -1f)
     {
@@ -429,7 +429,7 @@ public class HeroEffect : MonoBehaviour {
     IgnoredScore();
     // While the shop magnet is active, a pickup magnet does nothing, and StopMagnet also leaves
     // the magnet on.
-    if(PhaseController.Instance.CurrentGamePhase != GamePhase.IN_GAME_NORMAL ||
+    if(PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY ||
       isStoreMagnet)
       return;
     IsMagnet = true;
@@ -485,7 +485,7 @@ public class HeroEffect : MonoBehaviour {
     Init();
     
     // Resurrection is also allowed during TELEPORT. Any other phase ignores it.
-    if(PhaseController.Instance.CurrentGamePhase != GamePhase.IN_GAME_NORMAL &&
+    if(PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY &&
       PhaseController.Instance.CurrentGamePhase != GamePhase.TELEPORT)
       return;
     
@@ -514,7 +514,7 @@ public class HeroEffect : MonoBehaviour {
   public void ApplyHeroGlobalSettings(ObjectActor actorPossesingWeapons)
   {
     Init();
-    if(PhaseController.Instance.CurrentGamePhase != GamePhase.IN_GAME_NORMAL &&
+    if(PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY &&
       PhaseController.Instance.CurrentGamePhase != GamePhase.TELEPORT)
       return;
     
@@ -612,7 +612,7 @@ public class HeroEffect : MonoBehaviour {
   {
     Init();
     IgnoredScore();
-    if(PhaseController.Instance.CurrentGamePhase != GamePhase.IN_GAME_NORMAL)
+    if(PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY)
       return;
     // Attack raise and cooldown decrease exclude each other. Starting either one stops both, and
     // the new one then starts.
@@ -634,7 +634,7 @@ public class HeroEffect : MonoBehaviour {
   {
     Init();
     IgnoredScore();
-    if(PhaseController.Instance.CurrentGamePhase != GamePhase.IN_GAME_NORMAL)
+    if(PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY)
       return;
     StopEffects(EffectType.ATTACKRAISE | EffectType.COOLTIMEDECREASE);
     isCooltimeDecrease = true;
@@ -656,7 +656,7 @@ public class HeroEffect : MonoBehaviour {
   {
     Init();
     IgnoredScore();
-    if(PhaseController.Instance.CurrentGamePhase != GamePhase.IN_GAME_NORMAL)
+    if(PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY)
       return;
     isInvisible = true;
     // Half alpha marks invisibility. StopInvisible restores it to 1.
@@ -685,7 +685,7 @@ public class HeroEffect : MonoBehaviour {
   public void ProcessTime()
   {
     Init();
-    if(PhaseController.Instance.CurrentGamePhase != GamePhase.IN_GAME_NORMAL)
+    if(PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY)
       return;
     // The time bonus is added as a negative amount, so the item takes PartyTimeItem off the
     // elapsed time.
@@ -696,7 +696,7 @@ public class HeroEffect : MonoBehaviour {
   public void ProcessStoreMagnet() // : from shop
   {
     Init();
-    if(PhaseController.Instance.CurrentGamePhase != GamePhase.IN_GAME_NORMAL)
+    if(PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY)
       return;
     isStoreMagnet = true;
     HeroController.Instance.BroadcastEffect(EventTypeForAction.MAGNET_START);
@@ -718,7 +718,7 @@ public class HeroEffect : MonoBehaviour {
   public void ProcessShield()
   {
     Init();
-    if(PhaseController.Instance.CurrentGamePhase != GamePhase.IN_GAME_NORMAL)
+    if(PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY)
       return;
     isShield = true;
     HeroController.Instance.BroadcastEffect(EventTypeForAction.SHIELD_START);
@@ -746,7 +746,7 @@ public class HeroEffect : MonoBehaviour {
   public void ProcessRubyPlus()
   {
     Init();
-    if(PhaseController.Instance.CurrentGamePhase != GamePhase.IN_GAME_NORMAL)
+    if(PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY)
       return;
     isRubyPlus = true;
     HeroController.Instance.BroadcastEffect(EventTypeForAction.RUBY_PLUS_START);
@@ -761,7 +761,7 @@ public class HeroEffect : MonoBehaviour {
   public void ProcessLightning()
   {
     Init();
-    if(PhaseController.Instance.CurrentGamePhase != GamePhase.IN_GAME_NORMAL)
+    if(PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY)
       return;
     isLightning = true;
     HeroController.Instance.BroadcastEffect(EventTypeForAction.LIGHTNING);
@@ -790,7 +790,7 @@ public class HeroEffect : MonoBehaviour {
   public void ProcessExplosion()
   {
     Init();
-    if(PhaseController.Instance.CurrentGamePhase != GamePhase.IN_GAME_NORMAL)
+    if(PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY)
       return;
     HeroController.Instance.BroadcastEffect(EventTypeForAction.EXPLOSION);
     isExplosion = true;
@@ -820,7 +820,7 @@ public class HeroEffect : MonoBehaviour {
   public void ProcessChangedPosition()
   {
     Init();
-    if(PhaseController.Instance.CurrentGamePhase != GamePhase.IN_GAME_NORMAL)
+    if(PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY)
       return;
     HeroController.Instance.ChangedPositionHeroes(false);
   }

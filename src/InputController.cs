@@ -54,7 +54,7 @@ public class InputController : MonoBehaviour
 	
 	void Update () 
 	{
-		if(PhaseController.Instance.CurrentGamePhase == GamePhase.PLAYING)
+		if(PhaseController.Instance.CurrentGamePhase == GamePhase.PLAY)
 		{
 			CheckKeyboardInput();	
 			CheckScreenInput();
@@ -64,7 +64,7 @@ public class InputController : MonoBehaviour
 	private IEnumerator AttackInput()
 	{
 		yield return new WaitForSeconds(0.5f);
-		if (PhaseController.Instance.CurrentGamePhase == GamePhase.PLAYING)
+		if (PhaseController.Instance.CurrentGamePhase == GamePhase.PLAY)
 		{
 			foreach (Touch touch in Input.touches)
 			{
@@ -206,7 +206,7 @@ public class InputController : MonoBehaviour
 
 	private void CallBerserk()
 	{
-		if (PhaseController.Instance.CurrentGamePhase == GamePhase.PLAYING && TutorialController.Instance.PossibleInput == IngameTutorialCondition.ALL)
+		if (PhaseController.Instance.CurrentGamePhase == GamePhase.PLAY && TutorialController.Instance.PossibleInput == IngameTutorialCondition.ALL)
 		{
 			TutorialController.Instance.IsOutConditionInputMet = true;
 			VisualizationController.Instance.SetBerserkButtonTransparent();

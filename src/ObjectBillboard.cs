@@ -17,7 +17,7 @@ public class ObjectBillboard : MonoBehaviour {
 	[SerializeField]
 	private BillboardAxis axisMode;
 	[SerializeField]
-    private BillboardAttachPosition attachedPosition = BillboardAttachPosition.FEET;
+    private BillboardAttachPosition attachedPosition = BillboardAttachPosition.FOOT;
 
     private bool didAppliedBillboard = false;
     [SerializeField]
@@ -78,7 +78,7 @@ public class ObjectBillboard : MonoBehaviour {
 			// around that axis.
 			Vector3 filteredLookerDirection = lookerNormalDirection - ( ( Vector3.Dot ( lookerNormalDirection, transform.up ) ) * transform.up );
 			transform.LookAt ( transform.position + filteredLookerDirection, transform.up );
-		} else if ( axisMode == BillboardAxis.CONSTRAINED_CAMERA_PLANE ) {
+		} else if ( axisMode == BillboardAxis.SCREEN_ALIGHNED ) {
 			transform.LookAt ( transform.position + lookerNormalDirection, cameraToConsider.transform.rotation * Vector3.up );
 		} else {
 			transform.LookAt ( transform.position + lookerNormalDirection );
@@ -107,7 +107,7 @@ public class ObjectBillboard : MonoBehaviour {
 			cameraToConsider = Camera.mainCamera.transform;
 		}
 
-		if( attachedPosition == BillboardAttachPosition.FEET ){
+		if( attachedPosition == BillboardAttachPosition.FOOT ){
 			transform.position = new Vector3 ( transform.position.x, GetFootPositionOfParent().y, transform.position.z );
 		}else if( attachedPosition == BillboardAttachPosition.CENTER ){
 			transform.position = new Vector3 ( transform.position.x, GetCenterPositionOfParent().y, transform.position.z );

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Telreto.FxR;
 
 public class ObjectParticleAnimation : ObjectAnimation
 {

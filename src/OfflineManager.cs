@@ -2057,7 +2057,7 @@ public class OfflineManager : MonoBehaviour
             return inventoryMetadata;
         }
     }
-    public void SetInventoryMetaData(int slot, string key, string type) {
+    public void SetInventoryMetaData(int slot, string key, string type = null) {
         if (inventoryMetadata == null) {
             inventoryMetadata = new InventoryEntityMetaData();
         }
@@ -2482,7 +2482,7 @@ public class OfflineManager : MonoBehaviour
         int ruby = int.Parse(req["Ruby"].ToString());
 
         Hashtable rewardData = null;
-        if (questType == QuestType.Daily) {
+        if (questType == QuestType.Quest) {
             rewardData = (ModelManager.Instance.LocalDataStorage.GetQuestInfo("quests")[questIdx] as Hashtable)["reward"] as Hashtable;
         }
         else {
@@ -2503,7 +2503,7 @@ public class OfflineManager : MonoBehaviour
 					break;
 				}
 			case RewardType.crystal: {
-				    if (questType == QuestType.Daily) {
+				    if (questType == QuestType.Quest) {
 						if (CPIManager.Instance.GetTalkingDataInitState()) {
 							TDGAVirtualCurrency.OnReward(double.Parse(rewardData["value"].ToString()),"QuestCrystal");
 						}

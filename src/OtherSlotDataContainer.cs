@@ -3,7 +3,7 @@ using Telreto.FxR;
 
 /// <summary>
 /// Holds one slot of another player's party. Each array has one entry per table type, indexed by
-/// InventoryManager.TABLE_TYPE, and array size 2 assumes that ACTOR and WEAPON are 0 and 1.
+/// InventoryItemType, and array size 2 assumes that ACTOR and WEAPON are 0 and 1.
 /// </summary>
 public class OtherSlotDataContainer
 {
@@ -78,63 +78,63 @@ public class OtherSlotDataContainer
 	
 	public string CharacterItemID
 	{
-		get { return itemID[(int)InventoryManager.TABLE_TYPE.ACTOR]; }
-		set { itemID[(int)InventoryManager.TABLE_TYPE.ACTOR] = value; }	
+		get { return itemID[(int)InventoryItemType.ACTOR]; }
+		set { itemID[(int)InventoryItemType.ACTOR] = value; }	
 	}
 	
 	public string CharacterLevel
 	{
-		get { return level[(int)InventoryManager.TABLE_TYPE.ACTOR]; }
-		set { level[(int)InventoryManager.TABLE_TYPE.ACTOR] = value; }	
+		get { return level[(int)InventoryItemType.ACTOR]; }
+		set { level[(int)InventoryItemType.ACTOR] = value; }	
 	}
 	
 	public string CharacterRank
 	{
-		get { return rank[(int)InventoryManager.TABLE_TYPE.ACTOR]; }
-		set { rank[(int)InventoryManager.TABLE_TYPE.ACTOR] = value; }	
+		get { return rank[(int)InventoryItemType.ACTOR]; }
+		set { rank[(int)InventoryItemType.ACTOR] = value; }	
 	}
 	
 	public string CharacterReinforceVal
 	{
-		get { return reinforceVal[(int)InventoryManager.TABLE_TYPE.ACTOR]; }
-		set { reinforceVal[(int)InventoryManager.TABLE_TYPE.ACTOR] = value; }	
+		get { return reinforceVal[(int)InventoryItemType.ACTOR]; }
+		set { reinforceVal[(int)InventoryItemType.ACTOR] = value; }	
 	}
 	
 	public string CharacterOption
 	{
-		get { return options[(int)InventoryManager.TABLE_TYPE.ACTOR]; }
-		set { options[(int)InventoryManager.TABLE_TYPE.ACTOR] = value; }	
+		get { return options[(int)InventoryItemType.ACTOR]; }
+		set { options[(int)InventoryItemType.ACTOR] = value; }	
 	}
 	
 	
 	public string WeaponItemID
 	{
-		get { return itemID[(int)InventoryManager.TABLE_TYPE.WEAPON]; }
-		set { itemID[(int)InventoryManager.TABLE_TYPE.WEAPON] = value; }	
+		get { return itemID[(int)InventoryItemType.WEAPON]; }
+		set { itemID[(int)InventoryItemType.WEAPON] = value; }	
 	}
 	
 	public string WeaponLevel
 	{
-		get { return level[(int)InventoryManager.TABLE_TYPE.WEAPON]; }
-		set { level[(int)InventoryManager.TABLE_TYPE.WEAPON] = value; }	
+		get { return level[(int)InventoryItemType.WEAPON]; }
+		set { level[(int)InventoryItemType.WEAPON] = value; }	
 	}
 	
 	public string WeaponRank
 	{
-		get { return rank[(int)InventoryManager.TABLE_TYPE.WEAPON]; }
-		set { rank[(int)InventoryManager.TABLE_TYPE.WEAPON] = value; }	
+		get { return rank[(int)InventoryItemType.WEAPON]; }
+		set { rank[(int)InventoryItemType.WEAPON] = value; }	
 	}
 	
 	public string WeaponReinforceVal
 	{
-		get { return reinforceVal[(int)InventoryManager.TABLE_TYPE.WEAPON]; }
-		set { reinforceVal[(int)InventoryManager.TABLE_TYPE.WEAPON] = value; }	
+		get { return reinforceVal[(int)InventoryItemType.WEAPON]; }
+		set { reinforceVal[(int)InventoryItemType.WEAPON] = value; }	
 	}
 	
 	public string WeaponOptions
 	{
-		get { return options[(int)InventoryManager.TABLE_TYPE.WEAPON]; }
-		set { options[(int)InventoryManager.TABLE_TYPE.WEAPON] = value; }	
+		get { return options[(int)InventoryItemType.WEAPON]; }
+		set { options[(int)InventoryItemType.WEAPON] = value; }	
 	}
 	
 	/// <summary>

@@ -1,3 +1,4 @@
+using Telreto.FxR;
 using Telreto.FxR.GUI;
 using System.Collections;
 using UnityEngine;

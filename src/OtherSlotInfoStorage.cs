@@ -60,7 +60,7 @@ public class OtherSlotInfoStorage : StorageBase
             int Type = Convert.ToInt32( userInfo["Type"]);
             // Anything that is not a character entry is treated as a weapon, so unknown Type
             // values land in the weapon fields.
-            if(Type == (int)Def.EquipItemTypeNew.Chr)
+            if(Type == (int)InventoryItemType.ACTOR)
             {
                 OtherSlotDataContainers[slotNum].CharacterItemID = userInfo["ItemID"].ToString();
                 OtherSlotDataContainers[slotNum].CharacterLevel = userInfo["Level"].ToString();

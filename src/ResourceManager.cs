@@ -327,7 +327,7 @@ public class ResourceManager : MonoBehaviour
 
     // Data Text
 
-    public string LoadDataTextResource(string valueTextName, bool useOverrideFile)
+    public string LoadDataTextResource(string valueTextName, bool useOverrideFile = false)
     {
         Init();
 
@@ -445,7 +445,7 @@ public class ResourceManager : MonoBehaviour
 
     // Texture
 
-    public Texture LoadSkinResource(string path, bool loadFromLocal)
+    public Texture LoadSkinResource(string path, bool loadFromLocal = false)
     {
         Init();
 

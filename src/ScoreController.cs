@@ -158,8 +158,8 @@ public class ScoreController : MonoBehaviour {
 		isInited = true;
 		// A new GameObject holds the model; CopyScoreToModelManager reparents it later.
 		this.scoreModel = new GameObject("ScoreModel").AddComponent<ScoreModel>();
-		playTime = ModelManager.Instance.LocalDataStorage.GetUpgradeBase("Time");
-		playTime += ModelManager.Instance.LocalDataStorage.GetUpgradeIncreaseByLevel("Time", ModelManager.Instance.SettingStorage.UserRecord.UpgradeLevelTime);
+		playTime = (float)ModelManager.Instance.LocalDataStorage.GetUpgradeBase("Time");
+		playTime += (float)ModelManager.Instance.LocalDataStorage.GetUpgradeIncreaseByLevel("Time", ModelManager.Instance.SettingStorage.UserRecord.UpgradeLevelTime);
 		playTime += ModelManager.Instance.LocalDataStorage.GetUpgradeIncreaseByAchievement("Time");
 
 		scoreModel.MaxCombo = 0;
@@ -291,7 +291,7 @@ public class ScoreController : MonoBehaviour {
 			AddDistance ((TileController.Instance.TileResultSpeed * Time.deltaTime / 2));
 			AddTime(Time.deltaTime);
 
-			if (PhaseController.Instance.CurrentGamePhase == GamePhase.GAME) {
+			if (PhaseController.Instance.CurrentGamePhase == GamePhase.PLAY) {
 				this.stagePlayTime += Time.deltaTime;
 			}
 		}
@@ -319,7 +319,7 @@ public class ScoreController : MonoBehaviour {
 
 	public void AddCombo () {
 		Init();
-		if (PhaseController.Instance.CurrentGamePhase != GamePhase.GAME && PhaseController.Instance.IsInFinalBerserk == false) {
+		if (PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY && PhaseController.Instance.IsInFinalBerserk == false) {
 			return;
 		}
 		this.scoreModel.Combo += 1;
@@ -335,7 +335,7 @@ public class ScoreController : MonoBehaviour {
 
 	public void AddGold (int amount) {
 		Init();
-		if (PhaseController.Instance.CurrentGamePhase != GamePhase.GAME 
+		if (PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY 
 		    && PhaseController.Instance.CurrentGamePhase != GamePhase.TELEPORT
 		    && PhaseController.Instance.IsInFinalBerserk == false) {
 			return;
@@ -346,7 +346,7 @@ public class ScoreController : MonoBehaviour {
 	
 	public void AddDistance (float amount) {
 		Init();
-		if (PhaseController.Instance.CurrentGamePhase != GamePhase.GAME
+		if (PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY
 		    && PhaseController.Instance.IsInFinalBerserk == false) {
 			return;
 		}
@@ -359,7 +359,7 @@ public class ScoreController : MonoBehaviour {
 	
 	public void AddTime (float deltaTime) {
 		Init();
-		if (PhaseController.Instance.CurrentGamePhase != GamePhase.GAME) {
+		if (PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY) {
 			return;
 		}
 		// During final berserk time can only be added, never taken away.
@@ -368,7 +368,7 @@ public class ScoreController : MonoBehaviour {
 		}
 
 		if (ModelManager.Instance.SettingStorage.hellModeActive) {
-			if (HellModeController.Instance.StartPhase == HellModeController.HellModeStartPhase.SLIDE) {
+			if (HellModeController.Instance.StartPhase == HellModeController.HellModeStartPhase.READY) {
 				HellModeController.Instance.StartPhase = HellModeController.HellModeStartPhase.GAUGE_UPDATE;
 				VisualizationController.Instance.SetGaugeUpdateProgress (2f);
 			} else if (HellModeController.Instance.StartPhase == HellModeController.HellModeStartPhase.GAUGE_UPDATE) {
@@ -395,7 +395,7 @@ public class ScoreController : MonoBehaviour {
 	
 	public void AddScore (int amount, bool isBouns) {
 		Init();
-		if (PhaseController.Instance.CurrentGamePhase != GamePhase.GAME
+		if (PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY
 		    && PhaseController.Instance.CurrentGamePhase != GamePhase.TELEPORT
 		    && PhaseController.Instance.IsInFinalBerserk == false) {
 			return;
@@ -416,7 +416,7 @@ public class ScoreController : MonoBehaviour {
 	
 	public void AddGivenDamage (int amount) {
 		Init();
-		if (PhaseController.Instance.CurrentGamePhase != GamePhase.GAME
+		if (PhaseController.Instance.CurrentGamePhase != GamePhase.PLAY
 		    && PhaseController.Instance.IsInFinalBerserk == false) {
 			return;
 		}

@@ -155,7 +155,7 @@ public class SoundController : MonoBehaviour {
 			return;
 		}
 
-        if ((int)PhaseController.Instance.CurrentGamePhase != (int)GamePhase.IN_GAME && !PhaseController.Instance.IsInFinalBerserk && !soundToPlayEvenSceneLoad.Contains(target.name)) {
+        if ((int)PhaseController.Instance.CurrentGamePhase != (int)GamePhase.PLAY && !PhaseController.Instance.IsInFinalBerserk && !soundToPlayEvenSceneLoad.Contains(target.name)) {
 			return;
 		}
 
@@ -182,7 +182,7 @@ public class SoundController : MonoBehaviour {
 	
 	
 	// Play Independant
-	public void PlayEffectIndependant(string effectName, float volume) {
+	public void PlayEffectIndependant(string effectName, float volume = 1.0f) {
 		PlayEffectIndependant(effectName, volume, -1);
 	}
 
@@ -196,7 +196,7 @@ public class SoundController : MonoBehaviour {
 			return;
 		}
 
-        if ((int)PhaseController.Instance.CurrentGamePhase != (int)GamePhase.IN_GAME && !PhaseController.Instance.IsInFinalBerserk) {
+        if ((int)PhaseController.Instance.CurrentGamePhase != (int)GamePhase.PLAY && !PhaseController.Instance.IsInFinalBerserk) {
 			return;
 		}
 

@@ -4,7 +4,7 @@ using System.Text.RegularExpressions;
 
 public static class StringUtil
 {
-	public static string ToUpperStart(string target) 
+	public static string ToUpperStart(this string target) 
 	{
 		if (target == string.Empty)
 			return target;

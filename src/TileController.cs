@@ -628,7 +628,7 @@ public class TileController : MonoBehaviour {
 	/// flattens.
 	/// </summary>
 	public void SetOnlyDecoNoHeightChange(bool value, bool isForBeserk, float berserkDuataion,
-		bool isForStageUp) {
+		bool isForStageUp = false) {
 		Init();
 
 		if(value == true) {

@@ -285,7 +285,7 @@ public class TutorialManager : MonoBehaviour
     /// 여러개를 생성하고 싶으면 생성하고 싶은만큼 추가로 구성하면 된다.<br/>
     /// ex) StartTooltips(List<TutorialInfo>,List<TutorialInfo>, ...)
     /// </remarks>
-    public void StartTooltips(List<TutorialInfo>[] chains, string[] blockButtons)
+    public void StartTooltips(List<TutorialInfo>[] chains, string[] blockButtons = null)
     {
         // Only the first chain is kept for ResumeTooltips and ExitTutorial; the other chains run
         // at the same time but cannot be resumed or cancelled on their own. An empty array throws

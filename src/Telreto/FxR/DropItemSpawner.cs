@@ -112,7 +112,7 @@ namespace Telreto.FxR
 
 			if (dropItemType == DropItemType.BACKWARD) {
 				return backSpeedModifierList;
-			} else if (dropItemType == DropItemType.FRONT) {
+			} else if (dropItemType == DropItemType.FRONTWARD) {
 				return frontSpeedModifierList;
 			} else {
 				return boxSpeedModifierList;
@@ -128,7 +128,7 @@ namespace Telreto.FxR
 
 			if (dropItemType == DropItemType.BACKWARD) {
 				itemNameList = BackItemNameList;
-			} else if (dropItemType == DropItemType.FRONT) {
+			} else if (dropItemType == DropItemType.FRONTWARD) {
 				itemNameList = FrontItemNameList;
 			} else {
 				itemNameList = BoxItemNameList;

@@ -117,7 +117,7 @@ namespace Telreto.FxR
 		/// <param name="drop">적의 드랍아이템(해골) 타입입니다</param>
 		/// <param name="yPosition">Y좌표 입니다</param>
 		/// <param name="buoyancyYPosition">중력과 반대로 상승하는 부력의 Y좌표입니다</param>
-		public void SpawnObject(string type, string drop, float yPosition, float buoyancyYPosition)
+		public void SpawnObject(string type, string drop, float yPosition, float buoyancyYPosition = 0f)
 		{
 			Init();
 

@@ -210,7 +210,7 @@ namespace Telreto.FxR
 
 		}
 
-		public void SetFriend(string userIdForVendor, string profileImageUrl)
+		public void SetFriend(string userIdForVendor, string profileImageUrl = null)
 		{
 			this.UserIdForVendor = userIdForVendor;
 			this.ProfileImageUrl = profileImageUrl;

@@ -411,7 +411,7 @@ namespace Telreto.FxR {
 
 			// Rankings are uploaded only when the save result ranks below USER_MISMATCH in the
 			// enum order.
-			if(OfflineManager.Instance.SaveResult < SaveResultType.USER_MISMATCH) {		//로깅 신뢰성에 문제 없는 경우만 업로드
+			if(OfflineManager.Instance.SaveResult < OfflineManager.SaveResultCode.inValidMd5Hash) {		//로깅 신뢰성에 문제 없는 경우만 업로드
 				Hashtable _apireq = CHAPacketInfo.SendPacketInfo();
 				_apireq.Add("UID", ModelManager.Instance.UserDataStorage.UID);
 				_apireq.Add("Score", ModelManager.Instance.UserDataStorage.Score);
@@ -474,16 +474,16 @@ namespace Telreto.FxR {
 					variableObjectives.Add(QuestObjectiveType.destroyed_minion, scoreModel.DestroyedMinion.ToString());
 					variableObjectives.Add(QuestObjectiveType.destroyed_multileg, scoreModel.DestroyedMultileg.ToString());
 					variableObjectives.Add(QuestObjectiveType.destroyed_slime, scoreModel.DestroyedSlime.ToString());
-					variableObjectives.Add(QuestObjectiveType.GotBerserk, scoreModel.GotBerserk.ToString());
-					variableObjectives.Add(QuestObjectiveType.GotRevival, scoreModel.GotRevival.ToString());
-					variableObjectives.Add(QuestObjectiveType.GotAttackPowerUp, scoreModel.GotAttackPowerUp.ToString());
-					variableObjectives.Add(QuestObjectiveType.GotAttackSpeedUp, scoreModel.GotAttackSpeedUp.ToString());
-					variableObjectives.Add(QuestObjectiveType.GotMagnet, scoreModel.GotMagnet.ToString());
-					variableObjectives.Add(QuestObjectiveType.GotLighting, scoreModel.GotLighting.ToString());
+					variableObjectives.Add(QuestObjectiveType.get_berserk, scoreModel.GotBerserk.ToString());
+					variableObjectives.Add(QuestObjectiveType.get_revival, scoreModel.GotRevival.ToString());
+					variableObjectives.Add(QuestObjectiveType.get_attackpowerUP, scoreModel.GotAttackPowerUp.ToString());
+					variableObjectives.Add(QuestObjectiveType.get_attackspeedUP, scoreModel.GotAttackSpeedUp.ToString());
+					variableObjectives.Add(QuestObjectiveType.get_magnet, scoreModel.GotMagnet.ToString());
+					variableObjectives.Add(QuestObjectiveType.get_lightning, scoreModel.GotLighting.ToString());
 					// Only one of hell_play or normal_play is set to 1, depending on the mode.
 					variableObjectives.Add((ModelManager.Instance.SettingStorage.hellModeActive ? QuestObjectiveType.hell_play : QuestObjectiveType.normal_play), "1");
 					variableObjectives.Add(QuestObjectiveType.hell_score, (ModelManager.Instance.SettingStorage.hellModeActive ? score.ToString() : "0"));
-					variableObjectives.Add(QuestObjectiveType.formation, (ModelManager.Instance.PartyStorage.ActivatedPartyName != null).ToString());
+					variableObjectives.Add(QuestObjectiveType.party_activated, (ModelManager.Instance.PartyStorage.ActivatedPartyName != null).ToString());
 
 					// This is the same dictionary, not a copy, so the ranged overrides below also
 					// change variableObjectives.
@@ -609,7 +609,7 @@ namespace Telreto.FxR {
 		}
 
         private void CheckTutorialAward() {
-            if(TutorialManager.Instance.Phase == TutorialManager.TutorialPhase.NORMAL_FIRST) {
+            if(TutorialManager.Instance.Phase == TutorialManager.TutorialPhase.IN_GAME) {
                 TutorialManager.Instance.NextPhase();
             } else {
                 if(TutorialManager.Instance.Phase == TutorialManager.TutorialPhase.HELLMODE && ModelManager.Instance.SettingStorage.hellModeActive) {

@@ -820,7 +820,7 @@ namespace Telreto.FxR
 					SetCollectData( MiniJSON.jsonDecode(data) as Hashtable );
 					upDateData();
 				}
-				else if(result == OfflineManager.SaveResultCode.NoSavedData)
+				else if(result == OfflineManager.SaveResultCode.none)
 				{
 					init();
 				}

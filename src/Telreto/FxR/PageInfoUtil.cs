@@ -96,10 +96,10 @@ namespace Telreto.FxR
 
         // 인벤토리 추가를 진행한다.(캐릭터or무기)
         //무기인벤추가,캐릭터인벤추가,
-		public static void InventoryAdd (InventoryType type ,Action successAction)
+		public static void InventoryAdd (InventoryType type ,Action successAction = null)
 		{
 			//캐릭터
-			if(type == InventoryType.CHARACTER)
+			if(type == InventoryType.character)
 			{
 				// This check runs on the locally held count, before any server call, so a full
 				// inventory never opens the shop or the purchase.

@@ -53,7 +53,7 @@ namespace Telreto.FxR
             /// </summary>
             public PartyModel(Hashtable partyCheckList, int member)
             {
-                gotBonus = Util.EnumParser.Parse<PartyBonusType>(partyCheckList["Bonus"] as string, PartyBonusType.NONE);
+                gotBonus = EnumParser.Parse<PartyBonusType>(partyCheckList["Bonus"] as string, PartyBonusType.NONE);
 
                 if(partyCheckList.ContainsKey("Member"))
                     members = partyCheckList["Member"] as ArrayList;

@@ -124,7 +124,7 @@ namespace Telreto.FxR
             {
                 isOnApi = true;
 
-                Api.PageInfoUtil.LoadMessageInfo(() =>
+                PageInfoUtil.LoadMessageInfo(() =>
                 {
                     isOnApi = false;
                 });

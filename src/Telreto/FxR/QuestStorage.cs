@@ -751,7 +751,7 @@ namespace Telreto.FxR
             SortedDictionary<int, string> dicijongQuestLev = new SortedDictionary<int, string>();
             foreach (var questData in questStorage)
             {
-                if (questData.Value.Type == QuestType.Daily)
+                if (questData.Value.Type == QuestType.Quest)
                 {
                     // With true, every daily quest is deactivated first, so at most one stays
                     // active.
@@ -971,7 +971,7 @@ namespace Telreto.FxR
 
             if (questContainer.ProgressCompleted)
             {
-                if(questContainer.Type == QuestType.Daily)
+                if(questContainer.Type == QuestType.Quest)
                 {
                     ModelManager.Instance.AlramStorage.setQuestAlram();
                 }else
@@ -986,7 +986,7 @@ namespace Telreto.FxR
                     bottomBarController.ShowQuestNotification();
                 }
                 
-                if(questContainer.Type == QuestType.Daily)
+                if(questContainer.Type == QuestType.Quest)
                 {
                     // Completing a daily quest activates the next easiest unfinished one.
                     SetActivatedQuest();
@@ -1008,7 +1008,7 @@ namespace Telreto.FxR
             saveString.AppendFormat("{0};{1};{2}", questContainer.ProgressFirstValue, questContainer.ProgressCompleted, isReward.ToString());
 
             // Daily progress is written with extra flags that achievement saves do not pass.
-            if (questContainer.Type == QuestType.Daily)
+            if (questContainer.Type == QuestType.Quest)
             {
                 FxRPlayerPrefs.SetString(questContainer.Quest_id, saveString.ToString(), false, false);
                 if (CPIManager.Instance.GetTalkingDataInitState())

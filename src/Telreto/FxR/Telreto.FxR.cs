@@ -126,7 +126,8 @@ namespace Telreto.FxR
         weapon_c = 77,
         middle_gotcha = 78,
         high_gotcha = 79,
-        YG_Gotcha = 80
+        YG_Gotcha = 80,
+        score_accum = 81
     }
 
     public enum QuestType

@@ -251,7 +251,7 @@ namespace Telreto.FxR.GUI
 			ActorsOnView.Remove(target);
 		}
 
-		public GUIWeapon ShowWeapon(WeaponModel weapon, Vector3 weaponPosition, float size, int zValue, bool shouldHidePrevious, bool useGlobal)
+		public GUIWeapon ShowWeapon(WeaponModel weapon, Vector3 weaponPosition, float size, int zValue, bool shouldHidePrevious = true, bool useGlobal = false)
 		{
 			if(shouldHidePrevious)
 			{

@@ -246,7 +246,7 @@ namespace Telreto.FxR.GUI
             {
                 // The normal start checks currenPhaseType, while the hell start checks Phase; the
                 // two fields are separate.
-                if (TutorialManager.Instance.currenPhaseType != TutorialManager.PhaseType.NOTUTORIAL)
+                if (TutorialManager.Instance.currenPhaseType != TutorialManager.PhaseType.NONE)
                 {
                     TutorialManager.Instance.EndScene();
                 }

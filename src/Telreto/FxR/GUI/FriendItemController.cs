@@ -93,7 +93,7 @@ namespace Telreto.FxR.GUI
                             // The model is removed only when the alert's action runs, not as soon
                             // as the server succeeds. This removal raises FriendsStorageChanged,
                             // which rebuilds the list.
-                            ModelManager.Instance.FriendsStorage.DeleteFriendModel(FriendsStorage.FriendType.Recommend, FriendModelToUse);    
+                            ModelManager.Instance.FriendsStorage.DeleteFriendModel((int)FriendsStorage.FriendsType.RECOMMEND_FRIEND, FriendModelToUse);    
                         }        
                     ));
                 },
@@ -124,7 +124,7 @@ namespace Telreto.FxR.GUI
                                               new System.Action(
                         () => 
                         {
-                            ModelManager.Instance.FriendsStorage.DeleteFriendModel(FriendsStorage.FriendType.Recommend, FriendModelToUse);    
+                            ModelManager.Instance.FriendsStorage.DeleteFriendModel((int)FriendsStorage.FriendsType.RECOMMEND_FRIEND, FriendModelToUse);    
                         }        
                     ));
                 },
@@ -156,7 +156,7 @@ namespace Telreto.FxR.GUI
                         {
                             // An accepted invite is removed from the Invite list only. This code
                             // does not add anything to the Friends list.
-                            ModelManager.Instance.FriendsStorage.DeleteFriendModel(FriendsStorage.FriendType.Invite, FriendModelToUse);    
+                            ModelManager.Instance.FriendsStorage.DeleteFriendModel((int)FriendsStorage.FriendsType.INVITED_FRIEND, FriendModelToUse);    
                         }        
                     ));
                 },
@@ -185,7 +185,7 @@ namespace Telreto.FxR.GUI
                                              new System.Action(
                                 () => 
                                 {
-                                    ModelManager.Instance.FriendsStorage.DeleteFriendModel(FriendsStorage.FriendType.Invite, FriendModelToUse);    
+                                    ModelManager.Instance.FriendsStorage.DeleteFriendModel((int)FriendsStorage.FriendsType.INVITED_FRIEND, FriendModelToUse);    
                                 }        
                             ));
                 },
@@ -215,7 +215,7 @@ namespace Telreto.FxR.GUI
                                              new System.Action(
                         () => 
                         {
-                            ModelManager.Instance.FriendsStorage.DeleteFriendModel(FriendsStorage.FriendType.Friend, FriendModelToUse);    
+                            ModelManager.Instance.FriendsStorage.DeleteFriendModel((int)FriendsStorage.FriendsType.BOOKED_FRIEND_ALL, FriendModelToUse);    
                         }        
                     ));
                 },

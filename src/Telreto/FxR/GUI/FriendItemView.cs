@@ -78,7 +78,7 @@ namespace Telreto.FxR.GUI
 
                 // Only the my-friends tab enables the button here. Other tabs keep the row's
                 // previous button state.
-                if (friendType == FriendController.FriendTapMenu.MyFriendTap)
+                if (friendType == FriendController.FriendTapMenu.FRIEND_My)
                 {
                     SetWingButtonEnable(true, friendType);
                 }

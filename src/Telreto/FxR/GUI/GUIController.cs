@@ -188,7 +188,7 @@ namespace Telreto.FxR.GUI
         }
 
         #region OpenMethods
-        public void OpenEntityPage(string path, EntityMetaData metaData)
+        public void OpenEntityPage(string path, EntityMetaData metaData = null)
         {
             Init();
             // Reopening the current page without metadata does nothing; passing metadata forces a
@@ -223,7 +223,7 @@ namespace Telreto.FxR.GUI
                 ModelManager.Instance.AlramStorage.AlramStop();
         }
 
-        public GameObject OpenEntityPopup(string path, EntityMetaData metaData)
+        public GameObject OpenEntityPopup(string path, EntityMetaData metaData = null)
         {
             return OpenEntityPopup(path, metaData, false);
         }

@@ -88,7 +88,7 @@ namespace Telreto.FxR.GUI
 
 				// Outside training, attack is recomputed for level 1 with the weapon's reinforce
 				// value instead of reading target.Attack.
-				int attack = OfflineManager.Instance.GetCalcAttack(target.Id, 1, target.ReinforceVal);
+				int attack = OfflineManager.Instance.GetCalcAttack(target.Id, 1, target.ReinforceVal, 1);
 				this.attack.text = Convert.ToInt32(attack).ToString();
 				this.cooltime.text = target.Cooltime.ToString();
 			}

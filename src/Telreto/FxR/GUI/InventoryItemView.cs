@@ -156,7 +156,7 @@ namespace Telreto.FxR.GUI
         {
             slot.SetActive(false);
             InventoryStorage inventory = ModelManager.Instance.InventoryStorage;
-            List<Data.SlotModel> equipedSlots = inventory.SlotList;
+            List<SlotModel> equipedSlots = inventory.SlotList;
             for (int i = 0; i < equipedSlots.Count; i++)
             {
                 if (itemType == InventoryItemType.WEAPON)

@@ -1016,7 +1016,7 @@ namespace Telreto.FxR.GUI
 				{
 					// A quest objective is stored for every successful equip, before the page
 					// refreshes.
-					ModelManager.Instance.QuestStorage.StoreQuestObject(equipType == InventoryStorage.EquipType.Actor ? QuestObjectiveType.Equip_2_5_lv_Character : QuestObjectiveType.Your_Pet_Has_Evolved, "1");
+					ModelManager.Instance.QuestStorage.StoreQuestObject(equipType == InventoryStorage.EquipType.Actor ? QuestObjectiveType.character_change : QuestObjectiveType.weapon_change, "1");
 				}
 				OnEquipSucceed(data);
 			}, OnEquipFailed);

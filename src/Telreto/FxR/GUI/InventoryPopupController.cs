@@ -759,7 +759,7 @@ namespace Telreto.FxR.GUI
                     // success.
                     if (ModelManager.Instance.QuestStorage != null)
                         ModelManager.Instance.QuestStorage.StoreQuestObject(
-                            equipType == InventoryStorage.EquipType.Actor ? QuestObjectiveType.EquipCharacter : QuestObjectiveType.EquipWeapon,
+                            equipType == InventoryStorage.EquipType.Actor ? QuestObjectiveType.character_change : QuestObjectiveType.weapon_change,
                             "1");
 
                     OnEquipSucceed(data);
@@ -918,7 +918,7 @@ namespace Telreto.FxR.GUI
                     }
                         
                 }
-                inventoryPopupView.SetEquipMode(curInventoryType, isUnequipMode? InventoryPopupView.EquipMode.Equipped : InventoryPopupView.EquipMode.Unequipped);
+                inventoryPopupView.SetEquipMode(curInventoryType, isUnequipMode? InventoryPopupView.EquipMode.Unequip : InventoryPopupView.EquipMode.Equip);
                 inventoryPopupView.SetTrainButtonEnabled(true);
             }
             else if (curInventoryType == InventoryStorage.EquipType.Weapon)
@@ -927,7 +927,7 @@ namespace Telreto.FxR.GUI
                 this.isUnequipMode = isUnequipMode;
 
                 inventoryPopupView.SetEquipButtonEnabled(true);
-                inventoryPopupView.SetEquipMode(curInventoryType, isUnequipMode ? InventoryPopupView.EquipMode.Equipped : InventoryPopupView.EquipMode.Unequipped);
+                inventoryPopupView.SetEquipMode(curInventoryType, isUnequipMode ? InventoryPopupView.EquipMode.Unequip : InventoryPopupView.EquipMode.Equip);
                 inventoryStorage.isOnChange = !isUnequipMode;
                 inventoryPopupView.SetTrainButtonEnabled(true);
             }
@@ -1452,7 +1452,7 @@ namespace Telreto.FxR.GUI
         {
             // Only the count and maximum are refreshed after expansion; the list keeps its
             // position.
-            PageInfoUtil.InventoryAdd(curInventoryType == InventoryStorage.EquipType.Actor ? InventoryType.Actor : InventoryType.Weapon, () =>
+            PageInfoUtil.InventoryAdd(curInventoryType == InventoryStorage.EquipType.Actor ? InventoryType.character : InventoryType.weapon, () =>
             {
                 SetMaxSize();
             });

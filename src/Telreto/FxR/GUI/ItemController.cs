@@ -38,7 +38,7 @@ namespace Telreto.FxR.GUI
 				ApiManager.Instance.CallApi ("ReqProductListProcessor", new Hashtable {
 					{ "UID", ModelManager.Instance.UserDataStorage.UID },
 					{ "Ruby", OfflineManager.Instance.Ruby },
-					{ "ProductType", (Int32)ProductType.REVIVAL_NORMAL }
+					{ "ProductType", (Int32)ProductType.SHOP_REVIVAL }
 				}, responseCallback, failedCallback);
 			}
 

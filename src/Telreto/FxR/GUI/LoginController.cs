@@ -563,7 +563,7 @@ namespace Telreto.FxR.GUI
 		
 		/// <summary>
 		/// Runs the online processor chain only when the data check's SaveResult is ordered below
-		/// NOT_EXIST. Otherwise the button stays hidden and no phase is set.
+		/// notFoundData. Otherwise the button stays hidden and no phase is set.
 		/// </summary>
 		public void OnLoginButtonPressed()
 		{  
@@ -572,7 +572,7 @@ namespace Telreto.FxR.GUI
 
             OfflineManager.Instance.DataFileChecker(false);
 
-            if (OfflineManager.Instance.SaveResult < SaveResult.NOT_EXIST)
+            if (OfflineManager.Instance.SaveResult < OfflineManager.SaveResultCode.notFoundData)
             {
                 SetPhase(Phase.ReqCheckVersionProc);
             }
@@ -842,7 +842,7 @@ namespace Telreto.FxR.GUI
         #region offline
         /// <summary>
         /// Offline entry: the ranking request is sent and the session is marked changed, then
-        /// billing init. Unless SaveResult is below NOT_EXIST no phase is set, and the closed popup
+        /// billing init. Unless SaveResult is below notFoundData no phase is set, and the closed popup
         /// leaves the screen idle.
         /// </summary>
         void CallOfflineData()
@@ -850,7 +850,7 @@ namespace Telreto.FxR.GUI
             OfflineManager.Instance.IsOfflineMode = true;
             OfflineManager.Instance.DataFileChecker(true);
      
-            if (OfflineManager.Instance.SaveResult < SaveResult.NOT_EXIST)
+            if (OfflineManager.Instance.SaveResult < OfflineManager.SaveResultCode.notFoundData)
             {
                 // Called directly, not as a phase. The ranking response handler does nothing, so
                 // the flow continues here through UnionBillingInit.

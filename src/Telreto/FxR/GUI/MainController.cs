@@ -330,7 +330,7 @@ namespace Telreto.FxR.GUI {
 					return;
 				}
 
-				if(TutorialManager.Instance.currenPhaseType == TutorialManager.PhaseType.START) {
+				if(TutorialManager.Instance.currenPhaseType == TutorialManager.PhaseType.NONE) {
 					// The nickname phase needs a network connection and a nickname still at its
 					// default value.
 					if(TutorialManager.Instance.checkPhaseType(TutorialManager.PhaseType.MAIN_2)
@@ -520,7 +520,7 @@ namespace Telreto.FxR.GUI {
 				nextAction = actionItems.Dequeue();
 			}
 
-			if(TutorialManager.Instance.currenPhaseType != TutorialManager.PhaseType.START) {
+			if(TutorialManager.Instance.currenPhaseType != TutorialManager.PhaseType.NONE) {
 				if(nextAction != null) {
 					nextAction();
 				}
@@ -611,7 +611,7 @@ namespace Telreto.FxR.GUI {
 				nextAction = actionItems.Dequeue();
 			}
 			
-			if(TutorialManager.Instance.currenPhaseType != TutorialManager.PhaseType.START) {
+			if(TutorialManager.Instance.currenPhaseType != TutorialManager.PhaseType.NONE) {
 				if(nextAction != null) {
 					nextAction();
 				}
@@ -642,7 +642,7 @@ namespace Telreto.FxR.GUI {
 				nextAction = actionItems.Dequeue();
 			}
 
-			if(TutorialManager.Instance.currenPhaseType != TutorialManager.PhaseType.START) {
+			if(TutorialManager.Instance.currenPhaseType != TutorialManager.PhaseType.NONE) {
 				if(nextAction != null) {
 					nextAction();
 				}
@@ -673,7 +673,7 @@ namespace Telreto.FxR.GUI {
 				nextAction = actionItems.Dequeue();
 			}
 
-			if(TutorialManager.Instance.currenPhaseType != TutorialManager.PhaseType.START) {
+			if(TutorialManager.Instance.currenPhaseType != TutorialManager.PhaseType.NONE) {
 				if(nextAction != null)
 					nextAction();
 				
@@ -704,7 +704,7 @@ namespace Telreto.FxR.GUI {
 				nextAction = actionItems.Dequeue();
 			}
 
-			if(TutorialManager.Instance.currenPhaseType != TutorialManager.PhaseType.START) {
+			if(TutorialManager.Instance.currenPhaseType != TutorialManager.PhaseType.NONE) {
 				if(nextAction != null)
 					nextAction();
 				
@@ -793,7 +793,7 @@ namespace Telreto.FxR.GUI {
 				nextAction = actionItems.Dequeue();
 			}
 
-			if(TutorialManager.Instance.currenPhaseType != TutorialManager.PhaseType.START) {
+			if(TutorialManager.Instance.currenPhaseType != TutorialManager.PhaseType.NONE) {
 				if(nextAction != null)
 					nextAction();
 				
@@ -816,7 +816,7 @@ namespace Telreto.FxR.GUI {
 				nextAction = actionItems.Dequeue();
 			}
 			
-			if(TutorialManager.Instance.currenPhaseType != TutorialManager.PhaseType.START) {
+			if(TutorialManager.Instance.currenPhaseType != TutorialManager.PhaseType.NONE) {
 				if(nextAction != null)
 					nextAction();
 				

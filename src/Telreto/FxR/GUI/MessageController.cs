@@ -157,7 +157,7 @@ namespace Telreto.FxR.GUI
                     {
                         if (present.RewardType == RewardType.item)
                         {
-                            if (present.InventoryType == InventoryType.actor)
+                            if (present.InventoryType == InventoryType.character)
                                 presentCount++;
 
                             if (present.InventoryType == InventoryType.weapon)

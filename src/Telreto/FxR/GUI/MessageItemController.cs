@@ -178,7 +178,7 @@ namespace Telreto.FxR.GUI
 
                 if (presentToUse.RewardType == RewardType.item)
                 {
-                    if (presentToUse.InventoryType == InventoryType.actor &&
+                    if (presentToUse.InventoryType == InventoryType.character &&
                         ModelManager.Instance.InventoryStorage.Actors.Count >= ModelManager.Instance.InventoryStorage.MaxActor)
                     {
                         GUIController.Instance.CloseEntityAllOverlayPanels();

@@ -102,7 +102,7 @@ namespace Telreto.FxR.GUI
             {
                 string name = string.Empty;
 
-                if (presentToUse.SenderType == MessageSenderType.FRIEND)
+                if (presentToUse.SenderType == PresentModel.SenderTypeEnum.Friend)
                 {
                     // The face and name are shown only for a friend sender still found in
                     // FriendsStorage.

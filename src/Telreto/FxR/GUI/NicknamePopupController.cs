@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using UnityEngine;
+using Telreto.FxR.Api;
 
 namespace Telreto.FxR.GUI
 {
@@ -102,9 +103,9 @@ namespace Telreto.FxR.GUI
                     ModelManager.Instance.UserDataStorage.Nickname = nickname;
                     OfflineManager.Instance.SaveNickName(nickname);
 
-                    // The ranking score is resent only when SaveResult is ordered before NG in the
+                    // The ranking score is resent only when SaveResult is ordered before notFoundData in the
                     // enum.
-                    if (OfflineManager.Instance.SaveResult < OfflineManager.OfflineResult.NG)
+                    if (OfflineManager.Instance.SaveResult < OfflineManager.SaveResultCode.notFoundData)
                     {
                         Hashtable requestParams2 = CHAPacketInfo.SendPacketInfo();
                         requestParams2.Add("UID", ModelManager.Instance.UserDataStorage.UID);

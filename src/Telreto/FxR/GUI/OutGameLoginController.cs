@@ -596,7 +596,7 @@ namespace Telreto.FxR.GUI
         #region Offlinemode
         /// <summary>
         /// Turns on offline mode and checks the local data files. It continues only when SaveResult
-        /// is below FILELOADRESULT.User; otherwise no SetPhase is called and the machine stays in
+        /// is below notFoundData; otherwise no SetPhase is called and the machine stays in
         /// OfflineMode.
         /// </summary>
         void CallOfflineData()
@@ -604,7 +604,7 @@ namespace Telreto.FxR.GUI
             OfflineManager.Instance.IsOfflineMode = true;
 
             OfflineManager.Instance.DataFileChecker(true);
-            if(OfflineManager.Instance.SaveResult < FILELOADRESULT.User)
+            if(OfflineManager.Instance.SaveResult < OfflineManager.SaveResultCode.notFoundData)
             {
                 // When a network is reachable, it still tries to send the ranking. Without a
                 // network it refreshes the ranking storage from the save session and ends.
@@ -816,11 +816,11 @@ namespace Telreto.FxR.GUI
 
             postData.Add("UID", ModelManager.Instance.UserDataStorage.UID);
 
-            postData.Add("FriendType", (int)EFriendICommType.FriendIC_Subscribe);
+            postData.Add("FriendType", (int)FriendsStorage.FriendsType.BOOKED_FRIEND_ALL);
             postData.Add("Min", 0);
             // Max is an inclusive last index: a count of 10 requests 0 to 9. A count of 0 gives
             // -1.
-            postData.Add("Max", ModelManager.Instance.UserDataStorage.FriendTotalCount[(int)EFriendICommType.FriendIC_Subscribe] - 1);
+            postData.Add("Max", ModelManager.Instance.UserDataStorage.FriendTotalCount[(int)FriendsStorage.FriendsType.BOOKED_FRIEND_ALL] - 1);
 
             ApiManager.Instance.CallApi("ReqFriendInfoProcessor", postData, OnReqFriendInfoProcResponse, OnApiFailed);
             PopupUtil.ShowLoadingPopupTextKey("Login.UserInfoLoading");

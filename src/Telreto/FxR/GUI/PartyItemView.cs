@@ -69,7 +69,7 @@ namespace Telreto.FxR.GUI
 			face.texture = null;
 			SetRank(friendModel.Slot.ActorModel.Rank);
             itemname.text = string.Format("Lv.{0} {1}",friendModel.Slot.ActorModel.Level, TextManager.Instance["Hero."+friendModel.Slot.ActorModel.Id+".Name"]); 
-            if (friendModel.FriendType != ModelUtil.SubType.pet)
+            if (friendModel.FriendType != (int)FriendsStorage.FriendsType.NPC_FRIEND)
             {
                 if (ModelManager.Instance.FriendsStorage != null)
                 {

@@ -172,7 +172,7 @@ namespace Telreto.FxR.GUI
         /// badge counts, then scrolls. A RESULT tutorial call starts the tutorial check once and is
         /// cleared to NONE, so a later change does not start it again.
         /// </summary>
-        public void OnItemListChanged(bool isVisibleIndexChanged, bool isEnter)
+        public void OnItemListChanged(bool isVisibleIndexChanged, bool isEnter = false)
         {
             if(TutorialManager.Instance.tutorialCall_phase == TutorialManager.TutorialPhase.RESULT)
             {

@@ -260,13 +260,13 @@ namespace Telreto.FxR.GUI
 					{
 						// The view is redrawn with the tab that matches the quest type, because a
 						// claim changes its state.
-						questItemView.SetItemInfo(questToUse, questToUse.Type == QuestType.Daily ? QuestController.QuestTapType.Daily : QuestController.QuestTapType.Achive);
+						questItemView.SetItemInfo(questToUse, questToUse.Type == QuestType.Quest ? QuestController.QuestTapType.TapQuest : QuestController.QuestTapType.TapAchievement);
 					}
 					
 					#region 튜토리얼
 					// A claimed daily quest moves the tutorial on only while it is at phase 0 of
 					// RESULT.
-					if(questToUse.Type == QuestType.Daily && TutorialManager.Instance.currenPhaseType == TutorialManager.PhaseType.RESULT && TutorialManager.Instance.currentPhase == 0)
+					if(questToUse.Type == QuestType.Quest && TutorialManager.Instance.currenPhaseType == TutorialManager.PhaseType.RESULT && TutorialManager.Instance.currentPhase == 0)
 					{	
 						TutorialManager.Instance.NewNextPhase();
 						TutorialManager.Instance.tutorialCall_phase = TutorialManager.TutorialPhase.RESULT;
@@ -311,7 +311,7 @@ namespace Telreto.FxR.GUI
 						
 						if(questToUse != null)
 						{
-							questItemView.SetItemInfo(questToUse, questToUse.Type == QuestType.Daily ? QuestController.QuestTapType.Daily : QuestController.QuestTapType.Achive);
+							questItemView.SetItemInfo(questToUse, questToUse.Type == QuestType.Quest ? QuestController.QuestTapType.TapQuest : QuestController.QuestTapType.TapAchievement);
 						}
 						
 						preoler.OnItemListChanged(false);

@@ -98,7 +98,7 @@ namespace Telreto.FxR.GUI
                 presentIcon.SetSprite(null);
                 questRewardCount.text = string.Empty;
                 
-                if(_tapType == QuestController.QuestTapType.quest)
+                if(_tapType == QuestController.QuestTapType.TapQuest)
                 {
                     instantlyCompleteButton.SetActive(false);
 					block.gameObject.SetActive(false);
@@ -308,7 +308,7 @@ namespace Telreto.FxR.GUI
                                      bool isPaidReward, 
                                      QuestController.QuestTapType type)
         {
-            if(type == QuestController.QuestTapType.quest)
+            if(type == QuestController.QuestTapType.TapQuest)
             {
                 if(isProgressCompleted)
                 {

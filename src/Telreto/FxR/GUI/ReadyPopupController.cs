@@ -308,7 +308,7 @@ namespace Telreto.FxR.GUI
 			{
 				foreach (KeyValuePair<string, QuestContainer> kvp in ModelManager.Instance.QuestStorage.QuestDictionary)
 				{
-					if (kvp.Value.Type == QuestType.DAILY && kvp.Value.QuestActivated)
+					if (kvp.Value.Type == QuestType.Quest && kvp.Value.QuestActivated)
 					{
 				      	TDGAMission.OnBegin(kvp.Value.Description);
 				      	if (Debug.isDebugBuild)
@@ -461,7 +461,7 @@ namespace Telreto.FxR.GUI
 			{
 				foreach (KeyValuePair<string, QuestContainer> kvp in ModelManager.Instance.QuestStorage.QuestDictionary)
 				{
-					if (kvp.Value.Type == QuestType.DAILY && kvp.Value.QuestActivated)
+					if (kvp.Value.Type == QuestType.Quest && kvp.Value.QuestActivated)
 					{
 				      	TDGAMission.OnBegin(kvp.Value.Description);
 				      	if (Debug.isDebugBuild)

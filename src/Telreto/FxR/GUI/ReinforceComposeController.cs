@@ -112,7 +112,7 @@ namespace Telreto.FxR.GUI
                 this.RCtView.SelectTarget1 = string.Empty;
                 this.virtualSlotModel1.ActorModel = null;
                 this.virtualSlotModel1.WeaponModel = null;
-                if (inventoryStorage.selectState.Type == InventoryItemType.ACTOR)
+                if (inventoryStorage.selectState.Type == InventoryStorage.EquipType.Actor)
                 {
                     ActorModel actor = inventoryStorage.GetActorByKey(inventoryStorage.selectState.selectTarget1_Id);
                     this.virtualSlotModel1.ActorModel = actor;
@@ -159,7 +159,7 @@ namespace Telreto.FxR.GUI
                 this.RCtView.SelectTarget2 = string.Empty;
                 this.virtualSlotModel2.ActorModel = null;
                 this.virtualSlotModel2.WeaponModel = null;
-                if (inventoryStorage.selectState.Type == InventoryItemType.ACTOR)
+                if (inventoryStorage.selectState.Type == InventoryStorage.EquipType.Actor)
                 {
                     ActorModel actor = inventoryStorage.GetActorByKey(inventoryStorage.selectState.selectTarget2_Id);
                     this.virtualSlotModel2.ActorModel = actor;
@@ -211,7 +211,7 @@ namespace Telreto.FxR.GUI
 
                 if (inventoryStorage.selectState != null)
                 {
-                    if (inventoryStorage.selectState.Type == InventoryItemType.ACTOR)
+                    if (inventoryStorage.selectState.Type == InventoryStorage.EquipType.Actor)
                     {
                         targetRank = inventoryStorage.GetActorByKey(inventoryStorage.selectState.selectTarget1_Id).Rank;
                         reinforceValue = inventoryStorage.GetActorByKey(inventoryStorage.selectState.selectTarget1_Id).ReinforceVal;
@@ -267,7 +267,7 @@ namespace Telreto.FxR.GUI
             if (inventoryStorage.selectState.selectTarget1_Id != null)
             {
                 string targetRank = null;
-                if (inventoryStorage.selectState.Type == InventoryItemType.ACTOR)
+                if (inventoryStorage.selectState.Type == InventoryStorage.EquipType.Actor)
                 {
                     targetRank = inventoryStorage.GetActorByKey(inventoryStorage.selectState.selectTarget1_Id).Rank;
                 }
@@ -339,7 +339,7 @@ namespace Telreto.FxR.GUI
             if (this.inventoryStorage.selectState.selectTarget1_Id != null)
             {
                 this.inventoryStorage.Set_selectTargetNum(2);
-                string type = inventoryStorage.selectState.Type == InventoryItemType.ACTOR ?
+                string type = inventoryStorage.selectState.Type == InventoryStorage.EquipType.Actor ?
                         InventoryItemType.ACTOR.ToString() : InventoryItemType.WEAPON.ToString();
 
                 InventoryEntityMetaData m = new InventoryEntityMetaData();
@@ -426,7 +426,7 @@ namespace Telreto.FxR.GUI
 
             int reinforceValue = 0;
 
-            if (inventoryStorage.selectState.Type == InventoryItemType.ACTOR)
+            if (inventoryStorage.selectState.Type == InventoryStorage.EquipType.Actor)
             {
                 ActorModel tmpActor = inventoryStorage.GetActorByKey(inventoryStorage.selectState.selectTarget1_Id);
                 this.virtualSlotModel.ActorModel = tmpActor;
@@ -498,7 +498,7 @@ namespace Telreto.FxR.GUI
         {
             GUIController.Instance.CloseEntityAllOverlayPanels();
 
-            if (inventoryStorage.selectState.Type == InventoryItemType.ACTOR)
+            if (inventoryStorage.selectState.Type == InventoryStorage.EquipType.Actor)
             {
                 if (inventoryStorage.selectState.drawTarget_Id != null)
                 {

@@ -313,7 +313,7 @@ namespace Telreto.FxR.GUI
             {
                 if (inventoryStorage.selectState.selectTarget1_Id != null) //강화 대상1이 정해지면
                 {
-                    if (inventoryStorage.selectState.Type == LocalData.ActorWeaponType.Actor) //대상이 Actor일 경우
+                    if (inventoryStorage.selectState.Type == InventoryStorage.EquipType.Actor) //대상이 Actor일 경우
                     {
                         SetReinforceInfo_Actor(true);
                         SetReinforceInfo_Weapon(false);

@@ -164,7 +164,7 @@ namespace Telreto.FxR.GUI
         public void SetIsChecked(string settingName, UserDataStorage.PrivacyType privacyType)
         {
             GameObject go = GetButtonGameObject(settingName);
-            bool isChecked = (privacyType == UserDataStorage.PrivacyType.GLOBAL ? true : false);
+            bool isChecked = (privacyType == UserDataStorage.PrivacyType.Everyone ? true : false);
 
             if (go != null)
             {

@@ -100,7 +100,7 @@ namespace Telreto.FxR.GUI
             {
                 return "crystal";
             }
-            else if(what == ShopStorage.PriceType.Ruby)
+            else if(what == ShopStorage.PriceType.Money)
             {
                 return "ruby";
             }

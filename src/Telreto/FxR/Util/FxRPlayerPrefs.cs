@@ -82,7 +82,7 @@ namespace Telreto.FxR.Util
         /// <description>
         /// All writes to preferences are delayed until Save() function is called, which happens automatically when the app quits.
         /// </description>
-        public static void SetString(string key, string value, bool encrypt, bool isBackup)
+        public static void SetString(string key, string value, bool encrypt, bool isBackup = true)
         {
             // Null or empty values are never encrypted. The key is the device identifier, so an
             // encrypted value reads back only on the same device, via GetString(key, true).
