@@ -24,6 +24,48 @@ namespace UnityEngine
         }
 
         public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
+
+        Color[] pixels;
+
+        /// <summary>The pixel buffer, width * height, row 0 at the bottom; all transparent black at first.</summary>
+        Color[] Pixels
+        {
+            get
+            {
+                int size = Mathf.Max(0, width) * Mathf.Max(0, height);
+                if (pixels == null || pixels.Length != size) pixels = new Color[size];
+                return pixels;
+            }
+        }
+
+        public Color GetPixel(int x, int y)
+        {
+            if (width <= 0 || height <= 0) return Color.clear;
+            return Pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
+        }
+
+        public void SetPixel(int x, int y, Color color)
+        {
+            if (x < 0 || y < 0 || x >= width || y >= height) return;
+            Pixels[y * width + x] = color;
+        }
+
+        /// <summary>Uploads the pixels to the graphics card: nothing to do here.</summary>
+        public void Apply() { }
+
+        /// <summary>Copies the screen's rect into the texture at (destX, destY). Nothing is drawn, so the screen reads as transparent black.</summary>
+        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps)
+        {
+            for (int y = 0; y < (int)source.height; y++)
+                for (int x = 0; x < (int)source.width; x++)
+                    SetPixel(destX + x, destY + y, Color.clear);
+        }
+
+        /// <summary>The pixels as a PNG file (8-bit RGBA).</summary>
+        public byte[] EncodeToPNG()
+        {
+            return Png.Encode(Mathf.Max(0, width), Mathf.Max(0, height), Pixels);
+        }
     }
 
     public class AudioClip : Object
@@ -58,6 +100,11 @@ namespace UnityEngine
         public Shader shader { get; set; }
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
+        public Vector2 mainTextureOffset
+        {
+            get { object v; return properties.TryGetValue("_MainTex_Offset", out v) ? (Vector2)v : Vector2.zero; }
+            set { properties["_MainTex_Offset"] = value; }
+        }
         public int renderQueue { get; set; }
 
         public void SetColor(string propertyName, Color value) { properties[propertyName] = value; }
@@ -74,6 +121,21 @@ namespace UnityEngine
         [SerializeField] Material m_Material;
 
         public Material material { get { return m_Material; } set { m_Material = value; } }
+
+        /// <summary>Asks the font to render these characters at this size into its texture: nothing to render here.</summary>
+        public void RequestCharactersInTexture(string characters, int size) { }
+
+        /// <summary>Glyph metrics of a character in the font's texture. No glyph is ever rendered here, so there are none.</summary>
+        public bool GetCharacterInfo(char ch, out CharacterInfo info, int size)
+        {
+            info = new CharacterInfo();
+            return false;
+        }
+    }
+
+    public struct CharacterInfo
+    {
+        public float width;
     }
 
     public class Mesh : Object
@@ -122,6 +184,10 @@ namespace UnityEngine
         public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; } }
     }
 
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+
+    public enum TransparencySortMode { Default = 0, Perspective = 1, Orthographic = 2 }
+
     public class Camera : Behaviour
     {
         [SerializeField] float m_OrthographicSize = 1f;
@@ -129,6 +195,8 @@ namespace UnityEngine
         [SerializeField] int m_CullingMask = -1;
         [SerializeField] float m_Depth;
         [SerializeField] Color m_BackgroundColor = Color.black;
+        [SerializeField] CameraClearFlags m_ClearFlags = CameraClearFlags.Skybox;
+        [SerializeField] TransparencySortMode m_TransparencySortMode;
 
         public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
         public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
@@ -136,6 +204,8 @@ namespace UnityEngine
         public int cullingMask { get { return m_CullingMask; } set { m_CullingMask = value; } }
         public float depth { get { return m_Depth; } set { m_Depth = value; } }
         public Color backgroundColor { get { return m_BackgroundColor; } set { m_BackgroundColor = value; } }
+        public CameraClearFlags clearFlags { get { return m_ClearFlags; } set { m_ClearFlags = value; } }
+        public TransparencySortMode transparencySortMode { get { return m_TransparencySortMode; } set { m_TransparencySortMode = value; } }
         public float aspect { get { return (float)Screen.width / Screen.height; } }
         public float pixelWidth { get { return Screen.width; } }
         public float pixelHeight { get { return Screen.height; } }
@@ -152,6 +222,9 @@ namespace UnityEngine
         public static Camera mainCamera { get { return main; } }
 
         public static Camera[] allCameras { get { return Object.FindObjectsOfType<Camera>(); } }
+
+        /// <summary>Renders the camera's view now: nothing is drawn here.</summary>
+        public void Render() { }
 
         /// <summary>Orthographic projection: the screen's centre is the camera's position, its height 2 * orthographicSize.</summary>
         public Vector3 WorldToScreenPoint(Vector3 position)
@@ -224,5 +297,23 @@ namespace UnityEngine
         public void Pause() { playing = false; }
         public void PlayOneShot(AudioClip clip) { LastOneShot = clip; }
         public void PlayOneShot(AudioClip clip, float volumeScale) { LastOneShot = clip; }
+
+        public static void PlayClipAtPoint(AudioClip clip, Vector3 position)
+        {
+            PlayClipAtPoint(clip, position, 1f);
+        }
+
+        /// <summary>Plays the clip from a temporary "One shot audio" object at position, destroyed when the clip ends.</summary>
+        public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume)
+        {
+            if (clip == null) return;
+            var go = new GameObject("One shot audio");
+            go.transform.position = position;
+            var source = go.AddComponent<AudioSource>();
+            source.clip = clip;
+            source.volume = volume;
+            source.Play();
+            Destroy(go, clip.length);
+        }
     }
 }

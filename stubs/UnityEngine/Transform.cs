@@ -67,6 +67,11 @@ namespace UnityEngine
 
         public int childCount { get { return children.Count; } }
 
+        public int GetChildCount()
+        {
+            return children.Count;
+        }
+
         public Transform GetChild(int index)
         {
             return children[index];
@@ -232,8 +237,13 @@ namespace UnityEngine
 
         public void LookAt(Vector3 worldPosition)
         {
+            LookAt(worldPosition, Vector3.up);
+        }
+
+        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+        {
             Vector3 dir = worldPosition - position;
-            if (dir != Vector3.zero) rotation = Quaternion.LookRotation(dir);
+            if (dir != Vector3.zero) rotation = Quaternion.LookRotation(dir, worldUp);
         }
     }
 }
