@@ -23,4 +23,4 @@ public class UIAnchorByPixel : MonoBehaviour {}
 public class HUDGauge : MonoBehaviour {}
 public class HUDCarrier : MonoBehaviour {}
 public class UIGrid : MonoBehaviour { public enum Arrangement {Horizontal} }
-public class HUD : MonoBehaviour { protected virtual void LateUpdate(){} protected virtual void ApplyPosition(){} }
+public class HUD : MonoBehaviour { public GameObject targetObject; /* game helper: temporary member */ protected virtual void LateUpdate(){} protected virtual void ApplyPosition(){} }
