@@ -1,5 +1,6 @@
 using UnityEngine;
 using Telreto.FxR;
+using Telreto.FxR.GUI;
 
 /// <summary>
 /// Holds one slot of another player's party. Each array has one entry per table type, indexed by

@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Telreto.FxR;
+using Telreto.FxR.GUI;
 
 /// <summary>
 /// Keeps one reusable container per slot and republishes equip data for other players' slots

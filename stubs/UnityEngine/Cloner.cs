@@ -153,6 +153,28 @@ namespace UnityEngine
             return instance;
         }
 
+        /// <summary>
+        /// As Unity's serializer leaves no serialized field null: an empty string, list or array and a new
+        /// instance of a [Serializable] class (references to engine objects stay null).
+        /// </summary>
+        internal static void FillDefaults(object target, int depth)
+        {
+            foreach (var f in SerializedFields(target.GetType()))
+            {
+                if (f.GetValue(target) != null) continue;
+                Type t = f.FieldType;
+                if (t == typeof(string)) f.SetValue(target, "");
+                else if (t.IsArray) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(t));
+                else if (!t.IsValueType && !typeof(Object).IsAssignableFrom(t) && depth < 7)
+                {
+                    var instance = NewInstance(t);
+                    FillDefaults(instance, depth + 1);
+                    f.SetValue(target, instance);
+                }
+            }
+        }
+
         internal static object NewInstance(Type t)
         {
             var ctor = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);

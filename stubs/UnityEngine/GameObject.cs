@@ -94,6 +94,7 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             var c = (Component)Activator.CreateInstance(type, true);
+            Cloner.FillDefaults(c, 0);
             c.AttachTo(this);
             components.Add(c);
             Player.ComponentAdded(c);

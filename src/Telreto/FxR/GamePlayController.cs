@@ -409,7 +409,7 @@ namespace Telreto.FxR {
 			ModelManager.Instance.ShopStorage.SaleShopOpenAble = true;
 			FxRPlayerPrefs.SetInt("PackageShopOpenCheckCount", FxRPlayerPrefs.GetInt("PackageShopOpenCheckCount") + 1);
 
-			// Rankings are uploaded only when the save result ranks below USER_MISMATCH in the
+			// Rankings are uploaded only when the save result ranks below inValidMd5Hash in the
 			// enum order.
 			if(OfflineManager.Instance.SaveResult < OfflineManager.SaveResultCode.inValidMd5Hash) {		//로깅 신뢰성에 문제 없는 경우만 업로드
 				Hashtable _apireq = CHAPacketInfo.SendPacketInfo();

@@ -138,7 +138,7 @@ namespace Telreto.FxR.Api
         /// <param name="request">Request data.</param>
         /// <param name="onResponse">Response event.</param>
         /// <param name="onFailed">Failed event.</param>
-        public void CallApi(string apiPath, Hashtable request, OnResponse onResponse, OnFailed onFailed)
+        public void CallApi(string apiPath, Hashtable request, OnResponse onResponse = null, OnFailed onFailed = null)
         {
             CallApi(apiPath, request, onResponse, onFailed, 30f);
         }
