@@ -137,6 +137,7 @@ namespace UnityEngine
             return FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
         }
 
+        /// <summary>The array has the element type asked for, as in Unity, so callers may cast it.</summary>
         public static Object[] FindObjectsOfType(Type type)
         {
             var found = new List<Object>();
@@ -152,7 +153,9 @@ namespace UnityEngine
                     found.Add(c);
                 }
             }
-            return found.ToArray();
+            var typed = (Object[])Array.CreateInstance(typeof(Object).IsAssignableFrom(type) ? type : typeof(Object), found.Count);
+            found.CopyTo(typed);
+            return typed;
         }
     }
 }
