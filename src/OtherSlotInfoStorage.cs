@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Telreto.FxR;
+using Telreto.FxR.GUI;
 
 /// <summary>
 /// Keeps one reusable container per slot and republishes equip data for other players' slots
@@ -60,7 +61,7 @@ public class OtherSlotInfoStorage : StorageBase
             int Type = Convert.ToInt32( userInfo["Type"]);
             // Anything that is not a character entry is treated as a weapon, so unknown Type
             // values land in the weapon fields.
-            if(Type == (int)Def.EquipItemTypeNew.Chr)
+            if(Type == (int)InventoryItemType.ACTOR)
             {
                 OtherSlotDataContainers[slotNum].CharacterItemID = userInfo["ItemID"].ToString();
                 OtherSlotDataContainers[slotNum].CharacterLevel = userInfo["Level"].ToString();
