@@ -37,7 +37,9 @@ namespace Start
                 }
             }
 
-            var host = new GameHost(data, server);
+            // Unless --server names one, the game-server stand-in runs on a free port of this machine.
+            GameServer local = server == null ? GameServer.Start() : null;
+            var host = new GameHost(data, server ?? local.Url);
             using (var input = script != null ? new StreamReader(script) : Console.In)
             {
                 string line;
@@ -54,6 +56,7 @@ namespace Start
                 }
             }
             host.Quit();
+            local?.Stop();
             return 0;
         }
 

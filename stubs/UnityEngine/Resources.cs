@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine: Resources, reading the game's src/Resources folder copied next to the build.
 // "Texts/Data/Leveling.json" is the text file Texts/Data/Leveling.json.txt; "GUI/X/Panel" is the prefab
 // GUI/X/Panel.prefab (JSON, see PrefabLoader); a .png is a blank Texture2D and a .wav a blank AudioClip of that
-// name. A missing path gives null, as in Unity.
+// name, a .ttf a blank Font. A missing path gives null, as in Unity.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -45,6 +45,7 @@ namespace UnityEngine
         static readonly string[] textExtensions = { ".txt", ".json", ".bytes", ".xml", ".csv", ".html", ".htm" };
         static readonly string[] textureExtensions = { ".png", ".jpg", ".jpeg", ".tga", ".psd" };
         static readonly string[] audioExtensions = { ".wav", ".ogg", ".mp3" };
+        static readonly string[] fontExtensions = { ".ttf", ".otf", ".fontsettings" };
         static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
         static string root;
 
@@ -128,7 +129,7 @@ namespace UnityEngine
         static string StripExtension(string relative)
         {
             string ext = Path.GetExtension(relative).ToLowerInvariant();
-            if (ext == ".prefab" || textExtensions.Contains(ext) || textureExtensions.Contains(ext) || audioExtensions.Contains(ext) || ext == ".mat")
+            if (ext == ".prefab" || textExtensions.Contains(ext) || textureExtensions.Contains(ext) || audioExtensions.Contains(ext) || fontExtensions.Contains(ext) || ext == ".mat")
                 return relative.Substring(0, relative.Length - ext.Length);
             return relative;
         }
@@ -136,7 +137,7 @@ namespace UnityEngine
         static string FindFile(string path)
         {
             string basePath = Path.Combine(Root, path);
-            foreach (var ext in new[] { ".prefab" }.Concat(textExtensions).Concat(textureExtensions).Concat(audioExtensions).Concat(new[] { ".mat" }))
+            foreach (var ext in new[] { ".prefab" }.Concat(textExtensions).Concat(textureExtensions).Concat(audioExtensions).Concat(fontExtensions).Concat(new[] { ".mat" }))
                 if (File.Exists(basePath + ext)) return basePath + ext;
             return null;
         }
@@ -149,6 +150,7 @@ namespace UnityEngine
             else if (textExtensions.Contains(ext)) asset = new TextAsset(File.ReadAllBytes(file));
             else if (textureExtensions.Contains(ext)) asset = new Texture2D(2, 2);
             else if (audioExtensions.Contains(ext)) asset = new AudioClip();
+            else if (fontExtensions.Contains(ext)) asset = new Font();
             else asset = new Material((Shader)null);
             asset.name = name;
             return asset;
