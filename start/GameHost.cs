@@ -32,22 +32,27 @@ namespace Start
             Player.LoadLevel(Scenes.Intro);
         }
 
+        static List<(FieldInfo field, object value)> initialStatics;
+
         /// <summary>
-        /// A launch starts with the game's statics at their initial values, as a new process has them: every
-        /// static field of the game's classes goes back to its default and its static initializer runs again.
+        /// A launch starts with the game's statics at their initial values, as a new process has them: the values
+        /// the static fields hold once their classes are initialized are taken before the first launch, and put
+        /// back before every later one.
         /// </summary>
         static void ResetGameStatics()
         {
-            foreach (var type in typeof(OfflineManager).Assembly.GetTypes())
+            if (initialStatics == null)
             {
-                if (type.ContainsGenericParameters) continue;
-                foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                initialStatics = new List<(FieldInfo, object)>();
+                foreach (var type in typeof(OfflineManager).Assembly.GetTypes())
                 {
-                    if (f.IsLiteral || f.IsInitOnly) continue;
-                    f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+                    if (type.ContainsGenericParameters) continue;
+                    System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+                    foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        if (!f.IsLiteral && !f.IsInitOnly) initialStatics.Add((f, f.GetValue(null)));
                 }
-                if (type.TypeInitializer != null) type.TypeInitializer.Invoke(null, null);
             }
+            foreach (var (field, value) in initialStatics) field.SetValue(null, value);
         }
 
         public void Frames(int count)
