@@ -852,8 +852,8 @@ namespace Telreto.FxR.GUI
      
             if (OfflineManager.Instance.SaveResult < OfflineManager.SaveResultCode.notFoundData)
             {
-                // Called directly, not as a phase. The ranking response handler does nothing, so
-                // the flow continues here through UnionBillingInit.
+                // Called directly, not as a phase. The flow continues here through UnionBillingInit
+                // whether or not the ranking call succeeds.
                 CallReqRankingInfoProc();
 
                 ModelManager.Instance.GlobalRankingStorage.OnSaveSessionChanged();
@@ -1090,14 +1090,14 @@ namespace Telreto.FxR.GUI
             // Score is added after the coupon call, so both requests share this same table and the
             // coupon request goes out without Score.
             req.Add("Score", ModelManager.Instance.UserDataStorage.Score);
-            // On failure the session is flagged as changed. The success handler takes no further
-            // step.
+            // On failure the session is flagged as changed. The success handler goes on to the
+            // billing init.
             ApiManager.Instance.CallApi("ReqSetRankingProcessor", req, OnReqRankingInfoProcResponse,
                 delegate (int code, string message, Hashtable param) { ModelManager.Instance.GlobalRankingStorage.OnSaveSessionChanged(); });
         }
         void OnReqRankingInfoProcResponse(Hashtable datas)
         {
-            
+            SetPhase(Phase.UnionBillingInit);
         }
 
 
