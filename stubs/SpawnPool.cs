@@ -30,6 +30,9 @@ public class SpawnPool : MonoBehaviour, IEnumerable<Transform>
         {
             instance = despawned[index].Value;
             despawned.RemoveAt(index);
+            // A reused instance starts where a new copy would: at the prefab's local position and rotation.
+            instance.localPosition = prefab.localPosition;
+            instance.localRotation = prefab.localRotation;
         }
         else
         {
