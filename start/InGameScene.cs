@@ -176,7 +176,7 @@ namespace Start
         static EasyFontIntCache IntLabel(string name, Transform parent)
         {
             var go = Obj(name, parent);
-            Add<EasyFontTextMesh>(go);
+            Add<EasyFontTextMesh>(go).Text = "0";
             return Add<EasyFontIntCache>(go);
         }
 
