@@ -221,7 +221,9 @@ namespace Start
             Add<HUDController>(hudController, ("hudTextPrefab", Resources.Load<HUDText>("Ingame/UI/HUDText")), ("hudPool", hudPool));
             Add<TutorialController>(Obj("TutorialController"), ("targetRoot", Obj("Tooltips", t).transform),
                 ("tooltipPrefab", Prefab("Ingame/UI/Tooltip")), ("arrowTooltipPrefab", Prefab("Ingame/UI/ArrowTooltip")),
-                ("tutorialItems", TutorialItems()));
+                ("tutorialItems", TutorialItems("Tutorial.IngameNormal", (5, IngameTutorialCondition.JUMP, 0.5f),
+                    (15, IngameTutorialCondition.ATTACK, 0.5f), (25, IngameTutorialCondition.NONE, 2f), (35, IngameTutorialCondition.NONE, 2f))),
+                ("tutorialIHelltems", TutorialItems("Tutorial.IngameHell", (0, IngameTutorialCondition.NONE, 3f))));
 
             // Labels of the run.
             var top = Obj("Top", t).transform;
@@ -356,25 +358,21 @@ namespace Start
                 ("alertShowTime", 2f), ("alertShowY", 0f), ("alertHideY", 80f));
         }
 
-        /// <summary>The first run's tutorial: jump, attack, double jump, then free play.</summary>
-        static List<TutorialItem> TutorialItems()
+        /// <summary>The first run's tutorial: jump, attack, then rubies and free running; the hell one: its goal.</summary>
+        static List<TutorialItem> TutorialItems(string textKey, params (int meters, IngameTutorialCondition exit, float duration)[] steps)
         {
-            TutorialItem Step(int index, int meters, IngameTutorialCondition exit, float duration)
+            var items = new List<TutorialItem>();
+            for (int i = 0; i < steps.Length; i++)
             {
-                return new TutorialItem
+                var blocking = steps[i].exit != IngameTutorialCondition.NONE;
+                items.Add(new TutorialItem
                 {
-                    textKey = "Tutorial.Ingame", index = index, showOnMeters = meters, showOnStage = 1, OutCondition = exit,
-                    shouldBlockInput = exit != IngameTutorialCondition.NONE, shouldStopTime = exit != IngameTutorialCondition.NONE,
-                    toolTipPosition = new Vector2(0f, 120f), toolTipArrow = TooltipEntityMetadata.ArrowDirection.NONE, duration = duration,
-                };
+                    textKey = textKey, index = i, showOnMeters = steps[i].meters, showOnStage = 1, OutCondition = steps[i].exit,
+                    shouldBlockInput = blocking, shouldStopTime = blocking, duration = steps[i].duration,
+                    toolTipPosition = new Vector2(0f, 120f), toolTipArrow = TooltipEntityMetadata.ArrowDirection.NONE,
+                });
             }
-            return new List<TutorialItem>
-            {
-                Step(0, 0, IngameTutorialCondition.NONE, 2f),
-                Step(1, 10, IngameTutorialCondition.JUMP, 0.5f),
-                Step(2, 20, IngameTutorialCondition.ATTACK, 0.5f),
-                Step(3, 30, IngameTutorialCondition.NONE, 2f),
-            };
+            return items;
         }
         #endregion
     }
