@@ -301,6 +301,9 @@ namespace Start
                 ("icon2", Obj("Icon2", r)), ("icon3", Obj("Icon3", r)));
             var reviveButton = Button("ReviveButton", r, item, "OnButtonPressed");
             Set(itemView, "buttonTitle", Label("Label", reviveButton.transform));
+            // The price of the next revival (crystals, or money when crystals are short) from the revival products.
+            Set(itemView, "buttonTitle2", Label("Price", reviveButton.transform));
+            Set(itemView, "buttonIcon2", Sprite("PriceIcon", reviveButton.transform));
             Button("ReviveFreeButton", r, item, "OnButtonPressedTypical");
             Button("NoButton", r, input, "OnRevivalPopupButtonNoPressed");
             var itemController = Add<ItemController>(item, ("view", itemView),
