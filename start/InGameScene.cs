@@ -284,10 +284,10 @@ namespace Start
 
             // Pause menu.
             var pauseRoot = Obj("PauseMenu", t);
+            var pauseLabel = Label("Title", pauseRoot.transform);
             var resume = Button("ContinueButton", pauseRoot.transform, input, "OnPuaseButtonPressed");
             var continueLabel = Label("Label", resume.transform);
-            var main = Button("MainButton", pauseRoot.transform, input, "OnMainButtonPressed");
-            var pauseLabel = Label("Label", main.transform);
+            Button("MainButton", pauseRoot.transform, input, "OnMainButtonPressed");
 
             // Game over: the revival offer and its popups.
             var item = Obj("GameOverItem", t);
