@@ -158,14 +158,14 @@ namespace Telreto.FxR.GUI
 
         private void OpenReadyPopup()
         {
-            // Recommend info, then the shop list, load in sequence before the popup opens, so it
-            // shows complete data.
+            // Recommend info, then the shop lists (cool-time refresh and the boosters), load in
+            // sequence before the popup opens, so it shows complete data.
             PageInfoUtil.LoadRecommendInfo(() =>
             {
-                PageInfoUtil.LoadShopInfo("coolrefresh", () =>
+                PageInfoUtil.LoadShopInfo("coolrefresh", () => PageInfoUtil.LoadShopInfo("item", () =>
                 {
                     GUIController.Instance.OpenEntityPopup("Popup/ReadyPopup/ReadyPopupPanel", new PopupEntityMetaData() { Title = TextManager.Instance["GamePlay.StableLabels.Title"] });
-                });
+                }));
             }, 3
            );
         }

@@ -294,7 +294,7 @@ namespace Telreto.FxR.GUI
 			isClicked_HellReStart = true;
 			isClicked_NormalReStart = true;
 			yield return new WaitForSeconds(dly);
-			PageInfoUtil.LoadRecommendInfo( () => PageInfoUtil.LoadShopInfo( "coolrefresh", delegate()
+			PageInfoUtil.LoadRecommendInfo( () => PageInfoUtil.LoadShopInfo( "coolrefresh", () => PageInfoUtil.LoadShopInfo( "item", delegate()
             {   
                 GUIController.Instance.CloseEntityAllPopups();
                 // 상점에서 reStart 체크된 텀이 지나서 다시는 표시되지 않는 문제로 초기화 시킴.
@@ -309,7 +309,7 @@ namespace Telreto.FxR.GUI
 				GUIController.Instance.OpenEntityPopup( "Popup/ReadyPopup/ReadyPopupPanel", new PopupEntityMetaData(){Title=TextManager.Instance["GamePlay.StableLabels.Title"]} );
 				isClicked_HellReStart = false;
 				isClicked_NormalReStart = false;
-			}),3 );
+			})),3 );
 		}
 
 		IEnumerator OpenWeiboCoroutine(float dly)
