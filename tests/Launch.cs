@@ -47,6 +47,30 @@ namespace Tests
             Host.Frames(10);
         }
 
+        /// <summary>The labels' text at a path (or the end of one).</summary>
+        public static string Label(string path) => GameHost.Find(path).GetComponent<UILabel2>().text;
+
+        /// <summary>
+        /// Logs in as a guest; a first run opens the opening page. With returning, the first run's tutorial is
+        /// taken as played and the game is started again, so the login reaches the main page; a notice that
+        /// queues on entry is closed.
+        /// </summary>
+        public void LoginAsGuest(bool returning)
+        {
+            WaitForPage("Page/Login/LoginPanel");
+            Host.Press("LoginPanel/GuestButton");
+            Assert.True(Host.FramesUntil(() => PagePath == "Page/Opening/OpeningPanel", 300), Host.Show());
+            if (!returning) return;
+            Telreto.FxR.ModelManager.Instance.SettingStorage.UserRecord.Tutorial_IngameNormal = 1;
+            Relaunch();
+            WaitForPage("Page/Login/LoginPanel");
+            Host.Press("LoginPanel/GuestButton");
+            Assert.True(Host.FramesUntil(() => PagePath == "Page/Main/MainPanel", 300), Host.Show());
+            Host.Frames(30);
+            if (PopupOpen("NoticePopupPanel")) Host.Press("NoticePopupPanel/CloseButton");
+            WaitForPage("Page/Main/MainPanel");
+        }
+
         public void Dispose()
         {
             Host?.Quit();

@@ -9,7 +9,7 @@ namespace Tests
 {
     public class LoginTests
     {
-        static string Label(string path) => GameHost.Find(path).GetComponent<UILabel2>().text;
+        static string Label(string path) => Launch.Label(path);
 
         [Fact]
         public void BootMovesFromTheLogoSceneToTheLoginPage()
