@@ -55,13 +55,15 @@ namespace Tests
         /// taken as played and the game is started again, so the login reaches the main page; a notice that
         /// queues on entry is closed.
         /// </summary>
-        public void LoginAsGuest(bool returning)
+        public void LoginAsGuest(bool returning, int ruby = 0, int bestStage = 0)
         {
             WaitForPage("Page/Login/LoginPanel");
             Host.Press("LoginPanel/GuestButton");
             Assert.True(Host.FramesUntil(() => PagePath == "Page/Opening/OpeningPanel", 300), Host.Show());
             if (!returning) return;
             Telreto.FxR.ModelManager.Instance.SettingStorage.UserRecord.Tutorial_IngameNormal = 1;
+            OfflineManager.Instance.Ruby = ruby;
+            Telreto.FxR.ModelManager.Instance.SettingStorage.UserRecord.BestStage = bestStage;
             Relaunch();
             WaitForPage("Page/Login/LoginPanel");
             Host.Press("LoginPanel/GuestButton");
@@ -70,6 +72,26 @@ namespace Tests
             if (PopupOpen("NoticePopupPanel")) Host.Press("NoticePopupPanel/CloseButton");
             WaitForPage("Page/Main/MainPanel");
         }
+
+        /// <summary>The bottom bar's start button: its friend and shop calls, then the ready popup.</summary>
+        public void OpenReadyPopup()
+        {
+            Host.Press("BottomBar/GameStartButton");
+            Assert.True(Host.FramesUntil(() => PopupOpen("ReadyPopupPanel"), 120), Host.Show());
+            Host.Frames(10);
+        }
+
+        /// <summary>The ready popup's start button (the wide one while hell mode is locked) and the run's scene.</summary>
+        public void StartRun()
+        {
+            Host.Press("ReadyPopupPanel/StartButtons/NormalButtonLong");
+            Assert.True(Host.FramesUntil(() => Application.loadedLevelName == Scenes.InGame && ScoreController.Instance != null, 300), Host.Show());
+            Host.Frames(30);
+        }
+
+        public bool Active(string path) => GameHost.Find(path) != null;
+
+        public static string Text(string path) => GameHost.Find(path).GetComponent<EasyFontTextMesh>().Text;
 
         public void Dispose()
         {
