@@ -121,7 +121,8 @@ namespace Start
         }
 
         /// <summary>
-        /// The screen as text: the active pages and popups, and the text of every active label, in tree order.
+        /// The screen as text: the active pages and popups, and the text of every active label (shown with its
+        /// parent's name), in tree order.
         /// </summary>
         public string Show()
         {
@@ -148,7 +149,8 @@ namespace Start
             if (easy != null && easy.enabled) text = easy.Text;
             var input = t.GetComponent<UIInput2>();
             if (input != null && input.enabled) text = input.text;
-            if (!string.IsNullOrEmpty(text)) sb.AppendLine(new string(' ', depth * 2) + t.name + ": " + text.Replace("\n", "\\n"));
+            string name = t.parent != null ? t.parent.name + "/" + t.name : t.name;
+            if (!string.IsNullOrEmpty(text)) sb.AppendLine(new string(' ', depth * 2) + name + ": " + text.Replace("\n", "\\n"));
             foreach (Transform child in t) ShowTree(child, gui, depth, sb);
         }
 

@@ -97,6 +97,7 @@ namespace Tests
         {
             Host?.Quit();
             Server.Stop();
+            if (Directory.Exists(Data)) Directory.Delete(Data, true);
         }
     }
 }
