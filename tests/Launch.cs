@@ -93,11 +93,15 @@ namespace Tests
 
         public static string Text(string path) => GameHost.Find(path).GetComponent<EasyFontTextMesh>().Text;
 
+        /// <summary>Every launch ends with no error or exception logged by the game.</summary>
         public void Dispose()
         {
+            int errors = Debug.ErrorCount;
+            string lastError = Debug.LastError;
             Host?.Quit();
             Server.Stop();
             if (Directory.Exists(Data)) Directory.Delete(Data, true);
+            Assert.True(errors == 0, lastError);
         }
     }
 }

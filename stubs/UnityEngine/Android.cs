@@ -146,6 +146,5 @@ namespace UnityEngine
     public static class AndroidJNI
     {
         public static int AttachCurrentThread() { return 0; }
-        public static int DetachCurrentThread() { return 0; }
     }
 }

@@ -35,16 +35,10 @@ namespace UnityEngine
         public static string temporaryCachePath { get { return Path.Combine(persistentDataPath, "cache"); } }
         public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static bool isEditor { get { return false; } }
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static int targetFrameRate { get; set; } = 30;
-        public static bool runInBackground { get; set; }
-
-        /// <summary>Addresses passed to OpenURL, newest last.</summary>
-        public static string LastOpenedUrl { get; private set; }
 
         public static string loadedLevelName { get { return Player.LoadedLevel; } }
-        public static int loadedLevel { get { return Player.LoadedLevelIndex; } }
 
         public static void LoadLevel(string name)
         {
@@ -66,7 +60,6 @@ namespace UnityEngine
 
         public static void OpenURL(string url)
         {
-            LastOpenedUrl = url;
             Debug.Log("Application.OpenURL: " + url);
         }
     }
@@ -92,18 +85,12 @@ namespace UnityEngine
     {
         public static int width { get; set; } = 1280;
         public static int height { get; set; } = 720;
-        public static bool fullScreen { get; set; } = true;
-        public static int sleepTimeout { get; set; }
     }
 
     public static class Handheld
     {
-        /// <summary>Times the game asked the device to vibrate.</summary>
-        public static int Vibrations { get; private set; }
-
         public static void Vibrate()
         {
-            Vibrations++;
         }
     }
 }

@@ -40,7 +40,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
         public Component GetComponent(Type type) { return owner.GetComponent(type); }
-        public Component GetComponent(string type) { return owner.GetComponent(type); }
         public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
         public Component[] GetComponents(Type type) { return owner.GetComponents(type); }
         public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(); }
@@ -49,8 +48,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return owner.GetComponentsInChildren<T>(includeInactive); }
         public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return owner.GetComponentsInChildren(type, includeInactive); }
-        public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
-
         public void SendMessage(string methodName) { owner.SendMessage(methodName); }
         public void SendMessage(string methodName, object value) { owner.SendMessage(methodName, value); }
         public void SendMessage(string methodName, SendMessageOptions options) { owner.SendMessage(methodName, options); }
@@ -58,7 +55,6 @@ namespace UnityEngine
         public void BroadcastMessage(string methodName) { owner.BroadcastMessage(methodName); }
         public void BroadcastMessage(string methodName, object parameter) { owner.BroadcastMessage(methodName, parameter); }
         public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { owner.BroadcastMessage(methodName, parameter, options); }
-        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) { owner.SendMessageUpwards(methodName, value, options); }
     }
 
     public class Behaviour : Component
@@ -81,20 +77,12 @@ namespace UnityEngine
             m_Enabled = value;
         }
 
-        public bool isActiveAndEnabled { get { return m_Enabled && gameObject != null && gameObject.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
     {
         internal readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal readonly List<Player.Invocation> invocations = new List<Player.Invocation>();
-
-        public bool useGUILayout { get; set; }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -123,11 +111,6 @@ namespace UnityEngine
             return c;
         }
 
-        public Coroutine StartCoroutine_Auto(IEnumerator routine)
-        {
-            return StartCoroutine(routine);
-        }
-
         public void StopCoroutine(string methodName)
         {
             foreach (var c in coroutines.Where(c => c.methodName == methodName).ToList()) c.Stop();
@@ -153,29 +136,10 @@ namespace UnityEngine
             invocations.Add(new Player.Invocation(methodName, Time.time + time, -1f));
         }
 
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            invocations.Add(new Player.Invocation(methodName, Time.time + time, repeatRate));
-        }
-
         public void CancelInvoke()
         {
             invocations.Clear();
         }
 
-        public void CancelInvoke(string methodName)
-        {
-            invocations.RemoveAll(i => i.method == methodName);
-        }
-
-        public bool IsInvoking()
-        {
-            return invocations.Count > 0;
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return invocations.Any(i => i.method == methodName);
-        }
     }
 }

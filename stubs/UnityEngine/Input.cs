@@ -17,11 +17,8 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
     }
 
     public static class Input
@@ -38,7 +35,7 @@ namespace UnityEngine
         /// <summary>Host: a touch at screen position (x, y) in the next frame.</summary>
         public static void AddTouch(float x, float y, TouchPhase phase)
         {
-            current.Add(new Touch { fingerId = current.Count, position = new Vector2(x, y), phase = phase, tapCount = 1 });
+            current.Add(new Touch { position = new Vector2(x, y), phase = phase });
         }
 
         internal static void EndFrame()
@@ -48,16 +45,6 @@ namespace UnityEngine
         }
 
         public static bool GetKeyDown(KeyCode key) { return pressed.Contains(key); }
-        public static bool GetKey(KeyCode key) { return pressed.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return false; }
-
         public static Touch[] touches { get { return current.ToArray(); } }
-        public static int touchCount { get { return current.Count; } }
-        public static Touch GetTouch(int index) { return current[index]; }
-
-        public static bool GetMouseButtonDown(int button) { return button == 0 && current.Any(t => t.phase == TouchPhase.Began); }
-        public static bool GetMouseButton(int button) { return button == 0 && current.Count > 0; }
-        public static bool GetMouseButtonUp(int button) { return false; }
-        public static Vector3 mousePosition { get { return current.Count > 0 ? (Vector3)current[0].position : Vector3.zero; } }
     }
 }

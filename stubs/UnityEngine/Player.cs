@@ -57,11 +57,6 @@ namespace UnityEngine
             scenes[name] = build;
         }
 
-        public static bool HasScene(string name)
-        {
-            return scenes.ContainsKey(name);
-        }
-
         /// <summary>Loads a scene now: destroys the current scene's objects (not the DontDestroyOnLoad ones) and runs the build.</summary>
         public static void LoadLevel(string name)
         {
@@ -75,7 +70,6 @@ namespace UnityEngine
                 DestroyNow(go);
             LoadedLevel = name;
             LoadedLevelIndex = scenes.Keys.ToList().IndexOf(name);
-            Time.levelLoadTime = Time.time;
             Build(build);
             foreach (var go in objects.ToList())
                 if (go.activeInHierarchy && !go.destroyed)

@@ -105,7 +105,6 @@ namespace UnityEngine
             get { object v; return properties.TryGetValue("_MainTex_Offset", out v) ? (Vector2)v : Vector2.zero; }
             set { properties["_MainTex_Offset"] = value; }
         }
-        public int renderQueue { get; set; }
 
         public void SetColor(string propertyName, Color value) { properties[propertyName] = value; }
         public Color GetColor(string propertyName) { object v; return properties.TryGetValue(propertyName, out v) ? (Color)v : Color.white; }
@@ -113,7 +112,6 @@ namespace UnityEngine
         public Texture GetTexture(string propertyName) { object v; return properties.TryGetValue(propertyName, out v) ? (Texture)v : null; }
         public void SetFloat(string propertyName, float value) { properties[propertyName] = value; }
         public float GetFloat(string propertyName) { object v; return properties.TryGetValue(propertyName, out v) ? (float)v : 0f; }
-        public bool HasProperty(string propertyName) { return true; }
     }
 
     public class Font : Object
@@ -142,9 +140,6 @@ namespace UnityEngine
     {
         public Vector3[] vertices { get; set; } = new Vector3[0];
         public Color[] colors { get; set; } = new Color[0];
-        public Color32[] colors32 { get; set; } = new Color32[0];
-        public Vector2[] uv { get; set; } = new Vector2[0];
-        public int[] triangles { get; set; } = new int[0];
         public Bounds bounds { get; set; }
     }
 
@@ -167,10 +162,6 @@ namespace UnityEngine
             set { sharedMaterial = value; }
         }
 
-        public Material[] materials { get { return m_Materials; } set { m_Materials = value; } }
-        public Material[] sharedMaterials { get { return m_Materials; } set { m_Materials = value; } }
-        public bool isVisible { get { return m_Enabled && gameObject.activeInHierarchy; } }
-        public int sortingOrder { get; set; }
         public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
     }
 
@@ -181,7 +172,6 @@ namespace UnityEngine
         [SerializeField] Mesh m_Mesh;
 
         public Mesh mesh { get { return m_Mesh ?? (m_Mesh = new Mesh()); } set { m_Mesh = value; } }
-        public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; } }
     }
 
     public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
@@ -191,7 +181,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         [SerializeField] float m_OrthographicSize = 1f;
-        [SerializeField] bool m_Orthographic = true;
         [SerializeField] int m_CullingMask = -1;
         [SerializeField] float m_Depth;
         [SerializeField] Color m_BackgroundColor = Color.black;
@@ -199,16 +188,12 @@ namespace UnityEngine
         [SerializeField] TransparencySortMode m_TransparencySortMode;
 
         public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
-        public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
-        public bool isOrthoGraphic { get { return m_Orthographic; } set { m_Orthographic = value; } }
         public int cullingMask { get { return m_CullingMask; } set { m_CullingMask = value; } }
         public float depth { get { return m_Depth; } set { m_Depth = value; } }
         public Color backgroundColor { get { return m_BackgroundColor; } set { m_BackgroundColor = value; } }
         public CameraClearFlags clearFlags { get { return m_ClearFlags; } set { m_ClearFlags = value; } }
         public TransparencySortMode transparencySortMode { get { return m_TransparencySortMode; } set { m_TransparencySortMode = value; } }
         public float aspect { get { return (float)Screen.width / Screen.height; } }
-        public float pixelWidth { get { return Screen.width; } }
-        public float pixelHeight { get { return Screen.height; } }
 
         /// <summary>The first enabled camera tagged MainCamera.</summary>
         public static Camera main
@@ -255,48 +240,22 @@ namespace UnityEngine
         {
             return new Ray(ViewportToWorldPoint(new Vector3(position.x, position.y, 0f)), transform.forward);
         }
-
-        public Ray ScreenPointToRay(Vector3 position)
-        {
-            return new Ray(ScreenToWorldPoint(new Vector3(position.x, position.y, 0f)), transform.forward);
-        }
     }
 
-    public class AudioListener : Behaviour
-    {
-        public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
-    }
-
-    /// <summary>Holds its clip and settings; Play only marks it playing.</summary>
+    /// <summary>Holds its clip and settings; no sound is made.</summary>
     public class AudioSource : Behaviour
     {
         [SerializeField] AudioClip m_Clip;
         [SerializeField] float m_Volume = 1f;
         [SerializeField] bool m_Loop;
-        [SerializeField] bool m_Mute;
-        [SerializeField] bool m_PlayOnAwake = true;
-        [SerializeField] float m_Pitch = 1f;
-        bool playing;
 
         public AudioClip clip { get { return m_Clip; } set { m_Clip = value; } }
         public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
         public bool loop { get { return m_Loop; } set { m_Loop = value; } }
-        public bool mute { get { return m_Mute; } set { m_Mute = value; } }
-        public bool playOnAwake { get { return m_PlayOnAwake; } set { m_PlayOnAwake = value; } }
-        public float pitch { get { return m_Pitch; } set { m_Pitch = value; } }
-        public bool isPlaying { get { return playing; } }
         public float time { get; set; }
 
-        /// <summary>The last clip started through PlayOneShot.</summary>
-        public AudioClip LastOneShot { get; private set; }
-
-        public void Play() { playing = m_Clip != null; }
-        public void Play(ulong delay) { Play(); }
-        public void Stop() { playing = false; }
-        public void Pause() { playing = false; }
-        public void PlayOneShot(AudioClip clip) { LastOneShot = clip; }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { LastOneShot = clip; }
+        public void Play() { }
+        public void Stop() { }
 
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position)
         {

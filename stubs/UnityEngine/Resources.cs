@@ -96,11 +96,6 @@ namespace UnityEngine
             return names.Select(n => Load(n, systemTypeInstance)).Where(o => o != null).ToArray();
         }
 
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            return LoadAll(path, typeof(T)).Cast<T>().ToArray();
-        }
-
         public static AsyncOperation UnloadUnusedAssets()
         {
             return new AsyncOperation { isDone = true };

@@ -7,14 +7,10 @@ namespace UnityEngine
 
         public static float timeScale { get; set; } = 1f;
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get { return FrameLength; } }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float realtimeSinceStartup { get { return unscaledTime; } }
         public static int frameCount { get; private set; }
-        internal static float levelLoadTime;
-        public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
 
         internal static void Advance()
         {
@@ -31,7 +27,6 @@ namespace UnityEngine
             time = 0f;
             unscaledTime = 0f;
             frameCount = 0;
-            levelLoadTime = 0f;
         }
     }
 }

@@ -12,8 +12,6 @@ namespace UnityEngine
     public class AssetBundle : Object
     {
         public Object Load(string name) { return null; }
-        public Object LoadAsset(string name) { return null; }
-        public void Unload(bool unloadAllLoadedObjects) { }
     }
 
     public sealed class WWW : IDisposable, IAwaitable

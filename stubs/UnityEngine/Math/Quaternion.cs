@@ -146,19 +146,6 @@ namespace UnityEngine
             return Euler(euler.x, euler.y, euler.z);
         }
 
-        /// <summary>Rotation of angle degrees around axis; identity when axis is zero.</summary>
-        public static Quaternion AngleAxis(float angle, Vector3 axis)
-        {
-            double mag = Math.Sqrt((double)axis.x * axis.x + (double)axis.y * axis.y + (double)axis.z * axis.z);
-            if (mag < 1E-06)
-            {
-                return identity;
-            }
-            double half = angle * Mathf.Deg2Rad * 0.5;
-            double s = Math.Sin(half) / mag;
-            return new Quaternion((float)(axis.x * s), (float)(axis.y * s), (float)(axis.z * s), (float)Math.Cos(half));
-        }
-
         public static Quaternion LookRotation(Vector3 forward)
         {
             return LookRotation(forward, Vector3.up);
@@ -202,12 +189,6 @@ namespace UnityEngine
 
             // Columns of the rotation matrix are right, up, forward.
             return FromMatrix(rx, ux, fx, ry, uy, fy, rz, uz, fz);
-        }
-
-        /// <summary>Spherical interpolation along the shorter arc; t is clamped to [0, 1].</summary>
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-        {
-            return SlerpUnclamped(a, b, Mathf.Clamp01(t));
         }
 
         public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
