@@ -641,7 +641,7 @@ namespace Telreto.FxR
 		/// </summary>
 		public Hashtable DrawTargetRank(GotchaInfoType infoType, GotchaType type, string targetRank)
 		{
-			string rank = string.IsNullOrEmpty(targetRank) ? RollRank() : targetRank;
+			string rank = string.IsNullOrEmpty(targetRank) ? RollRank(DEFAULT_RANKS, DEFAULT_RANK_ODDS) : targetRank;
 			string id = PickItemId(type, rank);
 			if (id == null)
 			{
@@ -746,24 +746,27 @@ namespace Telreto.FxR
 			}
 		}
 
-		static string RollRank()
+		/// <summary>
+		/// Picks one of names with the weights in odds (same order).
+		/// </summary>
+		public static string RollRank(string[] names, int[] odds)
 		{
 			int total = 0;
-			foreach (int odds in DEFAULT_RANK_ODDS)
+			foreach (int odd in odds)
 			{
-				total += odds;
+				total += odd;
 			}
 
 			int roll = UnityEngine.Random.Range(0, total);
-			for (int i = 0; i < DEFAULT_RANKS.Length; i++)
+			for (int i = 0; i < names.Length; i++)
 			{
-				if (roll < DEFAULT_RANK_ODDS[i])
+				if (roll < odds[i])
 				{
-					return DEFAULT_RANKS[i];
+					return names[i];
 				}
-				roll -= DEFAULT_RANK_ODDS[i];
+				roll -= odds[i];
 			}
-			return DEFAULT_RANKS[DEFAULT_RANKS.Length - 1];
+			return names[names.Length - 1];
 		}
 
 		/// <summary>

@@ -665,7 +665,7 @@ namespace Telreto.FxR.Api
             }
 
             ArrayList update = new ArrayList();
-            Hashtable gotchaData = DrawItem(actor, high ? RollRank(HighSummonRanks, HighSummonOdds) : null, update);
+            Hashtable gotchaData = DrawItem(actor, high ? GotchaStorage.RollRank(HighSummonRanks, HighSummonOdds) : null, update);
             if (gotchaData == null)
             {
                 return null;
@@ -719,7 +719,7 @@ namespace Telreto.FxR.Api
             ArrayList updateGotchaList = new ArrayList();
             for (int i = 0; i < drawCount; i++)
             {
-                Hashtable gotchaData = DrawItem(actor, high ? RollRank(HighSummonRanks, HighSummonOdds) : null, update);
+                Hashtable gotchaData = DrawItem(actor, high ? GotchaStorage.RollRank(HighSummonRanks, HighSummonOdds) : null, update);
                 if (gotchaData == null)
                 {
                     return null;
@@ -818,7 +818,7 @@ namespace Telreto.FxR.Api
         /// </summary>
         private static Hashtable PickBoardEntry(ArrayList table, int[] odds)
         {
-            string grade = RollRank(GotchaGrades, odds);
+            string grade = GotchaStorage.RollRank(GotchaGrades, odds);
             List<Hashtable> ofGrade = new List<Hashtable>();
             List<Hashtable> drawable = new List<Hashtable>();
             foreach (object element in table)
@@ -837,26 +837,6 @@ namespace Telreto.FxR.Api
 
             List<Hashtable> candidates = ofGrade.Count > 0 ? ofGrade : drawable;
             return candidates.Count > 0 ? candidates[UnityEngine.Random.Range(0, candidates.Count)] : null;
-        }
-
-        private static string RollRank(string[] names, int[] odds)
-        {
-            int total = 0;
-            foreach (int odd in odds)
-            {
-                total += odd;
-            }
-
-            int roll = UnityEngine.Random.Range(0, total);
-            for (int i = 0; i < names.Length; i++)
-            {
-                if (roll < odds[i])
-                {
-                    return names[i];
-                }
-                roll -= odds[i];
-            }
-            return names[names.Length - 1];
         }
 
         /// <summary>
