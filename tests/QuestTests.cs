@@ -1,5 +1,7 @@
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using Start;
 using Telreto.FxR;
 using UnityEngine;
 using Xunit;
@@ -32,6 +34,23 @@ namespace Tests
             Assert.True(launch.Host.FramesUntil(() => !launch.PopupOpen("ReadyPopupPanel"), 60), launch.Host.Show());
         }
 
+        /// <summary>Presses the alert's OK (the two-button alert, or else the one-button one).</summary>
+        static void PressAlertOk(Launch launch)
+        {
+            Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("AlertPopupPanel"), 60), launch.Host.Show());
+            launch.Host.Press(launch.Active("AlertPopupPanel/Double/OkButton") ? "AlertPopupPanel/Double/OkButton" : "AlertPopupPanel/Single/OkButton");
+            launch.Host.Frames(30);
+        }
+
+        /// <summary>The shop popup that a lack of ruby or crystal leads to, on its tab.</summary>
+        static void AssertShopOpensOn(Launch launch, string tab)
+        {
+            Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("ShopPopupPanel"), 120), launch.Host.Show());
+            var shop = GameHost.Find("ShopPopupPanel").GetComponent<Telreto.FxR.GUI.ShopPopupController>();
+            var curTab = typeof(Telreto.FxR.GUI.ShopPopupController).GetField("curTab", BindingFlags.Instance | BindingFlags.NonPublic);
+            Assert.Equal(tab, curTab.GetValue(shop));
+        }
+
         [Fact]
         public void ClaimingACompletedAchievementGivesItsRewardAndClearsTheBadge()
         {
@@ -43,11 +62,118 @@ namespace Tests
                 int berserk = ModelManager.Instance.ItemStorage.BerserkCount;
 
                 OpenQuests(launch);
-                System.Console.WriteLine(launch.Host.Show());
+                Assert.Equal("0/4", Launch.Label("AchievementTop/Count"));
                 launch.Host.Press("QuestItem(Clone)/SucceedButton");
                 launch.Host.Frames(30);
-                System.Console.WriteLine(launch.Host.Show());
+
                 Assert.Equal(berserk + 1, ModelManager.Instance.ItemStorage.BerserkCount);
+                Assert.Equal("1/4", Launch.Label("AchievementTop/Count"));
+                Assert.False(launch.Active("Tab2/Notification"));
+                Assert.False(launch.Active("QuestItem(Clone)/SucceedButton"));
+            }
+        }
+
+        [Fact]
+        public void CompletingAnAchievementInstantlyCostsCrystalsAndGivesItsReward()
+        {
+            using (var launch = new Launch())
+            {
+                launch.LoginAsGuest(returning: true);
+                OfflineManager.Instance.Crystal = 10;
+                OpenQuests(launch);
+                launch.Host.Press("Tab2");
+                launch.Host.Frames(5);
+                Assert.Equal("Score 10000 points in one game", Launch.Label("QuestItem(Clone)/Message"));
+                int price = int.Parse(Launch.Label("QuestItem(Clone)/InstantlyCompleteButton/Price"));
+
+                launch.Host.Press("QuestItem(Clone)/InstantlyCompleteButton");
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("InvenAddPopupPanel"), 60), launch.Host.Show());
+                Assert.Equal(" x " + price, Launch.Label("InvenAddPopupPanel/Cost"));
+                launch.Host.Press("InvenAddPopupPanel/OkButton");
+                launch.Host.Frames(30);
+
+                Assert.Equal(10 - price + 5, OfflineManager.Instance.Crystal);
+                Assert.Equal((10 - price + 5).ToString(), Launch.Label("CrystalButton/Label"));
+                Assert.Equal("1/4", Launch.Label("AchievementTop/Count"));
+            }
+        }
+
+        [Fact]
+        public void CompletingAnAchievementWithoutCrystalsLeadsToTheCrystalShop()
+        {
+            using (var launch = new Launch())
+            {
+                launch.LoginAsGuest(returning: true);
+                OpenQuests(launch);
+                launch.Host.Press("Tab2");
+                launch.Host.Frames(5);
+                launch.Host.Press("QuestItem(Clone)/InstantlyCompleteButton");
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("InvenAddPopupPanel"), 60), launch.Host.Show());
+                launch.Host.Press("InvenAddPopupPanel/OkButton");
+
+                PressAlertOk(launch);
+                AssertShopOpensOn(launch, "crystal");
+                Assert.Equal("0/4", ModelManager.Instance.QuestStorage.GetRewardCount(QuestType.Unique) + "/4");
+            }
+        }
+
+        [Fact]
+        public void RefreshingADailyQuestCostsRubiesAndPutsAnotherQuestInItsRow()
+        {
+            using (var launch = new Launch())
+            {
+                launch.LoginAsGuest(returning: true, ruby: 1000);
+                OpenQuests(launch);
+                string before = Launch.Label("QuestItem(Clone)/Message");
+
+                launch.Host.Press("QuestItem(Clone)/RefreshButton");
+                PressAlertOk(launch);
+
+                int price = int.Parse(ModelManager.Instance.ShopStorage.QuestChangeProducts["quest_renewal"].PriceText);
+                Assert.Equal(1000 - price, OfflineManager.Instance.Ruby);
+                Assert.Equal((1000 - price).ToString(), Launch.Label("RubyButton/Label"));
+                Assert.NotEqual(before, Launch.Label("QuestItem(Clone)/Message"));
+            }
+        }
+
+        [Fact]
+        public void RefreshingWithoutRubiesLeadsToTheRubyShop()
+        {
+            using (var launch = new Launch())
+            {
+                launch.LoginAsGuest(returning: true);
+                OpenQuests(launch);
+                string before = Launch.Label("QuestItem(Clone)/Message");
+
+                launch.Host.Press("QuestItem(Clone)/RefreshButton");
+                PressAlertOk(launch);
+                PressAlertOk(launch);
+
+                AssertShopOpensOn(launch, "ruby2");
+                Assert.Equal(before, Launch.Label("QuestItem(Clone)/Message"));
+            }
+        }
+
+        [Fact]
+        public void ClaimingAHeroWithAFullInventoryOffersAnInventoryExpansion()
+        {
+            using (var launch = new Launch())
+            {
+                launch.LoginAsGuest(returning: true);
+                // A run's report stores the combo; a full hero inventory is one whose size is its count.
+                ModelManager.Instance.QuestStorage.StoreQuestObject(QuestObjectiveType.combo, 50);
+                int heroes = ModelManager.Instance.InventoryStorage.Actors.Count;
+                Telreto.FxR.Api.ApiManager.Instance.Cache.Apply(new System.Collections.Hashtable { { "CharacterInvenCount", heroes }, { "shSuccess", 0 } });
+                OpenQuests(launch);
+                launch.Host.Press("Tab2");
+                launch.Host.Frames(5);
+
+                launch.Host.Press("QuestItem(Clone)/SucceedButton");
+                PressAlertOk(launch);
+
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("InvenAddPopupPanel"), 120), launch.Host.Show());
+                Assert.Equal(heroes, ModelManager.Instance.InventoryStorage.Actors.Count);
+                Assert.Equal(0, ModelManager.Instance.QuestStorage.GetRewardCount(QuestType.Unique));
             }
         }
     }
