@@ -4,6 +4,7 @@ using System.Reflection;
 using Start;
 using Telreto.FxR;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using Xunit;
 
 namespace Tests
@@ -174,6 +175,90 @@ namespace Tests
                 Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("InvenAddPopupPanel"), 120), launch.Host.Show());
                 Assert.Equal(heroes, ModelManager.Instance.InventoryStorage.Actors.Count);
                 Assert.Equal(0, ModelManager.Instance.QuestStorage.GetRewardCount(QuestType.Unique));
+            }
+        }
+
+        /// <summary>The phone's contacts (the SMS stand-in reads them from the data folder) and the top bar's invite.</summary>
+        static void OpenInvite(Launch launch, params string[] contacts)
+        {
+            Directory.CreateDirectory(launch.Data);
+            File.WriteAllLines(Path.Combine(launch.Data, "contacts.txt"), contacts);
+            launch.Host.Press("InviteButton");
+            Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("InvitePopupPanel"), 120), launch.Host.Show());
+            launch.Host.Frames(10);
+        }
+
+        /// <summary>Invites the contact of a row: its button, then OK on the question.</summary>
+        static void InviteRow(Launch launch, int row)
+        {
+            var item = Object.FindObjectsOfType<Telreto.FxR.GUI.InviteItemController>().Single(i => i.Count == row && i.gameObject.activeInHierarchy);
+            Assert.True(item.transform.Find("InviteButton").GetComponent<BoxCollider>().enabled, launch.Host.Show());
+            item.transform.Find("InviteButton").gameObject.SendMessage("OnClick");
+            PressAlertOk(launch);
+        }
+
+        static string AlertMessage() => Launch.Label("AlertPopupPanel/Message");
+
+        [Fact]
+        public void InvitingAContactBySmsSendsTheMessageAndGivesTheFirstReward()
+        {
+            using (var launch = new Launch())
+            {
+                launch.LoginAsGuest(returning: true);
+                OpenInvite(launch, "Ann,13800000001", "Bob,13800000002");
+                Assert.Equal("0/5", Launch.Label("InvitePopupPanel/InviteNum"));
+                Assert.Equal("Ann", Launch.Label("InviteItem(Clone)/Name"));
+
+                InviteRow(launch, 0);
+
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("AlertPopupPanel"), 60), launch.Host.Show());
+                Assert.Equal("The invite was sent and your reward is in your account.", AlertMessage());
+                Assert.Equal(1000, OfflineManager.Instance.Ruby);
+                Assert.Equal("1/5", Launch.Label("InvitePopupPanel/InviteNum"));
+                string sent = File.ReadAllText(Path.Combine(launch.Data, "sms-sent.txt"));
+                Assert.StartsWith("13800000001\t", sent);
+                Assert.Equal("13800000001", Telreto.FileSystem.FileManager.Instance.FileRead_String(Telreto.FileSystem.FileManager.Folder_Type.Data, "SMSInvite.json"));
+            }
+        }
+
+        [Fact]
+        public void FiveInvitesADayGiveRubiesThenCrystalsAndASixthIsRefused()
+        {
+            using (var launch = new Launch())
+            {
+                launch.LoginAsGuest(returning: true);
+                OpenInvite(launch, "A,1001", "B,1002", "C,1003", "D,1004", "E,1005", "F,1006");
+                for (int row = 0; row < 5; row++)
+                {
+                    InviteRow(launch, row);
+                    PressAlertOk(launch);
+                }
+                Assert.Equal(1000 + 1500 + 3000, OfflineManager.Instance.Ruby);
+                Assert.Equal(2 + 5, OfflineManager.Instance.Crystal);
+
+                InviteRow(launch, 5);
+
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("AlertPopupPanel"), 60), launch.Host.Show());
+                Assert.Equal("You have sent all of today's invites.", AlertMessage());
+                Assert.Equal(5, File.ReadAllLines(Path.Combine(launch.Data, "sms-sent.txt")).Length);
+                Assert.Equal(7, OfflineManager.Instance.Crystal);
+            }
+        }
+
+        [Fact]
+        public void AnInviteToABlankNumberFailsAndGivesNothing()
+        {
+            using (var launch = new Launch())
+            {
+                launch.LoginAsGuest(returning: true);
+                OpenInvite(launch, "Nobody,   ");
+
+                InviteRow(launch, 0);
+
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("AlertPopupPanel"), 60), launch.Host.Show());
+                Assert.Equal("The invite could not be sent.", AlertMessage());
+                Assert.Equal(0, OfflineManager.Instance.Ruby);
+                Assert.Equal(0, ModelManager.Instance.SmsInviteStorage.InvitedCount);
             }
         }
     }
