@@ -261,5 +261,110 @@ namespace Tests
                 Assert.Equal(0, ModelManager.Instance.SmsInviteStorage.InvitedCount);
             }
         }
+
+        /// <summary>A request to the game-server stand-in as another player's client sends it; its answer decoded.</summary>
+        static System.Collections.Hashtable Post(Launch launch, string path, string json)
+        {
+            using (var http = new System.Net.Http.HttpClient())
+            {
+                var body = new System.Net.Http.StringContent(json, System.Text.Encoding.UTF8, "application/json");
+                string text = http.PostAsync(launch.Server.Url + "/" + path, body).Result.Content.ReadAsStringAsync().Result;
+                return (System.Collections.Hashtable)Telreto.MiniJSON.jsonDecode(text);
+            }
+        }
+
+        /// <summary>Another player, on another device, with a nickname and a best score on the server.</summary>
+        static long Rival(Launch launch, string nickName, long score)
+        {
+            string device = "{\"UserData\":{\"UserKey\":\"" + nickName + "-device\"}";
+            Post(launch, "ReqChangeNickNameProcessor", device + ",\"NickName\":\"" + nickName + "\"}");
+            Post(launch, "ReqSetRankingProcessor", device + ",\"Score\":" + score + "}");
+            return System.Convert.ToInt64(Post(launch, "ReqUserInfoProcessor", device + "}")["UID"]);
+        }
+
+        /// <summary>The names and scores of the ranking rows shown, top to bottom.</summary>
+        static string[] RankingRows(Launch launch) =>
+            launch.Host.Show().Split('\n').Select(l => l.Trim())
+                .Where(l => l.StartsWith("MainRankingItem(Clone)/UserName: ") || l.StartsWith("MainRankingItem(Clone)/Score: "))
+                .Select(l => l.Substring(l.IndexOf(": ") + 2)).ToArray();
+
+        /// <summary>A run from the ready popup until its game over, then the result page with its counting done.</summary>
+        static void PlayRunToTheResultPage(Launch launch, System.Action whileRunning = null)
+        {
+            launch.OpenReadyPopup();
+            launch.StartRun();
+            whileRunning?.Invoke();
+            Assert.True(launch.Host.FramesUntil(() => launch.Active("GameOverItem/Root/NoButton"), 6000), launch.Host.Show());
+            launch.Host.Press("GameOverItem/Root/NoButton");
+            Assert.True(launch.Host.FramesUntil(() => launch.PagePath == "Page/Result/ResultStatPanel", 600), launch.Host.Show());
+            launch.Host.Frames(400);
+        }
+
+        [Fact]
+        public void TheMainPageRankingShowsBothPlayersOfTheServerInOrderOfScore()
+        {
+            using (var launch = new Launch())
+            {
+                Rival(launch, "Rival", 5000);
+                launch.LoginAsGuest(returning: true);
+
+                Assert.Equal(new[] { "Rival", "5000", "NONE", "0" }, RankingRows(launch));
+                launch.Host.Press("MainRankingPanel(Clone)/Tabs/Tab2");
+                launch.Host.Frames(10);
+                Assert.Equal(new[] { "Rival", "5000", "NONE", "0" }, RankingRows(launch));
+                launch.Host.Press("MainRankingPanel(Clone)/Tabs/Tab1");
+                launch.Host.Frames(10);
+                Assert.Equal(new[] { "Rival", "5000", "NONE", "0" }, RankingRows(launch));
+            }
+        }
+
+        [Fact]
+        public void SharingAResultPostsTheScoreToWeiboAndWeChatIsNotInstalled()
+        {
+            using (var launch = new Launch())
+            {
+                launch.LoginAsGuest(returning: true);
+                PlayRunToTheResultPage(launch);
+                string score = Launch.Label("ResultStatPanel/Top/TotalScore");
+                int posts = AndroidPlugins.WeiboManager.Posts.Count;
+
+                launch.Host.Press("ResultStatPanel/Buttons/WeiboButton");
+                PressAlertOk(launch);
+
+                Assert.Equal(posts + 1, AndroidPlugins.WeiboManager.Posts.Count);
+                Assert.Equal("I scored " + score + " points in one run, can you beat me?", AndroidPlugins.WeiboManager.Posts.Last());
+
+                launch.Host.Press("ResultStatPanel/Buttons/WeChatButton");
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("AlertPopupPanel"), 60), launch.Host.Show());
+                Assert.Equal("WeChat is not installed.", AlertMessage());
+            }
+        }
+
+        [Fact]
+        public void ARunWithARecommendedHelperOffersItsPlayerAsAFriend()
+        {
+            using (var launch = new Launch())
+            {
+                long rival = Rival(launch, "Rival", 5000);
+                launch.LoginAsGuest(returning: true);
+                PlayRunToTheResultPage(launch, () =>
+                {
+                    // The recommended players the server gives (offline the game recommends its NPCs, "T3..."), and
+                    // the helper of this run taken from them.
+                    long me = System.Convert.ToInt64(Post(launch, "ReqUserInfoProcessor", "{\"UserData\":{\"UserKey\":\"" + SystemInfo.deviceUniqueIdentifier + "\"}}")["UID"]);
+                    Telreto.FxR.Api.ApiManager.Instance.Cache.Apply(Post(launch, "ReqFriendInfoProcessor", "{\"UID\":" + me + ",\"FriendType\":4,\"Max\":3}"));
+                    ModelManager.Instance.SettingStorage.SelectedFriend = "T4_" + rival;
+                });
+
+                Assert.True(launch.PopupOpen("AlertPopupPanel"), launch.Host.Show());
+                Assert.Equal("Add Rival as a friend?", AlertMessage());
+                PressAlertOk(launch);
+
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("AlertPopupPanel"), 60), launch.Host.Show());
+                Assert.Equal("A friend request was sent to Rival.", AlertMessage());
+                var invites = Post(launch, "ReqFriendInfoProcessor", "{\"UID\":" + rival + ",\"FriendType\":5}")["FriendList"] as System.Collections.ArrayList;
+                Assert.Single(invites);
+            }
+        }
     }
 }

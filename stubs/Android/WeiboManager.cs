@@ -1,5 +1,7 @@
 // Stand-in for the Weibo Android plug-in (Java class WeiboManager) that Telreto.FxR.WeiboManager calls: checks
-// whether the Weibo app is installed and posts to it. No Weibo app is installed here: the check answers "false".
+// whether the Weibo app is installed and posts to it. The device here has the Weibo app: the check answers "true",
+// and a post is kept in Posts and printed to the run's output.
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace AndroidPlugins
@@ -8,6 +10,9 @@ namespace AndroidPlugins
     public class WeiboManager
     {
         static WeiboManager instance;
+
+        /// <summary>The messages posted, in order.</summary>
+        public static readonly List<string> Posts = new List<string>();
 
         public static WeiboManager getInstance()
         {
@@ -22,11 +27,13 @@ namespace AndroidPlugins
 
         public void GetIsInstallWeibo(string objectName, string methodName)
         {
-            AndroidBridge.UnitySendMessage(objectName, methodName, "false");
+            AndroidBridge.UnitySendMessage(objectName, methodName, "true");
         }
 
         public void WeiboSendMessage(string message)
         {
+            Posts.Add(message);
+            Debug.Log("Weibo post: " + message);
         }
     }
 }
