@@ -65,11 +65,13 @@ public sealed partial class GameServer
 
     readonly Dictionary<long, Account> accounts = new Dictionary<long, Account>();
     readonly Dictionary<string, long> byKey = new Dictionary<string, long>();
+    /// <summary>The team each account voted for: one vote per account.</summary>
     readonly Dictionary<long, string> votes = new Dictionary<long, string>();
     readonly Random random = new Random();
     long nextUid = 100001, nextPostId = 1;
     JsonArray seedWeapons, seedCharacters;
     JsonObject seedSlot;
+    JsonArray seedPosts;
 
     /// <summary>The account the last request named: the paths that send no UID act on it.</summary>
     Account current;
@@ -171,6 +173,7 @@ public sealed partial class GameServer
             Slot = (JsonObject)seedSlot.DeepClone(),
         };
         accounts[uid] = account;
+        SendSeedPosts(account);
         return account;
     }
 
@@ -358,7 +361,21 @@ public sealed partial class GameServer
         return Ok();
     }
 
-    /// <summary>The vote consumes the vote post (present_id): the client removes it from its mailbox.</summary>
+    /// <summary>A new account finds the seed's posts in its mailbox, as the operator sent them.</summary>
+    void SendSeedPosts(Account to)
+    {
+        foreach (JsonNode seed in seedPosts)
+        {
+            AddPost(to, 0, 0, "", SENDER_GAME, "");
+            JsonObject value = to.Posts[nextPostId - 1].Value;
+            foreach (var field in (JsonObject)seed) value[field.Key] = field.Value?.DeepClone();
+        }
+    }
+
+    /// <summary>
+    /// The vote consumes the vote post (present_id): the client removes it from its mailbox. An account that has
+    /// voted is refused.
+    /// </summary>
     JsonObject Vote(JsonObject req)
     {
         string team = (Str(req["team"]) ?? "").ToUpperInvariant();
@@ -366,8 +383,9 @@ public sealed partial class GameServer
         if (team != "A" && team != "B") return Failure(INVALID_VALUE);
         Account owner = accounts.Values.FirstOrDefault(a => a.Posts.ContainsKey(postId));
         if (owner == null) return Failure(FIND_NOT_FOUND_POST);
+        if (votes.ContainsKey(owner.Uid)) return Failure(INVALID_VALUE);
         owner.Posts.Remove(postId);
-        votes[postId] = team;
+        votes[owner.Uid] = team;
         return Ok(new JsonObject { ["DeletePost"] = postId });
     }
 
@@ -593,6 +611,7 @@ public sealed partial class GameServer
         seedWeapons = SeedFile(folder, "WeaponInventory.json")?["WeaponInventory"] as JsonArray ?? new JsonArray();
         seedCharacters = SeedFile(folder, "CharacterInventory.json")?["CharacterInventory"] as JsonArray ?? new JsonArray();
         seedSlot = SeedFile(folder, "Slot.json");
+        seedPosts = SeedFile(folder, "Posts.json")?["PostList"] as JsonArray ?? new JsonArray();
         if (seedSlot == null)
         {
             var slots = new JsonArray();

@@ -21,7 +21,8 @@ public sealed partial class GameServer : IDisposable
     /// <summary>
     /// Starts on port (0: a free one). seedFolder is where a new account's inventories and slots come from
     /// (WeaponInventory.json, CharacterInventory.json, Slot.json, each also read with a ".txt" suffix, such as
-    /// the game's BasicData); without it a new account has none.
+    /// the game's BasicData), and the posts it finds in its mailbox (Posts.json: "PostList", each post's fields as
+    /// the post list answers them); without it a new account has none.
     /// </summary>
     public static GameServer Start(int port = 0, string seedFolder = null)
     {
