@@ -20,10 +20,11 @@ namespace Tests
         public readonly GameServer Server;
         public GameHost Host { get; private set; }
 
-        public Launch(string data = null)
+        /// <summary>seed: the stand-in's seed folder (what a new account starts with), or none.</summary>
+        public Launch(string data = null, string seed = null)
         {
             Data = data ?? Path.Combine(Path.GetTempPath(), "game-test-" + Path.GetRandomFileName());
-            Server = GameServer.Start();
+            Server = GameServer.Start(0, seed);
             Relaunch();
         }
 
