@@ -88,6 +88,23 @@ namespace Tests
         }
 
         [Fact]
+        public void TakingGoldSummonStonesExchangesThemForCrystalsAndSaysSoAfterTheAcceptPopup()
+        {
+            using (var launch = WithPosts(Post(10, 2, "Gold stones")))
+            {
+                launch.LoginAsGuest(returning: true);
+                OpenMailbox(launch);
+
+                launch.Host.Press(Row + "/ReceiveButton");
+                WaitForAlert(launch, "Gift Received");
+                Assert.Equal(60, OfflineManager.Instance.Crystal);
+                launch.Host.Press("AlertPopupPanel/Single/OkButton");
+                WaitForAlert(launch, "Summon Stones Exchanged");
+                Assert.Equal("0 ruby stones became 0 rubies and 2 gold stones became 60 crystals.", Launch.Label("AlertPopupPanel/Message"));
+            }
+        }
+
+        [Fact]
         public void TakingAllSumsTheirRewardsEmptiesTheMailboxAndThenFindsNoPresent()
         {
             using (var launch = WithPosts(Post(1, 300, "Weekend gift"), Post(3, 5, "Crystals for you"), Post(1, 100, "Event gift")))
