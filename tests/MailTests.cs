@@ -185,7 +185,7 @@ namespace Tests
                 Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("EventVotePopupPanel"), 60), launch.Host.Show());
                 launch.Host.Press("EventVotePopupPanel/VoteButton");
                 Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("ImageButtonPopupPanel"), 300), launch.Host.Show());
-                Assert.Equal("Thanks for voting for team A!", Launch.Label("ImageButtonPopupPanel/Label"));
+                Assert.Equal("Thanks for voting!", Launch.Label("ImageButtonPopupPanel/Label"));
                 Assert.False(launch.PopupOpen("MessagePopupPanel"));
                 launch.Host.Press("ImageButtonPopupPanel/OkButton");
                 launch.Host.Frames(10);
