@@ -18,16 +18,16 @@ namespace Tests
         const string Alert = "AlertPopupPanel";
 
         /// <summary>
-        /// A launch whose new account finds these posts (the post list's fields, as JSON objects) in its
-        /// mailbox on the stand-in.
+        /// A seed folder (in a fresh data folder) from which the stand-in gives a new account these posts (the post
+        /// list's fields, as JSON objects); the data folder goes with the launch.
         /// </summary>
-        static Launch WithPosts(params string[] posts)
+        static string SeedWithPosts(out string data, params string[] posts)
         {
-            string data = Path.Combine(Path.GetTempPath(), "game-test-" + Path.GetRandomFileName());
+            data = Path.Combine(Path.GetTempPath(), "game-test-" + Path.GetRandomFileName());
             string seed = Path.Combine(data, "seed");
             Directory.CreateDirectory(seed);
             File.WriteAllText(Path.Combine(seed, "Posts.json"), "{\"PostList\":[" + string.Join(",", posts) + "]}");
-            return new Launch(data, seed);
+            return seed;
         }
 
         static string Post(int rewardType, int amount, string text) =>
@@ -57,7 +57,8 @@ namespace Tests
         [Fact]
         public void TakingOnePostGivesItsRubyToTheSaveAndTheTopBarAndARelaunchShowsTheRest()
         {
-            using (var launch = WithPosts(Post(1, 500, "Welcome gift"), Post(3, 5, "Crystals for you")))
+            using (var server = GameServer.Start(0, SeedWithPosts(out string data, Post(1, 500, "Welcome gift"), Post(3, 5, "Crystals for you"))))
+            using (var launch = new Launch(data, server))
             {
                 launch.LoginAsGuest(returning: true, ruby: 20);
                 OpenMailbox(launch);
@@ -90,7 +91,8 @@ namespace Tests
         [Fact]
         public void TakingGoldSummonStonesExchangesThemForCrystalsAndSaysSoAfterTheAcceptPopup()
         {
-            using (var launch = WithPosts(Post(10, 2, "Gold stones")))
+            using (var server = GameServer.Start(0, SeedWithPosts(out string data, Post(10, 2, "Gold stones"))))
+            using (var launch = new Launch(data, server))
             {
                 launch.LoginAsGuest(returning: true);
                 OpenMailbox(launch);
@@ -107,7 +109,8 @@ namespace Tests
         [Fact]
         public void TakingAllSumsTheirRewardsEmptiesTheMailboxAndThenFindsNoPresent()
         {
-            using (var launch = WithPosts(Post(1, 300, "Weekend gift"), Post(3, 5, "Crystals for you"), Post(1, 100, "Event gift")))
+            using (var server = GameServer.Start(0, SeedWithPosts(out string data, Post(1, 300, "Weekend gift"), Post(3, 5, "Crystals for you"), Post(1, 100, "Event gift"))))
+            using (var launch = new Launch(data, server))
             {
                 launch.LoginAsGuest(returning: true);
                 OpenMailbox(launch);
@@ -133,7 +136,8 @@ namespace Tests
         public void TakingAllHeroesIntoAFullTeamOffersTheInventoryExpansionInstead()
         {
             var heroes = Enumerable.Repeat(HeroPost("Hero_1"), 50).ToArray();
-            using (var launch = WithPosts(heroes))
+            using (var server = GameServer.Start(0, SeedWithPosts(out string data, heroes)))
+            using (var launch = new Launch(data, server))
             {
                 launch.LoginAsGuest(returning: true);
                 int actors = ModelManager.Instance.InventoryStorage.Actors.Count;
@@ -152,7 +156,8 @@ namespace Tests
         [Fact]
         public void DeletingAsksFirstAndOnOkRemovesThePostWithoutTheAcceptPopup()
         {
-            using (var launch = WithPosts(Post(0, 0, "Hello"), Post(1, 100, "Event gift")))
+            using (var server = GameServer.Start(0, SeedWithPosts(out string data, Post(0, 0, "Hello"), Post(1, 100, "Event gift"))))
+            using (var launch = new Launch(data, server))
             {
                 launch.LoginAsGuest(returning: true);
                 OpenMailbox(launch);
@@ -176,7 +181,8 @@ namespace Tests
         [Fact]
         public void VotingThanksForTheVoteAndConsumesThePostAndASecondVoteIsRefused()
         {
-            using (var launch = WithPosts(Post(0, 0, "Vote for your team"), Post(0, 0, "Vote again")))
+            using (var server = GameServer.Start(0, SeedWithPosts(out string data, Post(0, 0, "Vote for your team"), Post(0, 0, "Vote again"))))
+            using (var launch = new Launch(data, server))
             {
                 launch.LoginAsGuest(returning: true);
                 OpenMailbox(launch);
