@@ -5,6 +5,7 @@ using Start;
 using Telreto.FxR;
 using Telreto.FxR.Api;
 using Telreto.FxR.GUI;
+using Telreto.FxR.Util;
 using UnityEngine;
 using Xunit;
 
@@ -47,6 +48,35 @@ namespace Tests
         }
 
         static string Alert(string label) => GameHost.Find("AlertPopupPanel/" + label)?.GetComponent<UILabel2>().text;
+
+        /// <summary>
+        /// A run from the main page to its game over and back; the fifth run's return queues the package offer
+        /// (Popup/PackageShopPopup/PackageShopPopupPanel) on the main page. The main page's own tutorials are
+        /// taken as played, as the offer waits for them.
+        /// </summary>
+        static void FifthRunBackToTheMainPage(Launch launch)
+        {
+            var record = ModelManager.Instance.SettingStorage.UserRecord;
+            record.Tutorial_Main1 = record.Tutorial_Main2 = record.Tutorial_Main_Gotcha = record.Tutorial_Main_Quest = record.Tutorial_Main_Buildup = 1;
+            TutorialManager.Instance.currenPhaseType = TutorialManager.PhaseType.NONE;
+            FxRPlayerPrefs.SetInt("PackageShopOpenCheckCount", 4);
+            launch.OpenReadyPopup();
+            launch.StartRun();
+            Assert.True(launch.Host.FramesUntil(() => launch.Active("GameOverItem/Root/NoButton"), 6000), launch.Host.Show());
+            launch.Host.Press("GameOverItem/Root/NoButton");
+            Assert.True(launch.Host.FramesUntil(() => launch.PagePath == "Page/Result/ResultStatPanel", 600), launch.Host.Show());
+            launch.Host.Frames(400);
+            launch.Host.Press("ResultStatPanel/Buttons/CloseButton");
+            // The main page's entry queue shows its notice and reward popups before the offer.
+            for (int i = 0; i < 10 && !launch.PopupOpen("PackageShopPopupPanel"); i++)
+            {
+                launch.Host.Frames(30);
+                if (launch.PopupOpen("NoticePopupPanel")) launch.Host.Press("NoticePopupPanel/CloseButton");
+                else if (launch.PopupOpen("AlertPopupPanel")) launch.Host.Press("AlertPopupPanel/Single/OkButton");
+            }
+            Assert.True(launch.PopupOpen("PackageShopPopupPanel"), launch.Host.Show());
+            launch.Host.Frames(10);
+        }
 
         static string SlotPrice(int slot) => Launch.Label("ShopPopupPanel/Slots/Slot" + slot + "/Price");
 
@@ -138,6 +168,51 @@ namespace Tests
                 Assert.Equal("Your crystals have been added.", Alert("Message"));
                 Assert.Equal(25, OfflineManager.Instance.Crystal);
                 Assert.Equal("25", Launch.Label("TopBar/CrystalButton/Label"));
+            }
+        }
+        [Fact]
+        public void ThePackageOfferAfterTheFifthRunSellsItsPackageForCrystalIntoTheSaveAndTheInventory()
+        {
+            using (var launch = WithCrystals(25))
+            {
+                FifthRunBackToTheMainPage(launch);
+                int crystal = OfflineManager.Instance.Crystal, ruby = OfflineManager.Instance.Ruby;
+                int heroes = ModelManager.Instance.InventoryStorage.Actors.Count;
+
+                // The view hides the crystal button; its handler is the controller's.
+                Assert.False(launch.Active("PackageShopPopupPanel/BuyButtonCrystal"));
+                launch.Host.Send("PackageShopPopupPanel", "OnBuyButton_crystal", null);
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("AlertPopupPanel"), 60), launch.Host.Show());
+                Assert.Equal("Buy this package for 20 crystals?", Alert("Message"));
+                ConfirmAndWaitForAlert(launch);
+
+                Assert.Equal("The package items have been added.", Alert("Message"));
+                Assert.Equal(crystal - 20 + 30, OfflineManager.Instance.Crystal);
+                Assert.Equal(ruby + 5000, OfflineManager.Instance.Ruby);
+                Assert.Equal(heroes + 1, ModelManager.Instance.InventoryStorage.Actors.Count);
+                Assert.True(ModelManager.Instance.PackageStorage.IsAllSoldOut());
+                launch.Host.Press("AlertPopupPanel/Single/OkButton");
+                Assert.True(launch.Host.FramesUntil(() => GUIController.Instance.PopupAmount == 0, 60), launch.Host.Show());
+            }
+        }
+
+        [Fact]
+        public void ThePackageTabSellsThePackageForCashAndTheUnpaidBillingLeavesItUnsoldAndCreditsNothing()
+        {
+            using (var launch = WithCrystals(0))
+            {
+                launch.Host.Press("MainPanel/PackageShopButton");
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("ShopPopupPanel"), 120), launch.Host.Show());
+                launch.Host.Frames(10);
+                Assert.Equal("6.00", Launch.Label("ShopPopupPanel/PackageSlots/Items/Package1/Price"));
+
+                PressAndWaitForAlert(launch, "ShopPopupPanel/PackageSlots/Items/Package1");
+                Assert.Equal("Buy this package for 6.00?", Alert("Message"));
+                ConfirmAndWaitForAlert(launch);
+
+                Assert.Equal("The store could not complete the purchase.", Alert("Message"));
+                Assert.Equal(0, OfflineManager.Instance.Crystal);
+                Assert.False(ModelManager.Instance.PackageStorage.IsAllSoldOut());
             }
         }
     }
