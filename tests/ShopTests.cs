@@ -78,6 +78,10 @@ namespace Tests
             launch.Host.Frames(10);
         }
 
+        /// <summary>The game's PageInfoUtil (internal) as the pages that open it call it.</summary>
+        static void PageInfo(string method, params object[] args) =>
+            typeof(OfflineManager).Assembly.GetType("Telreto.FxR.PageInfoUtil").GetMethod(method).Invoke(null, args);
+
         static string SlotPrice(int slot) => Launch.Label("ShopPopupPanel/Slots/Slot" + slot + "/Price");
 
         [Fact]
@@ -213,6 +217,144 @@ namespace Tests
                 Assert.Equal("The store could not complete the purchase.", Alert("Message"));
                 Assert.Equal(0, OfflineManager.Instance.Crystal);
                 Assert.False(ModelManager.Instance.PackageStorage.IsAllSoldOut());
+            }
+        }
+        [Fact]
+        public void APackageWithTooFewCrystalsLeadsToTheCrystalTabAndOneWhoseHeroFindsNoRoomToTheInventoryExpansion()
+        {
+            using (var launch = WithCrystals(10))
+            {
+                FifthRunBackToTheMainPage(launch);
+
+                launch.Host.Send("PackageShopPopupPanel", "OnBuyButton_crystal", null);
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("AlertPopupPanel"), 60), launch.Host.Show());
+                ConfirmAndWaitForAlert(launch);
+                Assert.Equal("Not Enough Crystals", Alert("Title"));
+                launch.Host.Press("AlertPopupPanel/Double/OkButton");
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("ShopPopupPanel"), 120), launch.Host.Show());
+                launch.Host.Frames(10);
+                Assert.Equal("6.00", SlotPrice(1));
+                launch.Host.Press("ShopPopupPanel/CloseButton");
+                launch.Host.Frames(10);
+
+                FxRPlayerPrefs.SetInt("CharacterInvenCount", ModelManager.Instance.InventoryStorage.Actors.Count);
+                OfflineManager.Instance.ApplyInventoryCount();
+                OfflineManager.Instance.Crystal = 25;
+                launch.Host.Send("PackageShopPopupPanel", "OnBuyButton_crystal", null);
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("AlertPopupPanel"), 60), launch.Host.Show());
+                ConfirmAndWaitForAlert(launch);
+                Assert.Equal("Inventory Full", Alert("Title"));
+                launch.Host.Press("AlertPopupPanel/Single/OkButton");
+
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("InvenAddPopupPanel"), 120), launch.Host.Show());
+                Assert.Equal("More hero slots", Launch.Label("InvenAddPopupPanel/Title"));
+                Assert.Equal(" x 5", Launch.Label("InvenAddPopupPanel/Cost"));
+                Assert.Equal(25, OfflineManager.Instance.Crystal);
+                Assert.False(ModelManager.Instance.PackageStorage.IsAllSoldOut());
+            }
+        }
+
+        [Fact]
+        public void AnInventoryExpansionPaidInCrystalRaisesTheMaximumAndAtTheLimitIsRefused()
+        {
+            using (var launch = WithCrystals(7))
+            {
+                int max = ModelManager.Instance.InventoryStorage.MaxWeapon;
+                PageInfo("InventoryAdd", InventoryType.weapon, null);
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("InvenAddPopupPanel"), 120), launch.Host.Show());
+                Assert.Equal("Add 5 weapon slots?", Launch.Label("InvenAddPopupPanel/Message"));
+                Assert.Equal(" x 5", Launch.Label("InvenAddPopupPanel/Cost"));
+                launch.Host.Press("InvenAddPopupPanel/OkButton");
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("AlertPopupPanel"), 120), launch.Host.Show());
+                launch.Host.Frames(5);
+
+                Assert.Equal("Your weapon inventory has 5 more slots.", Alert("Message"));
+                Assert.Equal(max + 5, ModelManager.Instance.InventoryStorage.MaxWeapon);
+                Assert.Equal(2, OfflineManager.Instance.Crystal);
+                launch.Host.Press("AlertPopupPanel/Single/OkButton");
+                launch.Host.Frames(10);
+
+                FxRPlayerPrefs.SetInt("WeaponInvenCount", 200);
+                PageInfo("InventoryAdd", InventoryType.weapon, null);
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("AlertPopupPanel"), 60), launch.Host.Show());
+                Assert.Equal("Your weapon inventory cannot grow any more.", Alert("Message"));
+                Assert.False(launch.PopupOpen("InvenAddPopupPanel"));
+            }
+        }
+
+        [Fact]
+        public void TheSummonStoneShopFromTheNotEnoughStonesPopupSellsStonesForCrystal()
+        {
+            using (var launch = WithCrystals(20))
+            {
+                ErrorHandleUtil.Call_NOT_ENOUGH_PAYMENT("SummonStone_Gold");
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("AlertPopupPanel"), 60), launch.Host.Show());
+                Assert.Equal("You need more Gold Summon Stone. Go to the shop?", Alert("Message"));
+                launch.Host.Press("AlertPopupPanel/Double/OkButton");
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("SmShopPopupPanel"), 60), launch.Host.Show());
+                launch.Host.Frames(10);
+                Assert.Equal("10", Launch.Label("SmShopPopupPanel/Slots/Slot1/Price"));
+
+                launch.Host.Press("SmShopPopupPanel/Tabs/MidTab");
+                launch.Host.Frames(10);
+                Assert.Equal("15", Launch.Label("SmShopPopupPanel/Slots/Slot2/Price"));
+                PressAndWaitForAlert(launch, "SmShopPopupPanel/Slots/Slot2");
+                Assert.Equal("Pay 15 Crystals for 3 Silver Summon Stone?", Alert("Message"));
+                ConfirmAndWaitForAlert(launch);
+
+                Assert.Equal("You bought Silver Summon Stone.", Alert("Message"));
+                Assert.Equal(5, OfflineManager.Instance.Crystal);
+                Assert.Equal(3, FxRPlayerPrefs.GetInt("SummonStone_Silver"));
+                launch.Host.Press("AlertPopupPanel/Single/OkButton");
+                launch.Host.Frames(10);
+                Assert.True(launch.PopupOpen("SmShopPopupPanel"));
+
+                PressAndWaitForAlert(launch, "SmShopPopupPanel/Slots/Slot3");
+                ConfirmAndWaitForAlert(launch);
+                Assert.Equal("Not Enough Crystals", Alert("Title"));
+                Assert.Equal(3, FxRPlayerPrefs.GetInt("SummonStone_Silver"));
+            }
+        }
+
+        static void RedeemCoupon(Launch launch, string code)
+        {
+            launch.Host.Send("ShopPopupPanel", "OnCouponPressed", null);
+            Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("CouponPopupPanel"), 60), launch.Host.Show());
+            launch.Host.Type("CouponPopupPanel/Input", code);
+            launch.Host.Press("CouponPopupPanel/SubmitButton");
+            Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("AlertPopupPanel"), 300), launch.Host.Show());
+            launch.Host.Frames(5);
+        }
+
+        [Fact]
+        public void ACouponCodeIsRedeemedOnceAndUnknownUsedOrBlankCodesAreRefused()
+        {
+            using (var launch = WithCrystals(0))
+            {
+                OpenShop(launch, "RubyButton");
+                Assert.False(launch.Active("ShopPopupPanel/CouponButton"));
+
+                RedeemCoupon(launch, "crystal10");
+                Assert.Equal("The coupon reward has been sent to your mailbox.", Alert("Message"));
+                Assert.False(launch.PopupOpen("CouponPopupPanel"));
+                launch.Host.Press("AlertPopupPanel/Single/OkButton");
+                RedeemCoupon(launch, "CRYSTAL10");
+                Assert.Equal("This coupon has already been used.", Alert("Message"));
+                launch.Host.Press("AlertPopupPanel/Single/OkButton");
+                launch.Host.Frames(5);
+                Assert.True(launch.PopupOpen("CouponPopupPanel"));
+                launch.Host.Press("CouponPopupPanel/CloseButton");
+                launch.Host.Frames(5);
+
+                RedeemCoupon(launch, "NOSUCHCODE");
+                Assert.Equal("This coupon is not valid.", Alert("Message"));
+                launch.Host.Press("AlertPopupPanel/Single/OkButton");
+                launch.Host.Press("CouponPopupPanel/CloseButton");
+                launch.Host.Frames(5);
+
+                RedeemCoupon(launch, "");
+                Assert.Equal("This name cannot be used.", Alert("Message"));
+                Assert.Equal(0, OfflineManager.Instance.Crystal);
             }
         }
     }
