@@ -1,12 +1,10 @@
 using System.Collections;
-using System.Linq;
 using AndroidPlugins;
 using Start;
 using Telreto.FxR;
 using Telreto.FxR.Api;
 using Telreto.FxR.GUI;
 using Telreto.FxR.Util;
-using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -103,11 +101,10 @@ namespace Tests
         }
 
         [Fact]
-        public void RubiesBoughtWithCrystalsTakeTheCrystalsGiveTheRubiesAndCountTheBuyRubyQuest()
+        public void RubiesBoughtWithCrystalsTakeTheCrystalsAndGiveTheRubiesOnTheWalletAndTheTopBar()
         {
             using (var launch = WithCrystals(25, ruby: 7))
             {
-                var quests = ModelManager.Instance.QuestStorage;
                 OpenShop(launch, "RubyButton");
 
                 PressAndWaitForAlert(launch, "ShopPopupPanel/Slots/Slot2");
