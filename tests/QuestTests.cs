@@ -1,7 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using Start;
 using Telreto.FxR;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -43,13 +41,13 @@ namespace Tests
             launch.Host.Frames(30);
         }
 
-        /// <summary>The shop popup that a lack of ruby or crystal leads to, on its tab.</summary>
-        static void AssertShopOpensOn(Launch launch, string tab)
+        /// <summary>The shop popup that a lack of ruby or crystal leads to, on its tab: the ruby tab's first slot costs 10
+        /// crystals, the crystal tab's 6.00 cash.</summary>
+        static void AssertShopOpensOn(Launch launch, string firstSlotPrice)
         {
             Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("ShopPopupPanel"), 120), launch.Host.Show());
-            var shop = GameHost.Find("ShopPopupPanel").GetComponent<Telreto.FxR.GUI.ShopPopupController>();
-            var curTab = typeof(Telreto.FxR.GUI.ShopPopupController).GetField("curTab", BindingFlags.Instance | BindingFlags.NonPublic);
-            Assert.Equal(tab, curTab.GetValue(shop));
+            launch.Host.Frames(10);
+            Assert.Equal(firstSlotPrice, Launch.Label("ShopPopupPanel/Slots/Slot1/Price"));
         }
 
         [Fact]
@@ -113,8 +111,9 @@ namespace Tests
                 launch.Host.Press("InvenAddPopupPanel/OkButton");
 
                 PressAlertOk(launch);
-                AssertShopOpensOn(launch, "crystal");
-                Assert.Equal("0/4", ModelManager.Instance.QuestStorage.GetRewardCount(QuestType.Unique) + "/4");
+                AssertShopOpensOn(launch, "6.00");
+                Assert.Equal(0, ModelManager.Instance.QuestStorage.GetRewardCount(QuestType.Unique));
+                Assert.Equal(0, OfflineManager.Instance.Crystal);
             }
         }
 
@@ -150,7 +149,7 @@ namespace Tests
                 PressAlertOk(launch);
                 PressAlertOk(launch);
 
-                AssertShopOpensOn(launch, "ruby2");
+                AssertShopOpensOn(launch, "10");
                 Assert.Equal(before, Launch.Label("QuestItem(Clone)/Message"));
             }
         }
