@@ -284,7 +284,7 @@ namespace Telreto.FxR.GUI
                     }
 
                     ++blinkIndex;
-                    if (blinkIndex > gotchaController.Boards.Count - 2)
+                    if (blinkIndex > gotchaController.Boards.Count - 1)
                     {
                         blinkIndex = 0;
                     }
