@@ -848,7 +848,7 @@ namespace Telreto.FxR.GUI {
 			int clickedButton = sender.GetComponent<NumberTag>().IntTag; //0 ~ 5
 			
 			InventoryEntityMetaData invenMeta = new InventoryEntityMetaData(){
-				SlotNum = clickedButton,
+				TargetSlot = clickedButton,
 			};
 			
 			GUIController.Instance.OpenEntityPage(inventoryPopupPath, invenMeta);

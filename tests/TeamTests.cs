@@ -1,0 +1,369 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using Start;
+using Telreto.FxR;
+using Telreto.FxR.GUI;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Tests
+{
+    /// <summary>
+    /// The team and forge jobs: the equip panel, the team page, selling, training, option change, reinforce and
+    /// compose, the guidebook and another player's team.
+    /// </summary>
+    public class TeamTests
+    {
+        static InventoryStorage Inventory => ModelManager.Instance.InventoryStorage;
+
+        static ActorModel Actor(string name) =>
+            Inventory.Actors.First(a => TextManager.Instance["Hero." + a.Id + ".Name"] == name);
+
+        static WeaponModel Weapon(string name) =>
+            Inventory.Weapons.First(w => TextManager.Instance["Weapon." + w.Id + ".Name"] == name);
+
+        static string SlotHero(int slot)
+        {
+            var actor = Inventory.SlotList[slot].ActorModel;
+            return actor == null ? null : TextManager.Instance["Hero." + actor.Id + ".Name"];
+        }
+
+        static string SlotWeapon(int slot)
+        {
+            var weapon = Inventory.SlotList[slot].WeaponModel;
+            return weapon == null ? null : TextManager.Instance["Weapon." + weapon.Id + ".Name"];
+        }
+
+        /// <summary>The saved slot list's entry, as the save keeps it.</summary>
+        static long SavedIdx(int slot, string key) =>
+            Convert.ToInt64(((OfflineManager.Instance.SlotData["SlotList"] as ArrayList)[slot] as Hashtable)[key].ToString());
+
+        /// <summary>Presses the list row that shows the model, as the player taps it.</summary>
+        static void PressRow(Launch launch, ModelBase model)
+        {
+            var row = Object.FindObjectsOfType<InventoryItemController>()
+                .First(r => r.gameObject.activeInHierarchy && (r.ActorModel == model || r.WeaponModel == model));
+            row.gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+            launch.Host.Frames(10);
+        }
+
+        static string AlertMessage() => Launch.Label("AlertPopupPanel/Message");
+
+        static void Press(Launch launch, string path, int frames = 30)
+        {
+            launch.Host.Press(path);
+            launch.Host.Frames(frames);
+        }
+
+        /// <summary>
+        /// The main page's hero button of the slot opens the equip panel; its first press meets the equip tutorial,
+        /// which the player skips (the skip presses the button again).
+        /// </summary>
+        static void OpenEquipPanel(Launch launch, int slot)
+        {
+            Press(launch, "MainPanel/Slots/Slot" + slot + "/CharacterButton", 60);
+            Assert.Equal("Popup/InventoryPopup/InventoryPopupPanel", launch.PagePath);
+            Press(launch, "InventoryPopupPanel/Popup/Tabs/CharacterTab");
+            if (launch.PopupOpen("AlertPopupPanel")) Press(launch, "AlertPopupPanel/Double/OkButton");
+        }
+
+        [Fact]
+        public void TheMainPagesHeroButtonOpensTheEquipPanelWhereAHeroAndAWeaponGoIntoTheSlotOrLeaveIt()
+        {
+            using (var launch = new Launch())
+            {
+                launch.LoginAsGuest(returning: true);
+                OpenEquipPanel(launch, 0);
+                Assert.Equal("Slot 1", Launch.Label("InventoryPopupPanel/Popup/Title"));
+
+                PressRow(launch, Actor("Finn"));
+                Assert.Equal("Equip", Launch.Label("Buttons/EquipButton/Label"));
+                Press(launch, "InventoryPopupPanel/Popup/Buttons/EquipButton", 60);
+                Assert.Equal("Finn", SlotHero(0));
+                Assert.Equal(long.Parse(Actor("Finn").InventoryKey), SavedIdx(0, "CharactorIdx"));
+
+                Press(launch, "InventoryPopupPanel/Popup/Tabs/WeaponTab");
+                PressRow(launch, Weapon("Spear"));
+                Press(launch, "InventoryPopupPanel/Popup/Buttons/EquipButton", 60);
+                Assert.Equal("Spear", SlotWeapon(0));
+
+                // The slot's own weapon again: the button unequips it.
+                PressRow(launch, Weapon("Spear"));
+                Assert.Equal("Unequip", Launch.Label("Buttons/EquipButton/Label"));
+                Press(launch, "InventoryPopupPanel/Popup/Buttons/EquipButton", 60);
+                Assert.Null(SlotWeapon(0));
+                Assert.Equal(-1, SavedIdx(0, "WeaponIdx"));
+
+                Press(launch, "TopBar/MainButton", 60);
+                Assert.Equal("Lv.1Finn", Launch.Label("MainPanel/Slots/Slot0/HeroName"));
+            }
+        }
+
+        [Fact]
+        public void TheTeamPageFocusesASlotEquipsIntoItAndAutoTeamRefillsTheTeam()
+        {
+            using (var launch = new Launch())
+            {
+                launch.LoginAsGuest(returning: true);
+                Press(launch, "BottomBar/Hidable/TeamSettingButton", 60);
+                Assert.Equal("Page/Inventory/InventoryPanel", launch.PagePath);
+                Assert.Equal("Lv.1Cole", Launch.Label("InventoryPanel/Page/Actor/ActorName"));
+
+                Press(launch, "InventoryPanel/Page/Team/Slot3");
+                if (launch.PopupOpen("AlertPopupPanel")) Press(launch, "AlertPopupPanel/Double/OkButton");
+                PressRow(launch, Actor("Cole"));
+                Press(launch, "InventoryPanel/Page/Buttons/EquipButton", 60);
+                Assert.Equal("Cole", SlotHero(2));
+
+                Press(launch, "InventoryPanel/Page/Team/TeamMatchButton", 60);
+                Assert.Equal("Cole", SlotHero(0));
+                Assert.Equal("Short Sword", SlotWeapon(0));
+            }
+        }
+
+        [Fact]
+        public void SellingRefusesAnItemInTheTeamAndSellsAFreeOneForRubies()
+        {
+            using (var launch = new Launch())
+            {
+                launch.LoginAsGuest(returning: true, ruby: 5);
+                OpenEquipPanel(launch, 2);
+                Press(launch, "InventoryPopupPanel/Popup/Tabs/WeaponTab");
+
+                Press(launch, "InventoryPopupPanel/Popup/Buttons/SellButton");
+                Assert.Equal("An item in your team cannot be sold.", AlertMessage());
+                Press(launch, "AlertPopupPanel/Single/OkButton");
+
+                Press(launch, "InventoryPopupPanel/Popup/Buttons/EquipButton", 60);
+                Assert.Null(SlotWeapon(2));
+                var dagger = Weapon("Dagger");
+                PressRow(launch, dagger);
+                Press(launch, "InventoryPopupPanel/Popup/Buttons/SellButton");
+                Assert.Equal("Sell Dagger for " + dagger.Price + " rubies?", AlertMessage());
+                Press(launch, "AlertPopupPanel/Double/OkButton", 60);
+
+                Assert.Equal(5 + dagger.Price, OfflineManager.Instance.Ruby);
+                Assert.Equal(2, Inventory.Weapons.Count);
+                Assert.DoesNotContain(Inventory.Weapons, w => w.InventoryKey == dagger.InventoryKey);
+                Assert.Equal("2/20", Launch.Label("InventoryPopupPanel/Popup/MaxSize"));
+            }
+        }
+
+        [Fact]
+        public void TrainingLevelsTheHeroUpAndShowsTheUpgradePopup()
+        {
+            using (var launch = new Launch())
+            {
+                launch.LoginAsGuest(returning: true, ruby: 1000);
+                OpenEquipPanel(launch, 0);
+                Press(launch, "InventoryPopupPanel/Popup/Buttons/TrainButton");
+                Assert.Equal("Cole", Launch.Label("TrainPopupPanel/Name"));
+                Assert.Equal("x 200", Launch.Label("TrainPopupPanel/Price"));
+
+                Press(launch, "TrainPopupPanel/OkButton", 60);
+                Assert.True(launch.PopupOpen("GotchaPopupPanel"), launch.Host.Show());
+                Assert.Equal("Lv.2 Cole", Launch.Label("GotchaPopupPanel/ItemName"));
+                Assert.Equal(2, Actor("Cole").Level);
+                Assert.Equal(800, OfflineManager.Instance.Ruby);
+            }
+        }
+
+        [Fact]
+        public void TrainingRefusesWithoutRubiesAndAtTheHighestLevel()
+        {
+            using (var launch = new Launch())
+            {
+                launch.LoginAsGuest(returning: true, ruby: 100);
+                OpenEquipPanel(launch, 0);
+                Press(launch, "InventoryPopupPanel/Popup/Buttons/TrainButton");
+                Press(launch, "TrainPopupPanel/OkButton", 60);
+                Assert.Equal("You need more rubies. Go to the shop?", AlertMessage());
+                Assert.Equal(1, Actor("Cole").Level);
+                Press(launch, "AlertPopupPanel/Double/CancelButton");
+
+                OfflineManager.Instance.Ruby = 100000;
+                OfflineManager.Instance.Crystal = 100000;
+                for (int i = 0; i < 40 && !launch.PopupOpen("AlertPopupPanel"); i++)
+                {
+                    Press(launch, "InventoryPopupPanel/Popup/Buttons/TrainButton");
+                    if (launch.PopupOpen("TrainPopupPanel")) Press(launch, "TrainPopupPanel/OkButton", 60);
+                    if (launch.PopupOpen("GotchaPopupPanel")) Press(launch, "GotchaPopupPanel/OKButton");
+                }
+                Assert.Equal("This item is already at its highest level.", AlertMessage());
+                Assert.True(Actor("Cole").isMaxLevel);
+            }
+        }
+
+        [Fact]
+        public void OptionChangeRollsNewSkillsForCrystalsAndRefusesWithoutThem()
+        {
+            using (var launch = new Launch())
+            {
+                launch.LoginAsGuest(returning: true);
+                OpenEquipPanel(launch, 0);
+                Press(launch, "InventoryPopupPanel/Popup/Buttons/ChangeOptionButton");
+                Assert.Equal("Step", Launch.Label("OpChangePopupPanel/OpInfoOnly/Name"));
+                Press(launch, "OpChangePopupPanel/OkButton", 60);
+                Assert.Equal("You need more crystals. Go to the shop?", AlertMessage());
+                Press(launch, "AlertPopupPanel/Double/CancelButton");
+
+                OfflineManager.Instance.Crystal = 10;
+                int price = (int)Inventory.OptionChangePrice;
+                Press(launch, "InventoryPopupPanel/Popup/Buttons/ChangeOptionButton");
+                Press(launch, "OpChangePopupPanel/OkButton", 60);
+                Assert.True(launch.PopupOpen("GotchaPopupPanel"), launch.Host.Show());
+                Assert.Equal(10 - price, OfflineManager.Instance.Crystal);
+                Assert.Single(Actor("Cole").OptionList);
+            }
+        }
+
+        /// <summary>The forge's select button of the target, then the row of the model and the picker's select button.</summary>
+        static void PickForForge(Launch launch, int target, ModelBase model)
+        {
+            Press(launch, "ReinforceComposePanel/Page/SelectButton" + target, 60);
+            Assert.True(launch.PopupOpen("SelectInvenPopupPanel"), launch.Host.Show());
+            PressRow(launch, model);
+            Press(launch, "SelectInvenPopupPanel/Popup/Buttons/SelectButton");
+        }
+
+        [Fact]
+        public void ReinforceTakesAFreeMaterialAndShowsItsOutcome()
+        {
+            using (var launch = new Launch())
+            {
+                launch.LoginAsGuest(returning: true, ruby: 10000);
+                OpenEquipPanel(launch, 1);
+                Press(launch, "InventoryPopupPanel/Popup/Buttons/EquipButton", 60);
+                Assert.Null(SlotHero(1));
+
+                Press(launch, "BottomBar/Hidable/ReinforceButton", 60);
+                Assert.Equal("Page/ReinforceCompose/ReinforceComposePanel", launch.PagePath);
+                Press(launch, "ReinforceComposePanel/Page/ProcButton");
+                Assert.Equal("Choose the item and its material first.", AlertMessage());
+                Press(launch, "AlertPopupPanel/Single/OkButton");
+
+                var finn = Actor("Finn");
+                var dara = Actor("Dara");
+                PickForForge(launch, 1, finn);
+                Assert.Equal("Lv.1 Finn", Launch.Label("ReinforceComposePanel/Page/Selected1/Name"));
+
+                // The material may not be in the team.
+                PickForForge(launch, 2, Actor("Cole"));
+                Assert.Equal("An item in your team cannot be used.", AlertMessage());
+                Press(launch, "AlertPopupPanel/Single/OkButton");
+                Press(launch, "SelectInvenPopupPanel/Popup/Buttons/CloseButton");
+
+                PickForForge(launch, 2, dara);
+                Press(launch, "ReinforceComposePanel/Page/ProcButton");
+                Assert.StartsWith("Reinforce for ", AlertMessage());
+                int rubies = OfflineManager.Instance.Ruby;
+                Press(launch, "AlertPopupPanel/Double/OkButton", 60);
+
+                Assert.True(launch.PopupOpen("GotchaPopupPanel"), launch.Host.Show());
+                Assert.DoesNotContain(Inventory.Actors, a => a.InventoryKey == dara.InventoryKey);
+                Assert.True(OfflineManager.Instance.Ruby < rubies);
+                Assert.InRange(Actor("Finn").ReinforceVal, 0, 1);
+            }
+        }
+
+        [Fact]
+        public void ComposeRefusesAnItemInTheTeamAndOneBelowTheHighestLevel()
+        {
+            using (var launch = new Launch())
+            {
+                launch.LoginAsGuest(returning: true);
+                OpenEquipPanel(launch, 2);
+                Press(launch, "InventoryPopupPanel/Popup/Buttons/EquipButton", 60);
+
+                Press(launch, "BottomBar/Hidable/ReinforceButton", 60);
+                Press(launch, "ReinforceComposePanel/Page/Tabs/Tab2");
+                Assert.Equal("Compose", Launch.Label("ReinforceComposePanel/Page/ProcButton/Label"));
+
+                PickForForge(launch, 1, Actor("Cole"));
+                Assert.Equal("An item in your team cannot be used.", AlertMessage());
+                Press(launch, "AlertPopupPanel/Single/OkButton");
+
+                PressRow(launch, Actor("Finn"));
+                Press(launch, "SelectInvenPopupPanel/Popup/Buttons/SelectButton");
+                Assert.Equal("The item must be at its highest level.", AlertMessage());
+            }
+        }
+
+        [Fact]
+        public void TheGuidebookShowsEachTabWithItsCountsAndAPortraitOpensItsInfo()
+        {
+            using (var launch = new Launch())
+            {
+                launch.LoginAsGuest(returning: true);
+                Press(launch, "TopBar/Hidables/GuideBookButton", 60);
+                Assert.True(launch.PopupOpen("GuidebookPopupPanel"), launch.Host.Show());
+                var guidebook = ModelManager.Instance.GuidebookStorage;
+                Assert.Equal(guidebook.getActerCollectCount() + "/" + guidebook.ActorCount, Launch.Label("GuidebookPopupPanel/Popup/Count"));
+
+                Press(launch, "GuidebookPopupPanel/Popup/Tabs/TabB");
+                Assert.Equal(guidebook.getWeaponCollectCount() + "/" + guidebook.WeaponCount, Launch.Label("GuidebookPopupPanel/Popup/Count"));
+
+                Press(launch, "GuidebookPopupPanel/Popup/Tabs/TabC");
+                Assert.Equal("Twin Blades", Launch.Label("PartyPanel/List/Rows/GuidebookPartyItem(Clone)/PartyName"));
+
+                Press(launch, "GuidebookPopupPanel/Popup/Tabs/TabA");
+                Press(launch, "ActorWeaponPanel/List/Rows/GuidebookItem(Clone)/Portrait1", 60);
+                Assert.True(launch.PopupOpen("GotchaPopupPanel"), launch.Host.Show());
+                Press(launch, "GotchaPopupPanel/OKButton");
+
+                Press(launch, "GuidebookPopupPanel/Popup/CloseButton");
+                Assert.False(launch.PopupOpen("GuidebookPopupPanel"));
+
+                launch.OpenReadyPopup();
+                Press(launch, "ReadyPopupPanel/GuideBook/GuideBookButton", 60);
+                Assert.True(launch.PopupOpen("GuidebookPopupPanel"), launch.Host.Show());
+                Assert.True(launch.Active("GuidebookPopupPanel/Popup/PartyPanel"));
+            }
+        }
+
+        /// <summary>The main page's ranking rows with the player id each holds.</summary>
+        static (MainRankingItemController row, string uid)[] RankingRows()
+        {
+            var uid = typeof(MainRankingItemController).GetField("UID", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            return Object.FindObjectsOfType<MainRankingItemController>().Where(r => r.gameObject.activeInHierarchy)
+                .Select(r => (r, (string)uid.GetValue(r))).ToArray();
+        }
+
+        [Fact]
+        public void ARankingRowOpensThatPlayersTeamFromTheServer()
+        {
+            using (var launch = new Launch())
+            {
+                // The other player: its save swaps its first two slots and logs in again, which sends its team.
+                launch.LoginAsGuest(returning: true);
+                Press(launch, "MainPanel/Slots/SwapButton0", 60);
+                launch.Relaunch();
+                launch.WaitForPage("Page/Login/LoginPanel");
+                launch.Host.Press("LoginPanel/GuestButton");
+                Assert.True(launch.Host.FramesUntil(() => launch.PagePath == "Page/Main/MainPanel", 300));
+                launch.Host.Frames(30);
+                string other = RankingRows().Single().uid;
+
+                // This player: a new save folder on the same server.
+                launch.Host.Quit();
+                Directory.Delete(launch.Data, true);
+                launch.Relaunch();
+                launch.LoginAsGuest(returning: true);
+
+                RankingRows().First(r => r.uid == other).row.gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("UserInformation"), 120), launch.Host.Show());
+                launch.Host.Frames(10);
+
+                Assert.Equal("Player Info", Launch.Label("UserInformation/Popup/Title"));
+                Assert.Equal("Dara", Launch.Label("UserInformation/Popup/Slot0/ActorName"));
+                Assert.Equal("Cole", Launch.Label("UserInformation/Popup/Slot1/ActorName"));
+                Assert.Equal("Cole", SlotHero(0));
+                Press(launch, "UserInformation/Popup/CloseButton");
+                Assert.False(launch.PopupOpen("UserInformation"));
+            }
+        }
+    }
+}
