@@ -182,7 +182,9 @@ namespace Tests
                 Press(launch, "TrainPopupPanel/OkButton", 60);
                 Assert.Equal("You need more rubies. Go to the shop?", AlertMessage());
                 Assert.Equal(1, Actor("Cole").Level);
-                Press(launch, "AlertPopupPanel/Double/CancelButton");
+                Press(launch, "AlertPopupPanel/Double/OkButton", 60);
+                Assert.True(launch.PopupOpen("ShopPopupPanel"), launch.Host.Show());
+                Press(launch, "ShopPopupPanel/CloseButton");
 
                 OfflineManager.Instance.Ruby = 100000;
                 OfflineManager.Instance.Crystal = 100000;
