@@ -305,6 +305,13 @@ namespace Tests
                 var guidebook = ModelManager.Instance.GuidebookStorage;
                 Assert.Equal(guidebook.getActerCollectCount() + "/" + guidebook.ActorCount, Launch.Label("GuidebookPopupPanel/Popup/Count"));
 
+                // The sorter's choice orders the portraits.
+                GameHost.Find("ActorWeaponPanel/Sorter").GetComponent<UIPopupList2>().selectedId = 1;
+                launch.Host.Frames(10);
+                Assert.Equal("Name", Launch.Label("ActorWeaponPanel/Sorter/Selected"));
+                var names = guidebook.heroIds.Select(id => TextManager.Instance["Hero." + id + ".Name"]).ToList();
+                Assert.Equal(names.OrderBy(n => n, StringComparer.CurrentCulture), names);
+
                 Press(launch, "GuidebookPopupPanel/Popup/Tabs/TabB");
                 Assert.Equal(guidebook.getWeaponCollectCount() + "/" + guidebook.WeaponCount, Launch.Label("GuidebookPopupPanel/Popup/Count"));
 
