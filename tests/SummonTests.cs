@@ -28,14 +28,28 @@ namespace Tests
         /// </summary>
         static void OpenShopPageFromTheGuide(Launch launch)
         {
+            // The guide waits until no tutorial runs: the main page's steps are taken as played.
+            var record = ModelManager.Instance.SettingStorage.UserRecord;
+            record.Tutorial_Main1 = record.Tutorial_Main2 = record.Tutorial_Main_Gotcha = record.Tutorial_Main_Quest = record.Tutorial_Main_Buildup = 1;
+            TutorialManager.Instance.NewSkipPhase();
             FxRPlayerPrefs.SetInt("PackageShopOpenCheckCount", 2);
             launch.OpenReadyPopup();
             launch.StartRun();
             Assert.True(launch.Host.FramesUntil(() => launch.Active("GameOverItem/Root/NoButton"), 6000), launch.Host.Show());
             launch.Host.Press("GameOverItem/Root/NoButton");
-            Assert.True(launch.Host.FramesUntil(() => launch.Active("ResultStatPanel/Buttons/CloseButton"), 1200), launch.Host.Show());
+            Assert.True(launch.Host.FramesUntil(() => launch.PagePath == "Page/Result/ResultStatPanel", 600), launch.Host.Show());
+            launch.Host.Frames(400);
             launch.Host.Press("ResultStatPanel/Buttons/CloseButton");
-            Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("SummonInfoPopPanel"), 600), launch.Host.Show());
+            // The main page's entry queue shows its notices one after the other; the guide comes last.
+            for (int i = 0; i < 5 && !launch.PopupOpen("SummonInfoPopPanel"); i++)
+            {
+                launch.Host.FramesUntil(() => GUIController.Instance.PopupAmount > 0, 300);
+                if (launch.PopupOpen("NoticePopupPanel")) launch.Host.Press("NoticePopupPanel/CloseButton");
+                else if (launch.Active("AlertPopupPanel/Double/CancelButton")) launch.Host.Press("AlertPopupPanel/Double/CancelButton");
+                else if (launch.Active("AlertPopupPanel/Single/OkButton")) launch.Host.Press("AlertPopupPanel/Single/OkButton");
+                launch.Host.Frames(10);
+            }
+            Assert.True(launch.PopupOpen("SummonInfoPopPanel"), launch.Host.Show());
             launch.Host.Press("SummonInfoPopPanel/GoButton");
             launch.WaitForPage(ShopPage);
         }
@@ -139,6 +153,53 @@ namespace Tests
                 launch.Host.Press("GotchaPanel/Draws/LowGotchaButton");
                 Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("AlertPopupPanel"), 30), launch.Host.Show());
                 Assert.Equal(TextManager.Instance["Tutorial.Quit.Title"], Launch.Label("AlertPopupPanel/Title"));
+            }
+        }
+
+        [Fact]
+        public void ACountDrawFromTheSummonGuideRevealsEveryPortraitAndTakesTheRubies()
+        {
+            using (var launch = new Launch())
+            {
+                launch.LoginAsGuest(returning: true, ruby: 5000);
+                PassShopTutorial();
+                OpenShopPageFromTheGuide(launch);
+                int ruby = OfflineManager.Instance.Ruby;
+                int actors = Inventory.Actors.Count;
+                Assert.Equal(actors + "/" + Inventory.MaxActor, Launch.Label("GotchaNewPanel/Inventory/Characters"));
+
+                launch.Host.Press("GotchaNewPanel/Low/CharacterButton");
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("GotchaBuyPopupPanel"), 30), launch.Host.Show());
+                Assert.Equal("4500", Launch.Label("GotchaBuyPopupPanel/Rows/BuyButton2/Price"));
+                Random.InitState(3);
+                launch.Host.Press("GotchaBuyPopupPanel/Rows/BuyButton2");
+                Confirm(launch);
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("GotchaResultPopupPanel"), 60), launch.Host.Show());
+                Assert.False(launch.PopupOpen("GotchaBuyPopupPanel"));
+                Assert.True(launch.Host.FramesUntil(() => Launch.Label("GotchaResultPopupPanel/SummonCount") != "", 300), launch.Host.Show());
+
+                Assert.Equal(ruby - 4500, OfflineManager.Instance.Ruby);
+                Assert.Equal(actors + 5, Inventory.Actors.Count);
+                Assert.Equal(string.Format(TextManager.Instance["Gotcha.StableLabels.Gotcha.SummonResult"], 5), Launch.Label("GotchaResultPopupPanel/SummonCount"));
+                Assert.True(launch.Active("GotchaResultPopupPanel/List/Portrait4"));
+                Assert.False(launch.Active("GotchaResultPopupPanel/List/Portrait5"));
+                Assert.True(launch.Active("GotchaResultPopupPanel/List/Portrait0/SelectedRing"));
+                Assert.Equal((actors + 5) + "/" + Inventory.MaxActor, Launch.Label("GotchaNewPanel/Inventory/Characters"));
+
+                // A portrait focuses its hero: the ring moves and the info shows that hero.
+                var drawn = Telreto.FxR.Api.ApiManager.Instance.Cache["UpdateGotchaList"] as System.Collections.ArrayList;
+                var third = Inventory.GetActorByKey((drawn[3] as System.Collections.Hashtable)["InventoryIdx"].ToString());
+                launch.Host.Press("GotchaResultPopupPanel/List/Portrait3");
+                launch.Host.Frames(5);
+                Assert.True(launch.Active("GotchaResultPopupPanel/List/Portrait3/SelectedRing"));
+                Assert.False(launch.Active("GotchaResultPopupPanel/List/Portrait0/SelectedRing"));
+                Assert.Equal(TextManager.Instance["Hero." + third.Id + ".Name"], Launch.Label("GotchaResultPopupPanel/InfoActor/Name"));
+                Assert.Equal(third.Rank, Launch.Label("GotchaResultPopupPanel/Ribbon/RankName"));
+
+                launch.Host.Press("GotchaResultPopupPanel/CloseButton");
+                launch.Host.Frames(5);
+                Assert.Equal(0, GUIController.Instance.PopupAmount);
+                Assert.Equal(string.Format(TextManager.Instance["Gotcha.StableLabels.Gotcha.MileageGotcha"], 5, 100), Launch.Label("GotchaNewPanel/Mileage/Label"));
             }
         }
     }
