@@ -128,7 +128,7 @@ namespace Tests
 
                 Assert.Equal(10 - price, OfflineManager.Instance.Crystal);
                 Assert.Equal("59:59", Launch.Label("GotchaPanel/RefreshTime"));
-                Assert.Equal(3, ModelManager.Instance.GotchaStorage.GoldGotchaModelList.Count);
+                Assert.Equal(4, ModelManager.Instance.GotchaStorage.GoldGotchaModelList.Count);
                 Assert.All(ModelManager.Instance.GotchaStorage.GoldGotchaModelList, m => Assert.True(m.DrawAble));
             }
         }
@@ -200,6 +200,164 @@ namespace Tests
                 launch.Host.Frames(5);
                 Assert.Equal(0, GUIController.Instance.PopupAmount);
                 Assert.Equal(string.Format(TextManager.Instance["Gotcha.StableLabels.Gotcha.MileageGotcha"], 5, 100), Launch.Label("GotchaNewPanel/Mileage/Label"));
+            }
+        }
+
+        [Fact]
+        public void DrawsThatCannotBePaidLeadToTheirShops()
+        {
+            using (var launch = new Launch())
+            {
+                launch.LoginAsGuest(returning: true, ruby: 500);
+                PassShopTutorial();
+                OpenBoardPage(launch);
+                int items = Inventory.Actors.Count + Inventory.Weapons.Count;
+
+                // No silver stone: the summon-stone shop opens.
+                launch.Host.Press("GotchaPanel/Draws/MidGotchaButton");
+                Confirm(launch);
+                Assert.Equal(TextManager.Instance["Error.NotEnoughErrorPopupSummonStone.Title"], Launch.Label("AlertPopupPanel/Title"));
+                Confirm(launch);
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("SmShopPopupPanel"), 60), launch.Host.Show());
+                Assert.False(launch.PopupOpen("TouchBlocker"));
+                GUIController.Instance.CloseEntityAllPopups();
+                launch.Host.Frames(5);
+
+                // 500 rubies for a 1000-ruby summon: the ruby shop opens.
+                OpenShopPageFromTheGuide(launch);
+                int ruby = OfflineManager.Instance.Ruby;
+                launch.Host.Press("GotchaNewPanel/Low/WeaponButton");
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("GotchaBuyPopupPanel"), 30), launch.Host.Show());
+                launch.Host.Press("GotchaBuyPopupPanel/Rows/BuyButton1");
+                Confirm(launch);
+                Assert.Equal(TextManager.Instance["Error.NotEnoughErrorPopupRuby.Title"], Launch.Label("AlertPopupPanel/Title"));
+                Confirm(launch);
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("ShopPopupPanel"), 120), launch.Host.Show());
+                Assert.False(launch.PopupOpen("GotchaResultPopupPanel"));
+                Assert.Equal(items, Inventory.Actors.Count + Inventory.Weapons.Count);
+                Assert.Equal(ruby, OfflineManager.Instance.Ruby);
+            }
+        }
+
+        [Fact]
+        public void ACountDrawIntoAFullInventoryOffersMoreSlots()
+        {
+            using (var launch = new Launch())
+            {
+                launch.LoginAsGuest(returning: true, ruby: 18000);
+                PassShopTutorial();
+                OpenShopPageFromTheGuide(launch);
+                int ruby = OfflineManager.Instance.Ruby;
+                Random.InitState(7);
+                for (int draw = 0; draw < 2; draw++)
+                {
+                    launch.Host.Press("GotchaNewPanel/Low/CharacterButton");
+                    Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("GotchaBuyPopupPanel"), 30), launch.Host.Show());
+                    launch.Host.Press("GotchaBuyPopupPanel/Rows/BuyButton3");
+                    Confirm(launch);
+                    if (draw == 0)
+                    {
+                        Assert.True(launch.Host.FramesUntil(() => Launch.Label("GotchaResultPopupPanel/SummonCount") != "", 300), launch.Host.Show());
+                        launch.Host.Press("GotchaResultPopupPanel/CloseButton");
+                        launch.Host.Frames(5);
+                    }
+                }
+                Assert.Equal(13, Inventory.Actors.Count);
+                Assert.Equal(TextManager.Instance["Error.InventoryFullErrorPopup.Title"], Launch.Label("AlertPopupPanel/Title"));
+                Confirm(launch);
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("InvenAddPopupPanel"), 120), launch.Host.Show());
+                Assert.Equal(ruby - 9000, OfflineManager.Instance.Ruby);
+            }
+        }
+
+        [Fact]
+        public void TheItemPopupShowsABoardItemAndSellsOrRedrawsADrawnOne()
+        {
+            using (var launch = new Launch())
+            {
+                launch.LoginAsGuest(returning: true);
+                PassShopTutorial();
+                FxRPlayerPrefs.SetInt("SummonStone_Ruby", 2);
+                OpenBoardPage(launch);
+
+                // A board platform: the INFO popup of what it holds.
+                var platform = GameHost.Find("GotchaPanel/Boards/SilverBoard/GotchaPlatform(Clone)");
+                launch.Host.Press("GotchaPanel/Boards/SilverBoard/GotchaPlatform(Clone)");
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("GotchaPopupPanel"), 30), launch.Host.Show());
+                Assert.Equal(TextManager.Instance["Gotcha.GotchaTitle.Info"], Launch.Label("GotchaPopupPanel/Title"));
+                Assert.Equal("A", Launch.Label("GotchaPopupPanel/Ribbon/RankName"));
+                Assert.False(launch.Active("GotchaPopupPanel/ResultButtons"));
+                launch.Host.Press("GotchaPopupPanel/OKButton");
+                launch.Host.Frames(5);
+                Assert.False(launch.PopupOpen("GotchaPopupPanel"));
+
+                // A drawn item sold from its result: the rubies it fetches, the inventory without it.
+                Random.InitState(2);
+                int items = Inventory.Actors.Count + Inventory.Weapons.Count;
+                launch.Host.Press("GotchaPanel/Draws/LowGotchaButton");
+                Confirm(launch);
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("GotchaPopupPanel"), 600), launch.Host.Show());
+                launch.Host.Frames(5);
+                Assert.Equal(items + 1, Inventory.Actors.Count + Inventory.Weapons.Count);
+                launch.Host.Press("GotchaPopupPanel/ResultButtons/SellButton");
+                Confirm(launch);
+                launch.Host.Frames(10);
+                Assert.False(launch.PopupOpen("GotchaPopupPanel"));
+                Assert.Equal(items, Inventory.Actors.Count + Inventory.Weapons.Count);
+                Assert.True(OfflineManager.Instance.Ruby > 0);
+
+                // Again: the same draw is offered once more; Home goes to the main page.
+                launch.Host.Press("GotchaPanel/Draws/LowGotchaButton");
+                Confirm(launch);
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("GotchaPopupPanel"), 600), launch.Host.Show());
+                launch.Host.Frames(5);
+                launch.Host.Press("GotchaPopupPanel/ResultButtons/ReGotchaButton");
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("AlertPopupPanel"), 30), launch.Host.Show());
+                Assert.Equal(string.Format(TextManager.Instance["Gotcha.SummonStoneAlert.Contents"], TextManager.Instance["Gotcha.StableLabels.Gotcha.SummonStone_Ruby"]), Launch.Label("AlertPopupPanel/Message"));
+                launch.Host.Press("AlertPopupPanel/Double/CancelButton");
+                launch.Host.Frames(5);
+                Assert.Equal(0, FxRPlayerPrefs.GetInt("SummonStone_Ruby"));
+            }
+        }
+
+        [Fact]
+        public void FullMileageOpensTheMileageSummonWhichGivesAnSRankHero()
+        {
+            using (var launch = new Launch())
+            {
+                launch.LoginAsGuest(returning: true, ruby: 1000);
+                PassShopTutorial();
+                OpenShopPageFromTheGuide(launch);
+
+                // Short of the maximum, the mileage summon is refused.
+                launch.Host.Press("GotchaNewPanel/MileageGotchaButton");
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("SpecialGotchaPopupPanel"), 30), launch.Host.Show());
+                launch.Host.Press("SpecialGotchaPopupPanel/WinGotchaButton");
+                Confirm(launch);
+                Assert.Equal(TextManager.Instance["Error.NotEnougMileagePopup.Title"], Launch.Label("AlertPopupPanel/Title"));
+                Confirm(launch);
+                GUIController.Instance.CloseEntityAllPopups();
+                launch.Host.Frames(5);
+
+                // The summon that fills the mileage: closing its result opens the mileage summon.
+                FxRPlayerPrefs.SetInt("GotchaMileage", 99);
+                launch.Host.Press("GotchaNewPanel/Low/CharacterButton");
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("GotchaBuyPopupPanel"), 30), launch.Host.Show());
+                launch.Host.Press("GotchaBuyPopupPanel/Rows/BuyButton1");
+                Confirm(launch);
+                Assert.True(launch.Host.FramesUntil(() => Launch.Label("GotchaResultPopupPanel/SummonCount") != "", 300), launch.Host.Show());
+                Assert.True(launch.Active("GotchaNewPanel/MileageGotchaButton/Badge"));
+                Assert.Equal("1", Launch.Label("GotchaNewPanel/MileageGotchaButton/Badge/Label"));
+                launch.Host.Press("GotchaResultPopupPanel/CloseButton");
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("SpecialGotchaPopupPanel"), 30), launch.Host.Show());
+                int actors = Inventory.Actors.Count;
+                launch.Host.Press("SpecialGotchaPopupPanel/WinGotchaButton");
+                Confirm(launch);
+                Assert.True(launch.Host.FramesUntil(() => Launch.Label("GotchaResultPopupPanel/SummonCount") != "", 300), launch.Host.Show());
+                Assert.False(launch.PopupOpen("SpecialGotchaPopupPanel"));
+                Assert.Equal(actors + 1, Inventory.Actors.Count);
+                Assert.Equal("S", Launch.Label("GotchaResultPopupPanel/Ribbon/RankName"));
+                Assert.Equal(0, ModelManager.Instance.GotchaStorage.GotchaMileage);
             }
         }
     }

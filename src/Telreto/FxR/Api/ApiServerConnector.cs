@@ -45,8 +45,9 @@ namespace Telreto.FxR.Api
 
         /// <summary>
         /// Entries per board of a new gotcha table: gold holds S items, silver A, bronze B and C.
+        /// Four, the platforms a board's highlight runs over (GotchaBoardController wraps it by 4).
         /// </summary>
-        private const int GOTCHA_BOARD_SIZE = 3;
+        private const int GOTCHA_BOARD_SIZE = 4;
 
         private static readonly string[] GotchaGrades = { GotchaStorage.GoldKey, GotchaStorage.SilverKey, GotchaStorage.BronzeKey };
         private static readonly string[][] GotchaGradeRanks = { new[] { "S" }, new[] { "A" }, new[] { "B", "C" } };
