@@ -360,5 +360,55 @@ namespace Tests
                 Assert.Equal(0, ModelManager.Instance.GotchaStorage.GotchaMileage);
             }
         }
+
+        [Fact]
+        public void TheFirstShopVisitsTutorialGivesOneFreeSummon()
+        {
+            using (var launch = new Launch())
+            {
+                launch.LoginAsGuest(returning: true);
+                OpenShopPageFromTheGuide(launch);
+                Assert.Equal(TutorialManager.PhaseType.SHOP, TutorialManager.Instance.currenPhaseType);
+                int ruby = OfflineManager.Instance.Ruby;
+                int actors = Inventory.Actors.Count;
+
+                launch.Host.Press("GotchaNewPanel/High/CharacterButton");
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("GotchaBuyPopupPanel"), 30), launch.Host.Show());
+                launch.Host.Frames(20);
+                launch.Host.Press("GotchaBuyPopupPanel/Rows/BuyButton1");
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("AlertPopupPanel"), 30), launch.Host.Show());
+                Assert.Equal(TextManager.Instance["Gotcha.SummonStoneAlert2.Contents"], Launch.Label("AlertPopupPanel/Message"));
+                Confirm(launch);
+                Assert.True(launch.Host.FramesUntil(() => Launch.Label("GotchaResultPopupPanel/SummonCount") != "", 300), launch.Host.Show());
+
+                Assert.Equal(actors + 1, Inventory.Actors.Count);
+                Assert.Equal(ruby, OfflineManager.Instance.Ruby);
+                Assert.Equal(0, OfflineManager.Instance.Crystal);
+                Assert.Equal(1, ModelManager.Instance.SettingStorage.UserRecord.Tutorial_Gotcha);
+            }
+        }
+
+        [Fact]
+        public void ThePagesOtherButtonsOpenTheStoneShopInventorySlotsAndCoupon()
+        {
+            using (var launch = new Launch())
+            {
+                launch.LoginAsGuest(returning: true);
+                PassShopTutorial();
+                ModelManager.Instance.SettingStorage.showCoupon = true;
+                OpenBoardPage(launch);
+                foreach (var (button, popup) in new[] {
+                    ("GotchaPanel/StoneBuyButton", "SmShopPopupPanel"),
+                    ("GotchaPanel/Stones/LowStoneBuyButton", "SmShopPopupPanel"),
+                    ("GotchaPanel/Inventory/CharactersButton", "InvenAddPopupPanel"),
+                    ("GotchaPanel/CouponButton", "CouponPopupPanel") })
+                {
+                    launch.Host.Press(button);
+                    Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen(popup), 60), button + "\n" + launch.Host.Show());
+                    GUIController.Instance.CloseEntityAllPopups();
+                    launch.Host.Frames(5);
+                }
+            }
+        }
     }
 }
