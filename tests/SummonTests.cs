@@ -200,6 +200,11 @@ namespace Tests
                 launch.Host.Frames(5);
                 Assert.Equal(0, GUIController.Instance.PopupAmount);
                 Assert.Equal(string.Format(TextManager.Instance["Gotcha.StableLabels.Gotcha.MileageGotcha"], 5, 100), Launch.Label("GotchaNewPanel/Mileage/Label"));
+
+                // The team page lists the summoned heroes.
+                launch.Host.Press("BottomBar/Hidable/TeamSettingButton");
+                launch.WaitForPage("Page/Inventory/InventoryPanel");
+                Assert.Contains(Object.FindObjectsOfType<InventoryItemController>(), r => r.gameObject.activeInHierarchy && r.ActorModel == third);
             }
         }
 
@@ -277,7 +282,7 @@ namespace Tests
             {
                 launch.LoginAsGuest(returning: true);
                 PassShopTutorial();
-                FxRPlayerPrefs.SetInt("SummonStone_Ruby", 2);
+                FxRPlayerPrefs.SetInt("SummonStone_Ruby", 3);
                 OpenBoardPage(launch);
 
                 // A board platform: the INFO popup of what it holds.
@@ -306,7 +311,7 @@ namespace Tests
                 Assert.Equal(items, Inventory.Actors.Count + Inventory.Weapons.Count);
                 Assert.True(OfflineManager.Instance.Ruby > 0);
 
-                // Again: the same draw is offered once more; Home goes to the main page.
+                // Again: the same draw once more; Home goes to the main page.
                 launch.Host.Press("GotchaPanel/Draws/LowGotchaButton");
                 Confirm(launch);
                 Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("GotchaPopupPanel"), 600), launch.Host.Show());
@@ -314,9 +319,12 @@ namespace Tests
                 launch.Host.Press("GotchaPopupPanel/ResultButtons/ReGotchaButton");
                 Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("AlertPopupPanel"), 30), launch.Host.Show());
                 Assert.Equal(string.Format(TextManager.Instance["Gotcha.SummonStoneAlert.Contents"], TextManager.Instance["Gotcha.StableLabels.Gotcha.SummonStone_Ruby"]), Launch.Label("AlertPopupPanel/Message"));
-                launch.Host.Press("AlertPopupPanel/Double/CancelButton");
+                Confirm(launch);
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("GotchaPopupPanel"), 600), launch.Host.Show());
                 launch.Host.Frames(5);
                 Assert.Equal(0, FxRPlayerPrefs.GetInt("SummonStone_Ruby"));
+                launch.Host.Press("GotchaPopupPanel/ResultButtons/MainButton");
+                launch.WaitForPage("Page/Main/MainPanel");
             }
         }
 
