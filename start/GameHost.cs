@@ -121,8 +121,19 @@ namespace Start
         }
 
         /// <summary>
+        /// The app sent to the background for the given seconds and brought back, as the device does it:
+        /// OnApplicationPause(true), the time passing (no frames run), then OnApplicationPause(false).
+        /// </summary>
+        public void Background(double seconds)
+        {
+            Player.Pause(true);
+            System.Threading.Thread.Sleep(TimeSpan.FromSeconds(seconds));
+            Player.Pause(false);
+        }
+
+        /// <summary>
         /// The screen as text: the active pages and popups, and the text of every active label (shown with its
-        /// parent's name), in tree order.
+        /// parent's name) and the name of every on/off switch or tab sprite, in tree order.
         /// </summary>
         public string Show()
         {
@@ -149,6 +160,9 @@ namespace Start
             if (easy != null && easy.enabled) text = easy.Text;
             var input = t.GetComponent<UIInput2>();
             if (input != null && input.enabled) text = input.text;
+            var sprite = t.GetComponent<UISprite>();
+            if (sprite != null && sprite.enabled && (sprite.spriteName.EndsWith("_on") || sprite.spriteName.EndsWith("_off")))
+                text = sprite.spriteName;
             string name = t.parent != null ? t.parent.name + "/" + t.name : t.name;
             if (!string.IsNullOrEmpty(text)) sb.AppendLine(new string(' ', depth * 2) + name + ": " + text.Replace("\n", "\\n"));
             foreach (Transform child in t) ShowTree(child, gui, depth, sb);

@@ -51,6 +51,7 @@ namespace Start
             Add<HellModeController>(Obj("HellModeController"));
             Add<QuestController>(Obj("QuestController"));
             Add<RunStatController>(Obj("RunStatController"));
+            Add<BackbuttonManager>(Obj("BackbuttonManager"));
 
             var mainCamera = Obj("Main Camera");
             mainCamera.tag = "MainCamera";

@@ -13,6 +13,7 @@ namespace Start
     ///   type PATH TEXT        set the text of the input at PATH
     ///   touch X Y [PHASE]     a touch at screen point (X, Y) in the next frame (PHASE: Began, Stationary ...)
     ///   key NAME              a key pressed in the next frame (UpArrow, Space, Escape ...)
+    ///   background SECONDS    the app in the background for SECONDS, then back (OnApplicationPause true, false)
     ///   show                  print the active panels and popups and every active label's text
     ///   quit                  end the run
     /// A PATH with spaces is written in double quotes; it may be the end of an object's path.
@@ -82,6 +83,9 @@ namespace Start
                     break;
                 case "key":
                     host.Key((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
+                    break;
+                case "background":
+                    host.Background(double.Parse(words[1], CultureInfo.InvariantCulture));
                     break;
                 case "show":
                     Console.Write(host.Show());
