@@ -20,10 +20,14 @@ namespace Tests
         public readonly GameServer Server;
         public GameHost Host { get; private set; }
 
-        public Launch(string data = null)
+        readonly bool ownServer;
+
+        /// <summary>A launch on its own server, or on another launch's server (another device of the same players).</summary>
+        public Launch(string data = null, GameServer server = null)
         {
             Data = data ?? Path.Combine(Path.GetTempPath(), "game-test-" + Path.GetRandomFileName());
-            Server = GameServer.Start();
+            ownServer = server == null;
+            Server = server ?? GameServer.Start();
             Relaunch();
         }
 
@@ -99,7 +103,7 @@ namespace Tests
             int errors = Debug.ErrorCount;
             string lastError = Debug.LastError;
             Host?.Quit();
-            Server.Stop();
+            if (ownServer) Server.Stop();
             if (Directory.Exists(Data)) Directory.Delete(Data, true);
             Assert.True(errors == 0, lastError);
         }

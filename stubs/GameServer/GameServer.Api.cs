@@ -192,6 +192,8 @@ public sealed partial class GameServer
         Account me = Identify(req);
         string nickName = (Str(req["NickName"]) ?? "").Trim();
         if (nickName.Length == 0) return Failure(INVALID_VALUE);
+        // A name another account holds is refused as a word that may not be used.
+        if (accounts.Values.Any(a => a != me && a.NickName == nickName)) return Failure(WRONG_WORD_USING);
         me.NickName = nickName;
         return Ok(new JsonObject { ["NickName"] = nickName });
     }
