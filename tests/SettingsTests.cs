@@ -313,6 +313,10 @@ namespace Tests
                     LogInAgain(second);
                     Assert.Equal("Lv.1Dara", Launch.Label("MainPanel/Slots/Slot0/HeroName"));
                     Assert.Equal("500", Launch.Label("TopBar/RubyButton/Label"));
+
+                    OpenSettings(second);
+                    Restore(second, code);
+                    Assert.Equal("This backup has already been restored.", AlertMessage);
                 }
             }
             finally
