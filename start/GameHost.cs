@@ -161,8 +161,8 @@ namespace Start
             var input = t.GetComponent<UIInput2>();
             if (input != null && input.enabled) text = input.text;
             var sprite = t.GetComponent<UISprite>();
-            if (sprite != null && sprite.enabled && (sprite.spriteName.EndsWith("_on") || sprite.spriteName.EndsWith("_off")))
-                text = sprite.spriteName;
+            string spriteName = sprite != null && sprite.enabled ? sprite.spriteName ?? "" : "";
+            if (spriteName.EndsWith("_on") || spriteName.EndsWith("_off")) text = spriteName;
             string name = t.parent != null ? t.parent.name + "/" + t.name : t.name;
             if (!string.IsNullOrEmpty(text)) sb.AppendLine(new string(' ', depth * 2) + name + ": " + text.Replace("\n", "\\n"));
             foreach (Transform child in t) ShowTree(child, gui, depth, sb);
