@@ -52,16 +52,17 @@ namespace Tests
 
         /// <summary>
         /// Logs in as a guest; a first run opens the opening page. With returning, the first run's tutorial is
-        /// taken as played and the game is started again, so the login reaches the main page; a notice that
-        /// queues on entry is closed.
+        /// taken as played (and the out-game tutorials too, unless tutorials) and the game is started again, so
+        /// the login reaches the main page; a notice that queues on entry is closed.
         /// </summary>
-        public void LoginAsGuest(bool returning, int ruby = 0, int bestStage = 0)
+        public void LoginAsGuest(bool returning, int ruby = 0, int bestStage = 0, bool tutorials = false)
         {
             WaitForPage("Page/Login/LoginPanel");
             Host.Press("LoginPanel/GuestButton");
             Assert.True(Host.FramesUntil(() => PagePath == "Page/Opening/OpeningPanel", 300), Host.Show());
             if (!returning) return;
             Telreto.FxR.ModelManager.Instance.SettingStorage.UserRecord.Tutorial_IngameNormal = 1;
+            if (!tutorials) Telreto.FxR.ModelManager.Instance.SettingStorage.UserRecord.SetAllTutorialComplete();
             OfflineManager.Instance.Ruby = ruby;
             Telreto.FxR.ModelManager.Instance.SettingStorage.UserRecord.BestStage = bestStage;
             Relaunch();
