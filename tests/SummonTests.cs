@@ -125,7 +125,10 @@ namespace Tests
             using (var launch = new Launch())
             {
                 launch.LoginAsGuest(returning: true);
-                OpenBoardPage(launch);
+                ModelManager.Instance.SettingStorage.UserRecord.Tutorial_Gotcha = 0;
+                launch.Host.Press("BottomBar/Hidable/GotchaButton");
+                Assert.True(launch.Host.FramesUntil(() => launch.PagePath == BoardPage, 300), launch.Host.Show());
+                launch.Host.Frames(10);
                 Assert.Equal(TutorialManager.PhaseType.SHOP, TutorialManager.Instance.currenPhaseType);
                 Assert.Equal(TextManager.Instance["Ingame.Revivaltutorial"], Launch.Label("GotchaPanel/Refresh2Button/Price"));
 

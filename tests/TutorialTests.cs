@@ -149,6 +149,60 @@ namespace Tests
         }
 
         [Fact]
+        public void TheSummonButtonEndsTheSummonStepAndTheSummonBoardStartsTheShopTutorial()
+        {
+            using (var launch = new Launch())
+            {
+                ToMainPage(launch, () => { MainTutorialsDone(); Record.NormalPlayCount = 2; });
+                launch.Host.Press("BottomBar/Hidable/GotchaButton");
+                Assert.True(launch.Host.FramesUntil(() => launch.PagePath == "Page/Gotcha/GotchaPanel", 300), launch.Host.Show());
+                launch.Host.Frames(10);
+
+                Assert.Equal(TutorialManager.PhaseType.SHOP, Phase);
+                Assert.Equal(1, Record.Tutorial_Main_Gotcha);
+                Assert.Equal("This is the summon board: heroes and weapons wait on its boards.", Tooltip("CharacterTooltip"));
+                launch.Host.Press("CharacterTooltip/Blocker");
+                launch.Host.Frames(5);
+                Assert.Equal("Refresh the board once for free.", Tooltip("ArrowTooltip"));
+                Assert.Equal("OnRefresh2ButtonPressed", GameHost.Find("GotchaPanel/Refresh2Button").GetComponent<UIButtonMessage>().functionName);
+            }
+        }
+
+        [Fact]
+        public void TheSummonShopsTutorialLeadsThroughAFreeHeroSummonToItsResult()
+        {
+            using (var launch = new Launch())
+            {
+                ToMainPage(launch, MainTutorialsDone);
+                int heroes = ModelManager.Instance.InventoryStorage.Actors.Count;
+                GUIController.Instance.OpenEntityPopup("Popup/SummonInfoPopup/SummonInfoPopPanel");
+                launch.Host.Frames(5);
+                launch.Host.Press("SummonInfoPopPanel/GoButton");
+                Assert.True(launch.Host.FramesUntil(() => launch.PagePath == "Page/Gotcha/GotchaNewPanel", 300), launch.Host.Show());
+                launch.Host.Frames(10);
+
+                Assert.Equal(TutorialManager.PhaseType.SHOP, Phase);
+                Assert.Equal("This is the summon shop: call new heroes and weapons here.", Tooltip("CharacterTooltip"));
+                launch.Host.Press("CharacterTooltip/Blocker");
+                launch.Host.Frames(5);
+                Assert.Equal("Tap the gold hero summon: your first one is free.", Tooltip("ArrowTooltip"));
+
+                launch.Host.Press("GotchaNewPanel/High/CharacterButton");
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("GotchaBuyPopupPanel") && Tooltip("ArrowTooltip") == "Tap here to summon one hero.", 60), launch.Host.Show());
+                launch.Host.Press("GotchaBuyPopupPanel/Rows/BuyButton1");
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("AlertPopupPanel"), 60), launch.Host.Show());
+                launch.Host.Press("AlertPopupPanel/Single/OkButton");
+
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("GotchaResultPopupPanel") && launch.PopupOpen("CharacterTooltip"), 300), launch.Host.Show());
+                Assert.Equal("Here is your new hero!", Tooltip("CharacterTooltip"));
+                Assert.Equal(heroes + 1, ModelManager.Instance.InventoryStorage.Actors.Count);
+                Assert.True(launch.Host.FramesUntil(() => Phase == TutorialManager.PhaseType.NONE, 150), launch.Host.Show());
+                Assert.False(launch.PopupOpen("CharacterTooltip"));
+                Assert.Equal(1, Record.Tutorial_Gotcha);
+            }
+        }
+
+        [Fact]
         public void ABlockedButtonAsksToQuitTheTutorialCancelGoesOnAndOkSkipsItAndPressesTheButton()
         {
             using (var launch = new Launch())
