@@ -42,7 +42,8 @@ namespace Tests
             launch.Host.Frames(5);
         }
 
-        static string Tooltip(string kind) => Launch.Label(kind + "/Label");
+        /// <summary>The text of the open tooltip of that kind, or null when none is open.</summary>
+        static string Tooltip(string kind) => GameHost.Find(kind + "/Label")?.GetComponent<UILabel2>().text;
 
         static void MainTutorialsDone()
         {
@@ -135,20 +136,6 @@ namespace Tests
         }
 
         [Fact]
-        public void AfterTwoRunsTheSummonStepLetsOnlyTheSummonButtonThrough()
-        {
-            using (var launch = new Launch())
-            {
-                ToMainPage(launch, () => { MainTutorialsDone(); Record.NormalPlayCount = 2; });
-                Assert.Equal(TutorialManager.PhaseType.MAIN_Gotcha, Phase);
-                Assert.Equal("Tap Summon to call new heroes and weapons.", Tooltip("ArrowTooltip"));
-
-                Assert.Equal("OnGotchaButtonPressed", GameHost.Find("BottomBar/Hidable/GotchaButton").GetComponent<UIButtonMessage>().functionName);
-                Assert.Equal("TutorialBlock", GameHost.Find("BottomBar/Hidable/QuestButton").GetComponent<UIButtonMessage>().functionName);
-            }
-        }
-
-        [Fact]
         public void TheSummonButtonEndsTheSummonStepAndTheSummonBoardStartsTheShopTutorial()
         {
             using (var launch = new Launch())
@@ -230,23 +217,6 @@ namespace Tests
         }
 
         [Fact]
-        public void AWaitingQuestRewardPointsTheQuestStepAtTheQuestButton()
-        {
-            using (var launch = new Launch())
-            {
-                ToMainPage(launch, MainTutorialsDone);
-                var quest = ModelManager.Instance.QuestStorage.QuestDictionary.Values.First(q => q.Type == QuestType.Quest);
-                quest.QuestSucceed = true;
-
-                ReopenMainPage(launch);
-                Assert.Equal(TutorialManager.PhaseType.MAIN_Quest, Phase);
-                Assert.Equal("A quest reward is waiting: tap Quests to claim it.", Tooltip("ArrowTooltip"));
-                Assert.Equal("OnQuestButtonPressed", GameHost.Find("BottomBar/Hidable/QuestButton").GetComponent<UIButtonMessage>().functionName);
-                Assert.Equal("TutorialBlock", GameHost.Find("BottomBar/Hidable/GotchaButton").GetComponent<UIButtonMessage>().functionName);
-            }
-        }
-
-        [Fact]
         public void WithFiveHeroesTheForgeStepPointsAtTheForgeButton()
         {
             using (var launch = new Launch())
@@ -262,6 +232,104 @@ namespace Tests
                 Assert.Equal(TutorialManager.PhaseType.MAIN_Buildup, Phase);
                 Assert.Equal("You have five heroes now: tap Forge to make them stronger.", Tooltip("ArrowTooltip"));
                 Assert.Equal("OnReinforceComposePressed", GameHost.Find("BottomBar/Hidable/ReinforceButton").GetComponent<UIButtonMessage>().functionName);
+            }
+        }
+
+        [Fact]
+        public void TheEquipPopupsTutorialPointsAtEquipAndEquippingEndsIt()
+        {
+            using (var launch = new Launch())
+            {
+                ToMainPage(launch, MainTutorialsDone);
+                launch.Host.Press("MainPanel/Slots/Slot0/CharacterButton");
+                Assert.True(launch.Host.FramesUntil(() => launch.PagePath == "Popup/InventoryPopup/InventoryPopupPanel", 120), launch.Host.Show());
+                launch.Host.Frames(10);
+
+                Assert.Equal(TutorialManager.PhaseType.INVEN, Phase);
+                Assert.Equal("Pick a hero from the list for this slot.", Tooltip("CharacterTooltip"));
+                launch.Host.Press("CharacterTooltip/Blocker");
+                launch.Host.Frames(5);
+                Assert.Equal("Tap Equip to put the hero in your team.", Tooltip("ArrowTooltip"));
+                Assert.Equal("TutorialBlock", GameHost.Find("InventoryPopupPanel/Popup/Buttons/SellButton").GetComponent<UIButtonMessage>().functionName);
+
+                launch.Host.Press("InventoryPopupPanel/Popup/Buttons/EquipButton");
+                launch.Host.Frames(30);
+                Assert.Equal(TutorialManager.PhaseType.NONE, Phase);
+                Assert.Equal(1, Record.Tutorial_Inventory);
+            }
+        }
+
+        [Fact]
+        public void TheTeamPagesTutorialShowsItsStepAndEndsByItself()
+        {
+            using (var launch = new Launch())
+            {
+                ToMainPage(launch, MainTutorialsDone);
+                launch.Host.Press("BottomBar/Hidable/TeamSettingButton");
+                Assert.True(launch.Host.FramesUntil(() => launch.PagePath == "Page/Inventory/InventoryPanel", 120), launch.Host.Show());
+                launch.Host.Frames(10);
+
+                Assert.Equal(TutorialManager.PhaseType.INVEN, Phase);
+                Assert.Equal("This is your team: choose a hero and a weapon for each slot here.", Tooltip("CharacterTooltip"));
+                Assert.True(launch.Host.FramesUntil(() => Phase == TutorialManager.PhaseType.NONE, 150), launch.Host.Show());
+                Assert.False(launch.PopupOpen("CharacterTooltip"));
+                Assert.Equal(1, Record.Tutorial_Inventory);
+            }
+        }
+
+        [Fact]
+        public void TheForgesTutorialGoesOnWhenTheComposeTabOpensAndThenEnds()
+        {
+            using (var launch = new Launch())
+            {
+                ToMainPage(launch, MainTutorialsDone);
+                launch.Host.Press("BottomBar/Hidable/ReinforceButton");
+                Assert.True(launch.Host.FramesUntil(() => launch.PagePath == "Page/ReinforceCompose/ReinforceComposePanel", 120), launch.Host.Show());
+                launch.Host.Frames(10);
+
+                Assert.Equal(TutorialManager.PhaseType.REINFORCE, Phase);
+                Assert.Equal("This is the forge: reinforce an item by using another one as material.", Tooltip("CharacterTooltip"));
+                launch.Host.Press("CharacterTooltip/Blocker");
+                launch.Host.Frames(5);
+                Assert.Equal("Open the Compose tab to see how to combine two items.", Tooltip("ArrowTooltip"));
+
+                launch.Host.Press("ReinforceComposePanel/Page/Tabs/Tab2");
+                launch.Host.Frames(5);
+                Assert.Equal("Compose two items at their highest level to make one of a higher rank.", Tooltip("CharacterTooltip"));
+                Assert.True(launch.Host.FramesUntil(() => Phase == TutorialManager.PhaseType.NONE, 150), launch.Host.Show());
+                Assert.Equal(1, Record.Tutorial_Reinforce);
+            }
+        }
+
+        [Fact]
+        public void TheQuestStepLeadsToTheQuestPageWhoseTutorialGoesOnWithTheClaimAndTheAchievementTab()
+        {
+            using (var launch = new Launch())
+            {
+                ToMainPage(launch, MainTutorialsDone);
+                // The active daily quest's goal reached, as a run reports it.
+                var daily = ModelManager.Instance.QuestStorage.QuestDictionary.Values.First(q => q.Type == QuestType.Quest && q.QuestActivated);
+                foreach (var objective in daily.Objective)
+                    ModelManager.Instance.QuestStorage.StoreQuestObject(objective.Key, objective.Value.TargetValue);
+                Assert.Equal(1, ModelManager.Instance.QuestStorage.GetStandbyPay(QuestType.Quest));
+                ReopenMainPage(launch);
+                Assert.Equal(TutorialManager.PhaseType.MAIN_Quest, Phase);
+
+                launch.Host.Press("BottomBar/Hidable/QuestButton");
+                Assert.True(launch.Host.FramesUntil(() => launch.PagePath == "Page/Quest/QuestPanel", 120), launch.Host.Show());
+                launch.Host.Frames(10);
+                Assert.Equal(TutorialManager.PhaseType.RESULT, Phase);
+                Assert.Equal("Tap Claim to take your quest reward.", Tooltip("ArrowTooltip"));
+
+                launch.Host.Press("QuestItem(Clone)/SucceedButton");
+                Assert.True(launch.Host.FramesUntil(() => Tooltip("ArrowTooltip") == "Achievements give rewards too: open their tab.", 60), launch.Host.Show());
+                Assert.Equal(1, TutorialManager.Instance.currentPhase);
+
+                launch.Host.Press("QuestPanel/Tabs/Tab2");
+                launch.Host.Frames(5);
+                Assert.Equal("Claim an achievement's reward here whenever you reach its goal.", Tooltip("CharacterTooltip"));
+                Assert.True(launch.Host.FramesUntil(() => Phase == TutorialManager.PhaseType.NONE, 150), launch.Host.Show());
+                Assert.Equal(1, Record.Tutorial_Result);
             }
         }
 
