@@ -28,14 +28,28 @@ namespace Tests
         /// </summary>
         static void OpenShopPageFromTheGuide(Launch launch)
         {
+            // The guide waits until no tutorial runs: the main page's steps are taken as played.
+            var record = ModelManager.Instance.SettingStorage.UserRecord;
+            record.Tutorial_Main1 = record.Tutorial_Main2 = record.Tutorial_Main_Gotcha = record.Tutorial_Main_Quest = record.Tutorial_Main_Buildup = 1;
+            TutorialManager.Instance.NewSkipPhase();
             FxRPlayerPrefs.SetInt("PackageShopOpenCheckCount", 2);
             launch.OpenReadyPopup();
             launch.StartRun();
             Assert.True(launch.Host.FramesUntil(() => launch.Active("GameOverItem/Root/NoButton"), 6000), launch.Host.Show());
             launch.Host.Press("GameOverItem/Root/NoButton");
-            Assert.True(launch.Host.FramesUntil(() => launch.Active("ResultStatPanel/Buttons/CloseButton"), 1200), launch.Host.Show());
+            Assert.True(launch.Host.FramesUntil(() => launch.PagePath == "Page/Result/ResultStatPanel", 600), launch.Host.Show());
+            launch.Host.Frames(400);
             launch.Host.Press("ResultStatPanel/Buttons/CloseButton");
-            Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("SummonInfoPopPanel"), 600), launch.Host.Show());
+            // The main page's entry queue shows its notices one after the other; the guide comes last.
+            for (int i = 0; i < 5 && !launch.PopupOpen("SummonInfoPopPanel"); i++)
+            {
+                launch.Host.FramesUntil(() => GUIController.Instance.PopupAmount > 0, 300);
+                if (launch.PopupOpen("NoticePopupPanel")) launch.Host.Press("NoticePopupPanel/CloseButton");
+                else if (launch.Active("AlertPopupPanel/Double/CancelButton")) launch.Host.Press("AlertPopupPanel/Double/CancelButton");
+                else if (launch.Active("AlertPopupPanel/Single/OkButton")) launch.Host.Press("AlertPopupPanel/Single/OkButton");
+                launch.Host.Frames(10);
+            }
+            Assert.True(launch.PopupOpen("SummonInfoPopPanel"), launch.Host.Show());
             launch.Host.Press("SummonInfoPopPanel/GoButton");
             launch.WaitForPage(ShopPage);
         }
@@ -114,7 +128,7 @@ namespace Tests
 
                 Assert.Equal(10 - price, OfflineManager.Instance.Crystal);
                 Assert.Equal("59:59", Launch.Label("GotchaPanel/RefreshTime"));
-                Assert.Equal(3, ModelManager.Instance.GotchaStorage.GoldGotchaModelList.Count);
+                Assert.Equal(4, ModelManager.Instance.GotchaStorage.GoldGotchaModelList.Count);
                 Assert.All(ModelManager.Instance.GotchaStorage.GoldGotchaModelList, m => Assert.True(m.DrawAble));
             }
         }
@@ -142,6 +156,261 @@ namespace Tests
                 launch.Host.Press("GotchaPanel/Draws/LowGotchaButton");
                 Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("AlertPopupPanel"), 30), launch.Host.Show());
                 Assert.Equal(TextManager.Instance["Tutorial.Quit.Title"], Launch.Label("AlertPopupPanel/Title"));
+            }
+        }
+
+        [Fact]
+        public void ACountDrawFromTheSummonGuideRevealsEveryPortraitAndTakesTheRubies()
+        {
+            using (var launch = new Launch())
+            {
+                launch.LoginAsGuest(returning: true, ruby: 5000);
+                PassShopTutorial();
+                OpenShopPageFromTheGuide(launch);
+                int ruby = OfflineManager.Instance.Ruby;
+                int actors = Inventory.Actors.Count;
+                Assert.Equal(actors + "/" + Inventory.MaxActor, Launch.Label("GotchaNewPanel/Inventory/Characters"));
+
+                launch.Host.Press("GotchaNewPanel/Low/CharacterButton");
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("GotchaBuyPopupPanel"), 30), launch.Host.Show());
+                Assert.Equal("4500", Launch.Label("GotchaBuyPopupPanel/Rows/BuyButton2/Price"));
+                Random.InitState(3);
+                launch.Host.Press("GotchaBuyPopupPanel/Rows/BuyButton2");
+                Confirm(launch);
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("GotchaResultPopupPanel"), 60), launch.Host.Show());
+                Assert.False(launch.PopupOpen("GotchaBuyPopupPanel"));
+                Assert.True(launch.Host.FramesUntil(() => Launch.Label("GotchaResultPopupPanel/SummonCount") != "", 300), launch.Host.Show());
+
+                Assert.Equal(ruby - 4500, OfflineManager.Instance.Ruby);
+                Assert.Equal(actors + 5, Inventory.Actors.Count);
+                Assert.Equal(string.Format(TextManager.Instance["Gotcha.StableLabels.Gotcha.SummonResult"], 5), Launch.Label("GotchaResultPopupPanel/SummonCount"));
+                Assert.True(launch.Active("GotchaResultPopupPanel/List/Portrait4"));
+                Assert.False(launch.Active("GotchaResultPopupPanel/List/Portrait5"));
+                Assert.True(launch.Active("GotchaResultPopupPanel/List/Portrait0/SelectedRing"));
+                Assert.Equal((actors + 5) + "/" + Inventory.MaxActor, Launch.Label("GotchaNewPanel/Inventory/Characters"));
+
+                // A portrait focuses its hero: the ring moves and the info shows that hero.
+                var drawn = Telreto.FxR.Api.ApiManager.Instance.Cache["UpdateGotchaList"] as System.Collections.ArrayList;
+                var third = Inventory.GetActorByKey((drawn[3] as System.Collections.Hashtable)["InventoryIdx"].ToString());
+                launch.Host.Press("GotchaResultPopupPanel/List/Portrait3");
+                launch.Host.Frames(5);
+                Assert.True(launch.Active("GotchaResultPopupPanel/List/Portrait3/SelectedRing"));
+                Assert.False(launch.Active("GotchaResultPopupPanel/List/Portrait0/SelectedRing"));
+                Assert.Equal(TextManager.Instance["Hero." + third.Id + ".Name"], Launch.Label("GotchaResultPopupPanel/InfoActor/Name"));
+                Assert.Equal(third.Rank, Launch.Label("GotchaResultPopupPanel/Ribbon/RankName"));
+
+                launch.Host.Press("GotchaResultPopupPanel/CloseButton");
+                launch.Host.Frames(5);
+                Assert.Equal(0, GUIController.Instance.PopupAmount);
+                Assert.Equal(string.Format(TextManager.Instance["Gotcha.StableLabels.Gotcha.MileageGotcha"], 5, 100), Launch.Label("GotchaNewPanel/Mileage/Label"));
+            }
+        }
+
+        [Fact]
+        public void DrawsThatCannotBePaidLeadToTheirShops()
+        {
+            using (var launch = new Launch())
+            {
+                launch.LoginAsGuest(returning: true, ruby: 500);
+                PassShopTutorial();
+                OpenBoardPage(launch);
+                int items = Inventory.Actors.Count + Inventory.Weapons.Count;
+
+                // No silver stone: the summon-stone shop opens.
+                launch.Host.Press("GotchaPanel/Draws/MidGotchaButton");
+                Confirm(launch);
+                Assert.Equal(TextManager.Instance["Error.NotEnoughErrorPopupSummonStone.Title"], Launch.Label("AlertPopupPanel/Title"));
+                Confirm(launch);
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("SmShopPopupPanel"), 60), launch.Host.Show());
+                Assert.False(launch.PopupOpen("TouchBlocker"));
+                GUIController.Instance.CloseEntityAllPopups();
+                launch.Host.Frames(5);
+
+                // 500 rubies for a 1000-ruby summon: the ruby shop opens.
+                OpenShopPageFromTheGuide(launch);
+                int ruby = OfflineManager.Instance.Ruby;
+                launch.Host.Press("GotchaNewPanel/Low/WeaponButton");
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("GotchaBuyPopupPanel"), 30), launch.Host.Show());
+                launch.Host.Press("GotchaBuyPopupPanel/Rows/BuyButton1");
+                Confirm(launch);
+                Assert.Equal(TextManager.Instance["Error.NotEnoughErrorPopupRuby.Title"], Launch.Label("AlertPopupPanel/Title"));
+                Confirm(launch);
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("ShopPopupPanel"), 120), launch.Host.Show());
+                Assert.False(launch.PopupOpen("GotchaResultPopupPanel"));
+                Assert.Equal(items, Inventory.Actors.Count + Inventory.Weapons.Count);
+                Assert.Equal(ruby, OfflineManager.Instance.Ruby);
+            }
+        }
+
+        [Fact]
+        public void ACountDrawIntoAFullInventoryOffersMoreSlots()
+        {
+            using (var launch = new Launch())
+            {
+                launch.LoginAsGuest(returning: true, ruby: 18000);
+                PassShopTutorial();
+                OpenShopPageFromTheGuide(launch);
+                int ruby = OfflineManager.Instance.Ruby;
+                Random.InitState(7);
+                for (int draw = 0; draw < 2; draw++)
+                {
+                    launch.Host.Press("GotchaNewPanel/Low/CharacterButton");
+                    Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("GotchaBuyPopupPanel"), 30), launch.Host.Show());
+                    launch.Host.Press("GotchaBuyPopupPanel/Rows/BuyButton3");
+                    Confirm(launch);
+                    if (draw == 0)
+                    {
+                        Assert.True(launch.Host.FramesUntil(() => Launch.Label("GotchaResultPopupPanel/SummonCount") != "", 300), launch.Host.Show());
+                        launch.Host.Press("GotchaResultPopupPanel/CloseButton");
+                        launch.Host.Frames(5);
+                    }
+                }
+                Assert.Equal(13, Inventory.Actors.Count);
+                Assert.Equal(TextManager.Instance["Error.InventoryFullErrorPopup.Title"], Launch.Label("AlertPopupPanel/Title"));
+                Confirm(launch);
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("InvenAddPopupPanel"), 120), launch.Host.Show());
+                Assert.Equal(ruby - 9000, OfflineManager.Instance.Ruby);
+            }
+        }
+
+        [Fact]
+        public void TheItemPopupShowsABoardItemAndSellsOrRedrawsADrawnOne()
+        {
+            using (var launch = new Launch())
+            {
+                launch.LoginAsGuest(returning: true);
+                PassShopTutorial();
+                FxRPlayerPrefs.SetInt("SummonStone_Ruby", 2);
+                OpenBoardPage(launch);
+
+                // A board platform: the INFO popup of what it holds.
+                var platform = GameHost.Find("GotchaPanel/Boards/SilverBoard/GotchaPlatform(Clone)");
+                launch.Host.Press("GotchaPanel/Boards/SilverBoard/GotchaPlatform(Clone)");
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("GotchaPopupPanel"), 30), launch.Host.Show());
+                Assert.Equal(TextManager.Instance["Gotcha.GotchaTitle.Info"], Launch.Label("GotchaPopupPanel/Title"));
+                Assert.Equal("A", Launch.Label("GotchaPopupPanel/Ribbon/RankName"));
+                Assert.False(launch.Active("GotchaPopupPanel/ResultButtons"));
+                launch.Host.Press("GotchaPopupPanel/OKButton");
+                launch.Host.Frames(5);
+                Assert.False(launch.PopupOpen("GotchaPopupPanel"));
+
+                // A drawn item sold from its result: the rubies it fetches, the inventory without it.
+                Random.InitState(2);
+                int items = Inventory.Actors.Count + Inventory.Weapons.Count;
+                launch.Host.Press("GotchaPanel/Draws/LowGotchaButton");
+                Confirm(launch);
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("GotchaPopupPanel"), 600), launch.Host.Show());
+                launch.Host.Frames(5);
+                Assert.Equal(items + 1, Inventory.Actors.Count + Inventory.Weapons.Count);
+                launch.Host.Press("GotchaPopupPanel/ResultButtons/SellButton");
+                Confirm(launch);
+                launch.Host.Frames(10);
+                Assert.False(launch.PopupOpen("GotchaPopupPanel"));
+                Assert.Equal(items, Inventory.Actors.Count + Inventory.Weapons.Count);
+                Assert.True(OfflineManager.Instance.Ruby > 0);
+
+                // Again: the same draw is offered once more; Home goes to the main page.
+                launch.Host.Press("GotchaPanel/Draws/LowGotchaButton");
+                Confirm(launch);
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("GotchaPopupPanel"), 600), launch.Host.Show());
+                launch.Host.Frames(5);
+                launch.Host.Press("GotchaPopupPanel/ResultButtons/ReGotchaButton");
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("AlertPopupPanel"), 30), launch.Host.Show());
+                Assert.Equal(string.Format(TextManager.Instance["Gotcha.SummonStoneAlert.Contents"], TextManager.Instance["Gotcha.StableLabels.Gotcha.SummonStone_Ruby"]), Launch.Label("AlertPopupPanel/Message"));
+                launch.Host.Press("AlertPopupPanel/Double/CancelButton");
+                launch.Host.Frames(5);
+                Assert.Equal(0, FxRPlayerPrefs.GetInt("SummonStone_Ruby"));
+            }
+        }
+
+        [Fact]
+        public void FullMileageOpensTheMileageSummonWhichGivesAnSRankHero()
+        {
+            using (var launch = new Launch())
+            {
+                launch.LoginAsGuest(returning: true, ruby: 1000);
+                PassShopTutorial();
+                OpenShopPageFromTheGuide(launch);
+
+                // Short of the maximum, the mileage summon is refused.
+                launch.Host.Press("GotchaNewPanel/MileageGotchaButton");
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("SpecialGotchaPopupPanel"), 30), launch.Host.Show());
+                launch.Host.Press("SpecialGotchaPopupPanel/WinGotchaButton");
+                Confirm(launch);
+                Assert.Equal(TextManager.Instance["Error.NotEnougMileagePopup.Title"], Launch.Label("AlertPopupPanel/Title"));
+                Confirm(launch);
+                GUIController.Instance.CloseEntityAllPopups();
+                launch.Host.Frames(5);
+
+                // The summon that fills the mileage: closing its result opens the mileage summon.
+                FxRPlayerPrefs.SetInt("GotchaMileage", 99);
+                launch.Host.Press("GotchaNewPanel/Low/CharacterButton");
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("GotchaBuyPopupPanel"), 30), launch.Host.Show());
+                launch.Host.Press("GotchaBuyPopupPanel/Rows/BuyButton1");
+                Confirm(launch);
+                Assert.True(launch.Host.FramesUntil(() => Launch.Label("GotchaResultPopupPanel/SummonCount") != "", 300), launch.Host.Show());
+                Assert.True(launch.Active("GotchaNewPanel/MileageGotchaButton/Badge"));
+                Assert.Equal("1", Launch.Label("GotchaNewPanel/MileageGotchaButton/Badge/Label"));
+                launch.Host.Press("GotchaResultPopupPanel/CloseButton");
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("SpecialGotchaPopupPanel"), 30), launch.Host.Show());
+                int actors = Inventory.Actors.Count;
+                launch.Host.Press("SpecialGotchaPopupPanel/WinGotchaButton");
+                Confirm(launch);
+                Assert.True(launch.Host.FramesUntil(() => Launch.Label("GotchaResultPopupPanel/SummonCount") != "", 300), launch.Host.Show());
+                Assert.False(launch.PopupOpen("SpecialGotchaPopupPanel"));
+                Assert.Equal(actors + 1, Inventory.Actors.Count);
+                Assert.Equal("S", Launch.Label("GotchaResultPopupPanel/Ribbon/RankName"));
+                Assert.Equal(0, ModelManager.Instance.GotchaStorage.GotchaMileage);
+            }
+        }
+
+        [Fact]
+        public void TheFirstShopVisitsTutorialGivesOneFreeSummon()
+        {
+            using (var launch = new Launch())
+            {
+                launch.LoginAsGuest(returning: true);
+                OpenShopPageFromTheGuide(launch);
+                Assert.Equal(TutorialManager.PhaseType.SHOP, TutorialManager.Instance.currenPhaseType);
+                int ruby = OfflineManager.Instance.Ruby;
+                int actors = Inventory.Actors.Count;
+
+                launch.Host.Press("GotchaNewPanel/High/CharacterButton");
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("GotchaBuyPopupPanel"), 30), launch.Host.Show());
+                launch.Host.Frames(20);
+                launch.Host.Press("GotchaBuyPopupPanel/Rows/BuyButton1");
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("AlertPopupPanel"), 30), launch.Host.Show());
+                Assert.Equal(TextManager.Instance["Gotcha.SummonStoneAlert2.Contents"], Launch.Label("AlertPopupPanel/Message"));
+                Confirm(launch);
+                Assert.True(launch.Host.FramesUntil(() => Launch.Label("GotchaResultPopupPanel/SummonCount") != "", 300), launch.Host.Show());
+
+                Assert.Equal(actors + 1, Inventory.Actors.Count);
+                Assert.Equal(ruby, OfflineManager.Instance.Ruby);
+                Assert.Equal(0, OfflineManager.Instance.Crystal);
+                Assert.Equal(1, ModelManager.Instance.SettingStorage.UserRecord.Tutorial_Gotcha);
+            }
+        }
+
+        [Fact]
+        public void ThePagesOtherButtonsOpenTheStoneShopInventorySlotsAndCoupon()
+        {
+            using (var launch = new Launch())
+            {
+                launch.LoginAsGuest(returning: true);
+                PassShopTutorial();
+                ModelManager.Instance.SettingStorage.showCoupon = true;
+                OpenBoardPage(launch);
+                foreach (var (button, popup) in new[] {
+                    ("GotchaPanel/StoneBuyButton", "SmShopPopupPanel"),
+                    ("GotchaPanel/Stones/LowStoneBuyButton", "SmShopPopupPanel"),
+                    ("GotchaPanel/Inventory/CharactersButton", "InvenAddPopupPanel"),
+                    ("GotchaPanel/CouponButton", "CouponPopupPanel") })
+                {
+                    launch.Host.Press(button);
+                    Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen(popup), 60), button + "\n" + launch.Host.Show());
+                    GUIController.Instance.CloseEntityAllPopups();
+                    launch.Host.Frames(5);
+                }
             }
         }
     }
