@@ -51,7 +51,8 @@ namespace Tests
             }
             Assert.True(launch.PopupOpen("SummonInfoPopPanel"), launch.Host.Show());
             launch.Host.Press("SummonInfoPopPanel/GoButton");
-            launch.WaitForPage(ShopPage);
+            Assert.True(launch.Host.FramesUntil(() => launch.PagePath == ShopPage, 600), launch.Host.Show());
+            launch.Host.Frames(10);
         }
 
         /// <summary>The OK of the alert on top (the OK/Cancel kind, or the single OK).</summary>
@@ -370,6 +371,7 @@ namespace Tests
             using (var launch = new Launch())
             {
                 launch.LoginAsGuest(returning: true);
+                ModelManager.Instance.SettingStorage.UserRecord.Tutorial_Gotcha = 0;
                 OpenShopPageFromTheGuide(launch);
                 Assert.Equal(TutorialManager.PhaseType.SHOP, TutorialManager.Instance.currenPhaseType);
                 int ruby = OfflineManager.Instance.Ruby;
