@@ -51,7 +51,8 @@ namespace Tests
             }
             Assert.True(launch.PopupOpen("SummonInfoPopPanel"), launch.Host.Show());
             launch.Host.Press("SummonInfoPopPanel/GoButton");
-            launch.WaitForPage(ShopPage);
+            Assert.True(launch.Host.FramesUntil(() => launch.PagePath == ShopPage, 600), launch.Host.Show());
+            launch.Host.Frames(10);
         }
 
         /// <summary>The OK of the alert on top (the OK/Cancel kind, or the single OK).</summary>
@@ -139,7 +140,10 @@ namespace Tests
             using (var launch = new Launch())
             {
                 launch.LoginAsGuest(returning: true);
-                OpenBoardPage(launch);
+                ModelManager.Instance.SettingStorage.UserRecord.Tutorial_Gotcha = 0;
+                launch.Host.Press("BottomBar/Hidable/GotchaButton");
+                Assert.True(launch.Host.FramesUntil(() => launch.PagePath == BoardPage, 300), launch.Host.Show());
+                launch.Host.Frames(10);
                 Assert.Equal(TutorialManager.PhaseType.SHOP, TutorialManager.Instance.currenPhaseType);
                 Assert.Equal(TextManager.Instance["Ingame.Revivaltutorial"], Launch.Label("GotchaPanel/Refresh2Button/Price"));
 
@@ -375,6 +379,7 @@ namespace Tests
             using (var launch = new Launch())
             {
                 launch.LoginAsGuest(returning: true);
+                ModelManager.Instance.SettingStorage.UserRecord.Tutorial_Gotcha = 0;
                 OpenShopPageFromTheGuide(launch);
                 Assert.Equal(TutorialManager.PhaseType.SHOP, TutorialManager.Instance.currenPhaseType);
                 int ruby = OfflineManager.Instance.Ruby;
