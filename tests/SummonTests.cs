@@ -8,6 +8,10 @@ using Xunit;
 
 namespace Tests
 {
+    /// <summary>
+    /// The summon jobs: the board page from the bottom bar (board draws, refresh, the item popup), the summon shop
+    /// from the summon guide (count draws and their result), the mileage summon and the pages' other buttons.
+    /// </summary>
     public class SummonTests
     {
         const string BoardPage = "Page/Gotcha/GotchaPanel";
@@ -28,10 +32,6 @@ namespace Tests
         /// </summary>
         static void OpenShopPageFromTheGuide(Launch launch)
         {
-            // The guide waits until no tutorial runs: the main page's steps are taken as played.
-            var record = ModelManager.Instance.SettingStorage.UserRecord;
-            record.Tutorial_Main1 = record.Tutorial_Main2 = record.Tutorial_Main_Gotcha = record.Tutorial_Main_Quest = record.Tutorial_Main_Buildup = 1;
-            TutorialManager.Instance.NewSkipPhase();
             FxRPlayerPrefs.SetInt("PackageShopOpenCheckCount", 2);
             launch.OpenReadyPopup();
             launch.StartRun();
@@ -63,18 +63,12 @@ namespace Tests
             launch.Host.Frames(5);
         }
 
-        static void PassShopTutorial()
-        {
-            ModelManager.Instance.SettingStorage.UserRecord.Tutorial_Gotcha = 1;
-        }
-
         [Fact]
         public void ABoardDrawTakesAStoneAndShowsTheDrawnItemWhichStaysInTheSavedInventory()
         {
             using (var launch = new Launch())
             {
                 launch.LoginAsGuest(returning: true);
-                PassShopTutorial();
                 FxRPlayerPrefs.SetInt("SummonStone_Silver", 1);
                 OpenBoardPage(launch);
                 Assert.Equal("1", Launch.Label("GotchaPanel/Stones/MidStoneBuyButton/Count"));
@@ -114,7 +108,6 @@ namespace Tests
             using (var launch = new Launch())
             {
                 launch.LoginAsGuest(returning: true);
-                PassShopTutorial();
                 OfflineManager.Instance.Crystal = 10;
                 OpenBoardPage(launch);
                 int price = ModelManager.Instance.GotchaStorage.GotchaRefreshPrice;
@@ -166,7 +159,6 @@ namespace Tests
             using (var launch = new Launch())
             {
                 launch.LoginAsGuest(returning: true, ruby: 5000);
-                PassShopTutorial();
                 OpenShopPageFromTheGuide(launch);
                 int ruby = OfflineManager.Instance.Ruby;
                 int actors = Inventory.Actors.Count;
@@ -218,7 +210,6 @@ namespace Tests
             using (var launch = new Launch())
             {
                 launch.LoginAsGuest(returning: true, ruby: 500);
-                PassShopTutorial();
                 OpenBoardPage(launch);
                 int items = Inventory.Actors.Count + Inventory.Weapons.Count;
 
@@ -254,7 +245,6 @@ namespace Tests
             using (var launch = new Launch())
             {
                 launch.LoginAsGuest(returning: true, ruby: 18000);
-                PassShopTutorial();
                 OpenShopPageFromTheGuide(launch);
                 int ruby = OfflineManager.Instance.Ruby;
                 Random.InitState(7);
@@ -285,7 +275,6 @@ namespace Tests
             using (var launch = new Launch())
             {
                 launch.LoginAsGuest(returning: true);
-                PassShopTutorial();
                 FxRPlayerPrefs.SetInt("SummonStone_Ruby", 3);
                 OpenBoardPage(launch);
 
@@ -338,7 +327,6 @@ namespace Tests
             using (var launch = new Launch())
             {
                 launch.LoginAsGuest(returning: true, ruby: 1000);
-                PassShopTutorial();
                 OpenShopPageFromTheGuide(launch);
 
                 // Short of the maximum, the mileage summon is refused.
@@ -407,7 +395,6 @@ namespace Tests
             using (var launch = new Launch())
             {
                 launch.LoginAsGuest(returning: true);
-                PassShopTutorial();
                 ModelManager.Instance.SettingStorage.showCoupon = true;
                 OpenBoardPage(launch);
                 foreach (var (button, popup) in new[] {
