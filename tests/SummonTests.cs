@@ -1,4 +1,5 @@
 using System.Linq;
+using AndroidPlugins;
 using Start;
 using Telreto.FxR;
 using Telreto.FxR.GUI;
@@ -124,6 +125,32 @@ namespace Tests
                 Assert.Equal("59:59", Launch.Label("GotchaPanel/RefreshTime"));
                 Assert.Equal(4, ModelManager.Instance.GotchaStorage.GoldGotchaModelList.Count);
                 Assert.All(ModelManager.Instance.GotchaStorage.GoldGotchaModelList, m => Assert.True(m.DrawAble));
+            }
+        }
+
+        [Fact]
+        public void ACashRefreshRenewsTheBoardsOnlyWhenTheBillingPays()
+        {
+            using (var launch = new Launch())
+            {
+                launch.LoginAsGuest(returning: true);
+                OpenBoardPage(launch);
+                Assert.False(launch.Active("GotchaPanel/Refresh2Button"));
+                launch.Host.Frames(300);
+
+                launch.Host.Press("GotchaPanel/RefreshButton");
+                Confirm(launch);
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("AlertPopupPanel"), 60), launch.Host.Show());
+                Assert.NotEqual("59:59", Launch.Label("GotchaPanel/RefreshTime"));
+                GUIController.Instance.CloseEntityAllPopups();
+                launch.Host.Frames(5);
+
+                launch.Host.Press("GotchaPanel/RefreshButton");
+                UnionBillingManager.PayNextPurchase = true;
+                Confirm(launch);
+                launch.Host.Frames(30);
+                Assert.Equal("59:59", Launch.Label("GotchaPanel/RefreshTime"));
+                Assert.Equal(0, OfflineManager.Instance.Crystal);
             }
         }
 
