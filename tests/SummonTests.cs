@@ -1,4 +1,5 @@
 using System.Linq;
+using AndroidPlugins;
 using Start;
 using Telreto.FxR;
 using Telreto.FxR.GUI;
@@ -8,6 +9,10 @@ using Xunit;
 
 namespace Tests
 {
+    /// <summary>
+    /// The summon jobs: the board page from the bottom bar (board draws, refresh, the item popup), the summon shop
+    /// from the summon guide (count draws and their result), the mileage summon and the pages' other buttons.
+    /// </summary>
     public class SummonTests
     {
         const string BoardPage = "Page/Gotcha/GotchaPanel";
@@ -28,10 +33,6 @@ namespace Tests
         /// </summary>
         static void OpenShopPageFromTheGuide(Launch launch)
         {
-            // The guide waits until no tutorial runs: the main page's steps are taken as played.
-            var record = ModelManager.Instance.SettingStorage.UserRecord;
-            record.Tutorial_Main1 = record.Tutorial_Main2 = record.Tutorial_Main_Gotcha = record.Tutorial_Main_Quest = record.Tutorial_Main_Buildup = 1;
-            TutorialManager.Instance.NewSkipPhase();
             FxRPlayerPrefs.SetInt("PackageShopOpenCheckCount", 2);
             launch.OpenReadyPopup();
             launch.StartRun();
@@ -63,18 +64,12 @@ namespace Tests
             launch.Host.Frames(5);
         }
 
-        static void PassShopTutorial()
-        {
-            ModelManager.Instance.SettingStorage.UserRecord.Tutorial_Gotcha = 1;
-        }
-
         [Fact]
         public void ABoardDrawTakesAStoneAndShowsTheDrawnItemWhichStaysInTheSavedInventory()
         {
             using (var launch = new Launch())
             {
                 launch.LoginAsGuest(returning: true);
-                PassShopTutorial();
                 FxRPlayerPrefs.SetInt("SummonStone_Silver", 1);
                 OpenBoardPage(launch);
                 Assert.Equal("1", Launch.Label("GotchaPanel/Stones/MidStoneBuyButton/Count"));
@@ -114,7 +109,6 @@ namespace Tests
             using (var launch = new Launch())
             {
                 launch.LoginAsGuest(returning: true);
-                PassShopTutorial();
                 OfflineManager.Instance.Crystal = 10;
                 OpenBoardPage(launch);
                 int price = ModelManager.Instance.GotchaStorage.GotchaRefreshPrice;
@@ -131,6 +125,32 @@ namespace Tests
                 Assert.Equal("59:59", Launch.Label("GotchaPanel/RefreshTime"));
                 Assert.Equal(4, ModelManager.Instance.GotchaStorage.GoldGotchaModelList.Count);
                 Assert.All(ModelManager.Instance.GotchaStorage.GoldGotchaModelList, m => Assert.True(m.DrawAble));
+            }
+        }
+
+        [Fact]
+        public void ACashRefreshRenewsTheBoardsOnlyWhenTheBillingPays()
+        {
+            using (var launch = new Launch())
+            {
+                launch.LoginAsGuest(returning: true);
+                OpenBoardPage(launch);
+                Assert.False(launch.Active("GotchaPanel/Refresh2Button"));
+                launch.Host.Frames(300);
+
+                launch.Host.Press("GotchaPanel/RefreshButton");
+                Confirm(launch);
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("AlertPopupPanel"), 60), launch.Host.Show());
+                Assert.NotEqual("59:59", Launch.Label("GotchaPanel/RefreshTime"));
+                GUIController.Instance.CloseEntityAllPopups();
+                launch.Host.Frames(5);
+
+                launch.Host.Press("GotchaPanel/RefreshButton");
+                UnionBillingManager.PayNextPurchase = true;
+                Confirm(launch);
+                launch.Host.Frames(30);
+                Assert.Equal("59:59", Launch.Label("GotchaPanel/RefreshTime"));
+                Assert.Equal(0, OfflineManager.Instance.Crystal);
             }
         }
 
@@ -166,7 +186,6 @@ namespace Tests
             using (var launch = new Launch())
             {
                 launch.LoginAsGuest(returning: true, ruby: 5000);
-                PassShopTutorial();
                 OpenShopPageFromTheGuide(launch);
                 int ruby = OfflineManager.Instance.Ruby;
                 int actors = Inventory.Actors.Count;
@@ -218,7 +237,6 @@ namespace Tests
             using (var launch = new Launch())
             {
                 launch.LoginAsGuest(returning: true, ruby: 500);
-                PassShopTutorial();
                 OpenBoardPage(launch);
                 int items = Inventory.Actors.Count + Inventory.Weapons.Count;
 
@@ -254,7 +272,6 @@ namespace Tests
             using (var launch = new Launch())
             {
                 launch.LoginAsGuest(returning: true, ruby: 18000);
-                PassShopTutorial();
                 OpenShopPageFromTheGuide(launch);
                 int ruby = OfflineManager.Instance.Ruby;
                 Random.InitState(7);
@@ -285,7 +302,6 @@ namespace Tests
             using (var launch = new Launch())
             {
                 launch.LoginAsGuest(returning: true);
-                PassShopTutorial();
                 FxRPlayerPrefs.SetInt("SummonStone_Ruby", 3);
                 OpenBoardPage(launch);
 
@@ -338,7 +354,6 @@ namespace Tests
             using (var launch = new Launch())
             {
                 launch.LoginAsGuest(returning: true, ruby: 1000);
-                PassShopTutorial();
                 OpenShopPageFromTheGuide(launch);
 
                 // Short of the maximum, the mileage summon is refused.
@@ -407,7 +422,6 @@ namespace Tests
             using (var launch = new Launch())
             {
                 launch.LoginAsGuest(returning: true);
-                PassShopTutorial();
                 ModelManager.Instance.SettingStorage.showCoupon = true;
                 OpenBoardPage(launch);
                 foreach (var (button, popup) in new[] {
