@@ -76,9 +76,16 @@ namespace Tests
             launch.Host.Frames(10);
         }
 
-        /// <summary>The game's PageInfoUtil (internal) as the pages that open it call it.</summary>
-        static void PageInfo(string method, params object[] args) =>
-            typeof(OfflineManager).Assembly.GetType("Telreto.FxR.PageInfoUtil").GetMethod(method).Invoke(null, args);
+        /// <summary>The summon board page's weapon slots button, one of the inventory expansion's openers.</summary>
+        static void AddWeaponSlots(Launch launch)
+        {
+            if (GameHost.Find("GotchaPanel") == null)
+            {
+                launch.Host.Press("BottomBar/Hidable/GotchaButton");
+                launch.WaitForPage("Page/Gotcha/GotchaPanel");
+            }
+            launch.Host.Press("GotchaPanel/Inventory/WeaponsButton");
+        }
 
         static string SlotPrice(int slot) => Launch.Label("ShopPopupPanel/Slots/Slot" + slot + "/Price");
 
@@ -257,7 +264,7 @@ namespace Tests
             using (var launch = WithCrystals(7))
             {
                 int max = ModelManager.Instance.InventoryStorage.MaxWeapon;
-                PageInfo("InventoryAdd", InventoryType.weapon, null);
+                AddWeaponSlots(launch);
                 Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("InvenAddPopupPanel"), 120), launch.Host.Show());
                 Assert.Equal("Add 5 weapon slots?", Launch.Label("InvenAddPopupPanel/Message"));
                 Assert.Equal(" x 5", Launch.Label("InvenAddPopupPanel/Cost"));
@@ -272,7 +279,7 @@ namespace Tests
                 launch.Host.Frames(10);
 
                 FxRPlayerPrefs.SetInt("WeaponInvenCount", 200);
-                PageInfo("InventoryAdd", InventoryType.weapon, null);
+                AddWeaponSlots(launch);
                 Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("AlertPopupPanel"), 60), launch.Host.Show());
                 Assert.Equal("Your weapon inventory cannot grow any more.", Alert("Message"));
                 Assert.False(launch.PopupOpen("InvenAddPopupPanel"));
