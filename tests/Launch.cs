@@ -94,6 +94,15 @@ namespace Tests
             Host.Frames(30);
         }
 
+        /// <summary>A run left to its game over, the revival declined, and its result page once it has counted up.</summary>
+        public void RunToTheResultPage()
+        {
+            Assert.True(Host.FramesUntil(() => Active("GameOverItem/Root/NoButton"), 6000), Host.Show());
+            Host.Press("GameOverItem/Root/NoButton");
+            Assert.True(Host.FramesUntil(() => PagePath == "Page/Result/ResultStatPanel", 600), Host.Show());
+            Host.Frames(400);
+        }
+
         public bool Active(string path) => GameHost.Find(path) != null;
 
         public static string Text(string path) => GameHost.Find(path).GetComponent<EasyFontTextMesh>().Text;

@@ -293,10 +293,7 @@ namespace Tests
             launch.OpenReadyPopup();
             launch.StartRun();
             whileRunning?.Invoke();
-            Assert.True(launch.Host.FramesUntil(() => launch.Active("GameOverItem/Root/NoButton"), 6000), launch.Host.Show());
-            launch.Host.Press("GameOverItem/Root/NoButton");
-            Assert.True(launch.Host.FramesUntil(() => launch.PagePath == "Page/Result/ResultStatPanel", 600), launch.Host.Show());
-            launch.Host.Frames(400);
+            launch.RunToTheResultPage();
         }
 
         [Fact]

@@ -60,10 +60,7 @@ namespace Tests
             FxRPlayerPrefs.SetInt("PackageShopOpenCheckCount", 4);
             launch.OpenReadyPopup();
             launch.StartRun();
-            Assert.True(launch.Host.FramesUntil(() => launch.Active("GameOverItem/Root/NoButton"), 6000), launch.Host.Show());
-            launch.Host.Press("GameOverItem/Root/NoButton");
-            Assert.True(launch.Host.FramesUntil(() => launch.PagePath == "Page/Result/ResultStatPanel", 600), launch.Host.Show());
-            launch.Host.Frames(400);
+            launch.RunToTheResultPage();
             launch.Host.Press("ResultStatPanel/Buttons/CloseButton");
             // The main page's entry queue shows its notice and reward popups before the offer.
             for (int i = 0; i < 10 && !launch.PopupOpen("PackageShopPopupPanel"); i++)

@@ -36,10 +36,7 @@ namespace Tests
             FxRPlayerPrefs.SetInt("PackageShopOpenCheckCount", 2);
             launch.OpenReadyPopup();
             launch.StartRun();
-            Assert.True(launch.Host.FramesUntil(() => launch.Active("GameOverItem/Root/NoButton"), 6000), launch.Host.Show());
-            launch.Host.Press("GameOverItem/Root/NoButton");
-            Assert.True(launch.Host.FramesUntil(() => launch.PagePath == "Page/Result/ResultStatPanel", 600), launch.Host.Show());
-            launch.Host.Frames(400);
+            launch.RunToTheResultPage();
             launch.Host.Press("ResultStatPanel/Buttons/CloseButton");
             // The main page's entry queue shows its notices one after the other; the guide comes last.
             for (int i = 0; i < 5 && !launch.PopupOpen("SummonInfoPopPanel"); i++)
