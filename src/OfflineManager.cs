@@ -1432,6 +1432,7 @@ public class OfflineManager : MonoBehaviour
         ArrayList update = new ArrayList();
         Hashtable gotchaInfo = ModelManager.Instance.GotchaStorage.DrawTargetRank(GotchaStorage.GotchaInfoType.TargetRankDrawGotcha, (GotchaType)(type == 0 ? 1 : 2), ModelManager.Instance.InventoryStorage.GetComposeRank());
         update.Add(ModelManager.Instance.GotchaStorage.updateSet((GotchaType)(type == 0 ? 1 : 2), int.Parse(gotchaInfo["InventoryIdx"].ToString()), gotchaInfo["GotchaInfo"] as Hashtable));
+        ModelManager.Instance.InventoryStorage.Set_drawTarget_Id(gotchaInfo["InventoryIdx"].ToString());
         levelUpTable["update"] = update;
 
         levelUpTable["Ruby"] = Ruby - price;

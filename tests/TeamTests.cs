@@ -294,6 +294,75 @@ namespace Tests
             }
         }
 
+        /// <summary>
+        /// Puts into the save two more Dara heroes (rank B) at their highest level (Lv.15) and +5, outside the team,
+        /// and logs in again so the game loads them; returns their inventory keys.
+        /// </summary>
+        static string[] SaveTwoMaxedHeroes(Launch launch)
+        {
+            var saved = (ArrayList)OfflineManager.Instance.CharacterInventory["CharacterInventory"];
+            var keys = new string[2];
+            for (int i = 0; i < 2; i++)
+            {
+                var hero = OfflineManager.Instance.MakeCharacter("Hero_4", 15);
+                var value = (Hashtable)hero["Value"];
+                value["IsTrainingMax"] = true;
+                value["ReinforceVal"] = 5;
+                keys[i] = hero["Key"].ToString().Split('.').Last();
+                saved.Add(new Hashtable { { "Key", keys[i] }, { "Value", value } });
+            }
+            OfflineManager.Instance.SaveOfflieData("CharacterInventory.json", OfflineManager.Instance.CharacterInventory);
+            launch.Relaunch();
+            launch.WaitForPage("Page/Login/LoginPanel");
+            launch.Host.Press("LoginPanel/GuestButton");
+            Assert.True(launch.Host.FramesUntil(() => launch.PagePath == "Page/Main/MainPanel", 300), launch.Host.Show());
+            launch.Host.Frames(30);
+            if (launch.PopupOpen("NoticePopupPanel")) launch.Host.Press("NoticePopupPanel/CloseButton");
+            launch.WaitForPage("Page/Main/MainPanel");
+            return keys;
+        }
+
+        [Fact]
+        public void ReinforceRefusesAnItemAlreadyAtPlusFive()
+        {
+            using (var launch = new Launch())
+            {
+                launch.LoginAsGuest(returning: true, ruby: 10000);
+                string key = SaveTwoMaxedHeroes(launch)[0];
+                Press(launch, "BottomBar/Hidable/ReinforceButton", 60);
+                PickForForge(launch, 1, Inventory.GetActorByKey(key));
+                Assert.Equal("This item is already at +5.", AlertMessage());
+                Assert.Null(Inventory.selectState.selectTarget1_Id);
+            }
+        }
+
+        [Fact]
+        public void ComposeTurnsTwoMaxedItemsIntoOneOfTheNextRank()
+        {
+            using (var launch = new Launch())
+            {
+                launch.LoginAsGuest(returning: true, ruby: 10000);
+                string[] keys = SaveTwoMaxedHeroes(launch);
+                Press(launch, "BottomBar/Hidable/ReinforceButton", 60);
+                Press(launch, "ReinforceComposePanel/Page/Tabs/Tab2");
+                PickForForge(launch, 1, Inventory.GetActorByKey(keys[0]));
+                PickForForge(launch, 2, Inventory.GetActorByKey(keys[1]));
+                Press(launch, "ReinforceComposePanel/Page/ProcButton");
+                Assert.Equal("Compose for 4500 rubies?", AlertMessage());
+                Press(launch, "AlertPopupPanel/Double/OkButton", 60);
+
+                Assert.True(launch.PopupOpen("GotchaPopupPanel"), launch.Host.Show());
+                Assert.Equal(5500, OfflineManager.Instance.Ruby);
+                Assert.Equal(4, Inventory.Actors.Count);
+                var made = Inventory.Actors.Single(a => a.Rank == "A");
+                Assert.Equal("Lv.1 " + TextManager.Instance["Hero." + made.Id + ".Name"], Launch.Label("GotchaPopupPanel/ItemName"));
+                var saved = ((ArrayList)OfflineManager.Instance.CharacterInventory["CharacterInventory"]).Cast<Hashtable>().Select(e => e["Key"].ToString()).ToList();
+                Assert.Contains(made.InventoryKey, saved);
+                Assert.DoesNotContain(keys[0], saved);
+                Assert.DoesNotContain(keys[1], saved);
+            }
+        }
+
         [Fact]
         public void TheGuidebookShowsEachTabWithItsCountsAndAPortraitOpensItsInfo()
         {
