@@ -267,7 +267,7 @@ namespace Tests
                 Assert.True(launch.PopupOpen("GotchaPopupPanel"), launch.Host.Show());
                 Assert.DoesNotContain(Inventory.Actors, a => a.InventoryKey == dara.InventoryKey);
                 Assert.True(OfflineManager.Instance.Ruby < rubies);
-                Assert.InRange(Actor("Finn").ReinforceVal, 0, 1);
+                Assert.Equal(1, Actor("Finn").ReinforceVal);
             }
         }
 
