@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Telreto.FxR;
@@ -322,13 +323,20 @@ namespace Tests
                 launch.LoginAsGuest(returning: true);
                 PlayRunToTheResultPage(launch);
                 string score = Launch.Label("ResultStatPanel/Top/TotalScore");
-                int posts = AndroidPlugins.WeiboManager.Posts.Count;
+                var logged = new List<string>();
+                Debug.Logged += logged.Add;
+                try
+                {
+                    launch.Host.Press("ResultStatPanel/Buttons/WeiboButton");
+                    PressAlertOk(launch);
+                }
+                finally
+                {
+                    Debug.Logged -= logged.Add;
+                }
 
-                launch.Host.Press("ResultStatPanel/Buttons/WeiboButton");
-                PressAlertOk(launch);
-
-                Assert.Equal(posts + 1, AndroidPlugins.WeiboManager.Posts.Count);
-                Assert.Equal("I scored " + score + " points in one run, can you beat me?", AndroidPlugins.WeiboManager.Posts.Last());
+                Assert.Equal(new[] { "Weibo post: I scored " + score + " points in one run, can you beat me?" },
+                    logged.Where(line => line.StartsWith("Weibo post: ")));
 
                 launch.Host.Press("ResultStatPanel/Buttons/WeChatButton");
                 Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("AlertPopupPanel"), 60), launch.Host.Show());

@@ -15,8 +15,8 @@ namespace AndroidPlugins
         // The plug-in reports a send to this fixed receiver; SMSInviteStorage lives on it.
         const string ReceiverObject = "ModelManager";
 
-        public const string ContactsFile = "contacts.txt";
-        public const string SentFile = "sms-sent.txt";
+        const string ContactsFile = "contacts.txt";
+        const string SentFile = "sms-sent.txt";
 
         static SMSManager instance;
 

@@ -1,7 +1,6 @@
 // Stand-in for the Weibo Android plug-in (Java class WeiboManager) that Telreto.FxR.WeiboManager calls: checks
 // whether the Weibo app is installed and posts to it. The device here has the Weibo app: the check answers "true",
-// and a post is kept in Posts and printed to the run's output.
-using System.Collections.Generic;
+// and a post is printed to the run's output.
 using UnityEngine;
 
 namespace AndroidPlugins
@@ -10,9 +9,6 @@ namespace AndroidPlugins
     public class WeiboManager
     {
         static WeiboManager instance;
-
-        /// <summary>The messages posted, in order.</summary>
-        public static readonly List<string> Posts = new List<string>();
 
         public static WeiboManager getInstance()
         {
@@ -32,7 +28,6 @@ namespace AndroidPlugins
 
         public void WeiboSendMessage(string message)
         {
-            Posts.Add(message);
             Debug.Log("Weibo post: " + message);
         }
     }
