@@ -73,16 +73,37 @@ namespace Start
 
         /// <summary>
         /// The active object at a path: the full path from a root ("UI Root (2D)/GUIController/..."), or the end
-        /// of one ("LoginPanel/GuestButton"), or a name.
+        /// of one ("LoginPanel/GuestButton"), or a name. A "#N" after it names the Nth object at that path, in the
+        /// order show prints them ("InventoryItem(Clone)#2" is the second row).
         /// </summary>
         public static GameObject Find(string path)
         {
+            int hash = path.LastIndexOf('#'), nth;
+            if (hash > 0 && int.TryParse(path.Substring(hash + 1), out nth))
+                return InTreeOrder().Where(g => EndsWith(g, path.Substring(0, hash))).ElementAtOrDefault(nth - 1);
             var go = GameObject.Find(path);
             if (go != null) return go;
-            string suffix = "/" + path.Trim('/');
             return Object.FindObjectsOfType<Transform>()
                 .Select(t => t.gameObject)
-                .FirstOrDefault(g => ("/" + PathOf(g.transform)).EndsWith(suffix, StringComparison.Ordinal));
+                .FirstOrDefault(g => EndsWith(g, path));
+        }
+
+        static bool EndsWith(GameObject go, string path)
+        {
+            return ("/" + PathOf(go.transform)).EndsWith("/" + path.Trim('/'), StringComparison.Ordinal);
+        }
+
+        /// <summary>The active objects, each root's tree in turn, parents before their children.</summary>
+        static IEnumerable<GameObject> InTreeOrder()
+        {
+            var stack = new Stack<Transform>(Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).Reverse());
+            while (stack.Count > 0)
+            {
+                var t = stack.Pop();
+                if (!t.gameObject.activeInHierarchy) continue;
+                yield return t.gameObject;
+                foreach (var child in t.Cast<Transform>().Reverse()) stack.Push(child);
+            }
         }
 
         static string PathOf(Transform t)
@@ -103,9 +124,18 @@ namespace Start
             go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
         }
 
+        /// <summary>Types the text into the input at the path; on a drop-down, picks the item with that text.</summary>
         public void Type(string path, string text)
         {
             var go = Find(path) ?? throw new ArgumentException("No active input at " + path);
+            var list = go.GetComponent<UIPopupList2>();
+            if (list != null)
+            {
+                int item = list.items.IndexOf(text);
+                if (item < 0) throw new ArgumentException("No item " + text + " in the drop-down at " + path);
+                list.selectedId = item;
+                return;
+            }
             var input = go.GetComponent<UIInput2>() ?? throw new ArgumentException("No input at " + path);
             input.text = text;
         }

@@ -10,13 +10,14 @@ namespace Start
     /// Commands, one per line, from the script or standard input:
     ///   frames N              run N frames
     ///   send PATH METHOD [ARG] SendMessage to the active object at PATH (a button press: send PATH OnClick)
-    ///   type PATH TEXT        set the text of the input at PATH
+    ///   type PATH TEXT        set the text of the input at PATH; on a drop-down, pick its item TEXT
     ///   touch X Y [PHASE]     a touch at screen point (X, Y) in the next frame (PHASE: Began, Stationary ...)
     ///   key NAME              a key pressed in the next frame (UpArrow, Space, Escape ...)
     ///   background SECONDS    the app in the background for SECONDS, then back (OnApplicationPause true, false)
     ///   show                  print the active panels and popups and every active label's text
     ///   quit                  end the run
-    /// A PATH with spaces is written in double quotes; it may be the end of an object's path.
+    /// A PATH with spaces is written in double quotes; it may be the end of an object's path, and PATH#N names the
+    /// Nth object at that path, in the order show prints them.
     /// </summary>
     public static class Program
     {

@@ -125,6 +125,44 @@ namespace Tests
         }
 
         [Fact]
+        public void AnEmptySlotShowsEmptyAndAutoTeamFillsEverySlotWithAWeaponOrNone()
+        {
+            using (var launch = new Launch())
+            {
+                // Slot 3 emptied, and one weapon sold: three heroes, two weapons.
+                launch.LoginAsGuest(returning: true);
+                OpenEquipPanel(launch, 2);
+                Press(launch, "InventoryPopupPanel/Popup/Tabs/WeaponTab");
+                Press(launch, "InventoryPopupPanel/Popup/Buttons/EquipButton", 60);
+                PressRow(launch, Weapon("Dagger"));
+                Press(launch, "InventoryPopupPanel/Popup/Buttons/SellButton");
+                Press(launch, "AlertPopupPanel/Double/OkButton", 60);
+                Press(launch, "InventoryPopupPanel/Popup/Tabs/CharacterTab");
+                Press(launch, "InventoryPopupPanel/Popup/Buttons/EquipButton", 60);
+                Press(launch, "TopBar/MainButton", 60);
+
+                Press(launch, "BottomBar/Hidable/TeamSettingButton", 60);
+                Press(launch, "InventoryPanel/Page/Team/Slot3");
+                Assert.Equal("", Launch.Label("InventoryPanel/Page/Actor/ActorName"));
+
+                Press(launch, "InventoryPanel/Page/Team/TeamMatchButton", 60);
+                Assert.Equal(3, new[] { SlotHero(0), SlotHero(1), SlotHero(2) }.Where(h => h != null).Distinct().Count());
+                Assert.Equal(2, new[] { SlotWeapon(0), SlotWeapon(1), SlotWeapon(2) }.Where(w => w != null).Distinct().Count());
+
+                // The main page's auto team, with slot 3 emptied again.
+                Press(launch, "TopBar/MainButton", 60);
+                OpenEquipPanel(launch, 2);
+                Press(launch, "InventoryPopupPanel/Popup/Buttons/EquipButton", 60);
+                Assert.Null(SlotHero(2));
+                Press(launch, "TopBar/MainButton", 60);
+                launch.Host.Send("MainPanel", "OnTeamMatchPress", null);
+                launch.Host.Frames(60);
+                Assert.Equal(3, new[] { SlotHero(0), SlotHero(1), SlotHero(2) }.Where(h => h != null).Distinct().Count());
+                Assert.DoesNotContain("Empty", launch.Host.Show());
+            }
+        }
+
+        [Fact]
         public void SellingRefusesAnItemInTheTeamAndSellsAFreeOneForRubies()
         {
             using (var launch = new Launch())
@@ -360,6 +398,11 @@ namespace Tests
                 Assert.Contains(made.InventoryKey, saved);
                 Assert.DoesNotContain(keys[0], saved);
                 Assert.DoesNotContain(keys[1], saved);
+
+                // The guidebook counts the new hero at once.
+                Press(launch, "GotchaPopupPanel/OKButton");
+                Press(launch, "TopBar/Hidables/GuideBookButton", 60);
+                Assert.Equal("4/" + ModelManager.Instance.GuidebookStorage.ActorCount, Launch.Label("GuidebookPopupPanel/Popup/Count"));
             }
         }
 
@@ -375,7 +418,7 @@ namespace Tests
                 Assert.Equal(guidebook.getActerCollectCount() + "/" + guidebook.ActorCount, Launch.Label("GuidebookPopupPanel/Popup/Count"));
 
                 // The sorter's choice orders the portraits.
-                GameHost.Find("ActorWeaponPanel/Sorter").GetComponent<UIPopupList2>().selectedId = 1;
+                launch.Host.Type("ActorWeaponPanel/Sorter", "Name");
                 launch.Host.Frames(10);
                 Assert.Equal("Name", Launch.Label("ActorWeaponPanel/Sorter/Selected"));
                 var names = guidebook.heroIds.Select(id => TextManager.Instance["Hero." + id + ".Name"]).ToList();
@@ -383,6 +426,9 @@ namespace Tests
 
                 Press(launch, "GuidebookPopupPanel/Popup/Tabs/TabB");
                 Assert.Equal(guidebook.getWeaponCollectCount() + "/" + guidebook.WeaponCount, Launch.Label("GuidebookPopupPanel/Popup/Count"));
+                Press(launch, "ActorWeaponPanel/List/Rows/GuidebookItem(Clone)/Portrait1", 60);
+                Assert.Equal("Weapon", Launch.Label("GotchaPopupPanel/ItemType"));
+                Press(launch, "GotchaPopupPanel/OKButton");
 
                 Press(launch, "GuidebookPopupPanel/Popup/Tabs/TabC");
                 Assert.Equal("Twin Blades", Launch.Label("PartyPanel/List/Rows/GuidebookPartyItem(Clone)/PartyName"));
@@ -390,6 +436,7 @@ namespace Tests
                 Press(launch, "GuidebookPopupPanel/Popup/Tabs/TabA");
                 Press(launch, "ActorWeaponPanel/List/Rows/GuidebookItem(Clone)/Portrait1", 60);
                 Assert.True(launch.PopupOpen("GotchaPopupPanel"), launch.Host.Show());
+                Assert.Equal(names[0], Launch.Label("GotchaPopupPanel/ItemName"));
                 Press(launch, "GotchaPopupPanel/OKButton");
 
                 Press(launch, "GuidebookPopupPanel/Popup/CloseButton");

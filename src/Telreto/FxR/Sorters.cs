@@ -496,7 +496,8 @@ namespace Telreto.FxR
             }
             else
             {
-                for (int i = 0; i < MatchData.Count; i++)
+                // FindBest removes each pick from MatchData, so the count is taken first.
+                for (int i = MatchData.Count; i > 0; i--)
                 {
                     FindBest();
                 }

@@ -62,6 +62,7 @@ namespace Telreto.FxR.GUI
                 gotcha = GotchaType.WEAPON;
 
                 if( popupType == GotchaPopupType.GOTCHA 	||
+                	popupType == GotchaPopupType.INFO 	||
                 	popupType == GotchaPopupType.UPGRADE 	||
                 	popupType == GotchaPopupType.NEXTINFO 	||
                 	popupType == GotchaPopupType.OPTIONCHANGE 		||
@@ -82,6 +83,7 @@ namespace Telreto.FxR.GUI
 
                 // 위와 동일
                 if( popupType == GotchaPopupType.GOTCHA 	||
+                	popupType == GotchaPopupType.INFO 	||
                 	popupType == GotchaPopupType.UPGRADE 	||
                 	popupType == GotchaPopupType.NEXTINFO 	||
                 	popupType == GotchaPopupType.OPTIONCHANGE 		||

@@ -43,6 +43,7 @@ namespace Telreto.FxR.GUI
 			// Storage and party data are refreshed before base.Init so the views built during init
 			// read current collection counts.
 			guidebookStorage.RefreshStorage(true);
+			ModelManager.Instance.GuidebookStorage.CollectDataRefresh();
 			ModelManager.Instance.PartyStorage.GetPartyList();
 			ModelManager.Instance.PartyStorage.setPartyCollect();
 
@@ -115,8 +116,6 @@ namespace Telreto.FxR.GUI
 			{
 				guidebookPartyListController.SetCenterForList(null);
 			}
-
-			ModelManager.Instance.GuidebookStorage.CollectDataRefresh();
 		}
 
 		protected override void OnDestroy ()

@@ -459,7 +459,8 @@ namespace Telreto.FxR.GUI
 					{
 						OnTeamMatchSucceed(data);
 					}, OnTeamMatchFailed);
-					invenIndex = Convert.ToInt64(list[i].WeaponInvenKey);
+					// An empty key is the no-weapon pick, sent as -1 (unequip).
+					invenIndex = list[i].WeaponInvenKey == string.Empty ? -1 : Convert.ToInt64(list[i].WeaponInvenKey);
 					request = new Hashtable
 					{
 						{

@@ -131,11 +131,30 @@ namespace Telreto.FxR.GUI
 			}
 
 			/// <summary>
-			/// _actor is dereferenced after the null check, so a null hero still throws from the
-			/// title line onward.
+			/// A null hero (an empty slot) shows no name, title, rank or options.
 			/// </summary>
 			public void setActor(ActorModel _actor)
 			{
+				// Hide every option slot first so options from the previously shown hero do not
+				// linger.
+				foreach (UISprite _sprite in actorSkill_Sprite)
+				{
+					_sprite.enabled = false;
+				}
+
+				foreach (UILabel2 _label in actorSkill_Name)
+				{
+					_label.enabled = false;
+				}
+
+				if (_actor == null)
+				{
+					actorNameLabel.text = string.Empty;
+					title.text = string.Empty;
+					actorRank.spriteName = string.Empty;
+					return;
+				}
+
 				if (_actor != null)
 				{
 					if (_actor.ReinforceVal != 0)
@@ -154,18 +173,6 @@ namespace Telreto.FxR.GUI
 				// ModelUtil.ToIntRank picks the name colour, so RankColor needs an entry for every
 				// rank index it can return.
 				actorNameLabel.color = RankColor[ModelUtil.ToIntRank(_actor.Rank)];
-
-				// Hide every option slot first so options from the previously shown hero do not
-				// linger.
-				foreach (UISprite _sprite in actorSkill_Sprite)
-				{
-					_sprite.enabled = false;
-				}
-
-				foreach (UILabel2 _label in actorSkill_Name)
-				{
-					_label.enabled = false;
-				}
 
 				if (_actor.OptionList.Count > 0)
 				{

@@ -1072,7 +1072,8 @@ namespace Telreto.FxR.GUI {
 					}, OnTeamMatchFailed);
 					
 					
-					_key = Convert.ToInt64(_match[i].WeaponInvenKey);
+					// An empty key is the no-weapon pick, sent as -1 (unequip).
+					_key = _match[i].WeaponInvenKey == string.Empty ? -1 : Convert.ToInt64(_match[i].WeaponInvenKey);
 					Hashtable table2 = new Hashtable();
 					table2.Add("UID", ModelManager.Instance.UserDataStorage.UID);
 					table2.Add("Type", 1);
