@@ -62,13 +62,14 @@ namespace Tests
             {
                 foreach (var name in new[] { "SoundEffect", "Bgm", "Vibration", "Push" }) Assert.Equal("btn_switch_on", Switch(name));
                 Assert.Equal("btn_switch_off", Switch("LowSpecification"));
+                // The menu's music started with the scene.
+                Assert.True(MusicPlaying);
 
-                // The low-spec setter does not save; the toggles after it write it with theirs.
-                launch.Host.Press("SettingPanel/Switches/LowSpecification");
                 launch.Host.Press("SettingPanel/Switches/SoundEffect");
                 launch.Host.Press("SettingPanel/Switches/Bgm");
                 launch.Host.Press("SettingPanel/Switches/Vibration");
                 launch.Host.Press("SettingPanel/Switches/Push");
+                launch.Host.Press("SettingPanel/Switches/LowSpecification");
                 launch.Host.Frames(5);
 
                 var settings = ModelManager.Instance.SettingStorage;
@@ -140,15 +141,16 @@ namespace Tests
                 launch.Host.Press("AlertPopupPanel/Double/CancelButton");
                 launch.WaitForPage(SettingPage);
 
-                // The stand-in forgets the account; the code's success handler is empty, so its overlay stays up.
+                // The stand-in forgets the account, and the game clears and opens the login page.
                 launch.Host.Press("SettingPanel/UnregisterButton");
                 WaitForAlert(launch);
                 launch.Host.Press("AlertPopupPanel/Double/OkButton");
-                launch.Host.Frames(90);
-                Assert.True(launch.PopupOpen("LoadingOverlayPopupPanel"));
-                Assert.False(launch.PopupOpen("AlertPopupPanel"));
+                launch.WaitForPage("Page/Login/LoginPanel");
+                Assert.False(ModelManager.Instance.UserDataStorage.IsLogined);
 
-                GUIController.Instance.CloseEntityAllOverlayPanels();
+                launch.Host.Press("LoginPanel/GuestButton");
+                Assert.True(launch.Host.FramesUntil(() => launch.PagePath == "Page/Main/MainPanel", 300), launch.Host.Show());
+                OpenSettings(launch);
                 launch.Server.Stop();
                 launch.Host.Press("SettingPanel/UnregisterButton");
                 WaitForAlert(launch);

@@ -1563,10 +1563,9 @@ namespace Telreto.FxR
             get {
                 return isLowsSecificationMode;
             }
-            // Unlike the other settings, this setter does not save. The value reaches storage only
-            // on the next SaveStatus call.
             set {
                 isLowsSecificationMode = value;
+                SaveStatus ();
             }
         }
 

@@ -175,8 +175,7 @@ namespace Telreto.FxR.GUI
 		private void OnUnregisterAgree()
 		{
 			PopupUtil.ShowLoadingOverlayPopupTextKey( "Settings.UnregisterLoadingText" );
-			// Sends no request body. The success handler is empty, so the loading overlay stays up
-			// after success.
+			// Sends no request body.
 			ApiManager.Instance.CallApi("unregister", null,
 				(resp) => { OnApiUnregisterSucceed(resp); },
 				(int a, string b, Hashtable c) => { ShowUnregisterFailedPoup(); return; }
@@ -185,6 +184,8 @@ namespace Telreto.FxR.GUI
 		
 		private void OnApiUnregisterSucceed(Hashtable resp)
 		{
+			GUIController.Instance.CloseEntityAllOverlayPanels();
+			ClearAndOpenLoginPanel();
 		}
 				
 		private void ShowUnregisterFailedPoup()
