@@ -39,8 +39,7 @@ namespace Start
                 }
             }
 
-            // Unless --server names one, the game-server stand-in runs on a free port of this machine.
-            GameServer local = server == null ? GameServer.Start() : null;
+            GameServer local = server == null ? LocalServer(data) : null;
             var host = new GameHost(data, server ?? local.Url);
             using (var input = script != null ? new StreamReader(script) : Console.In)
             {
@@ -60,6 +59,15 @@ namespace Start
             host.Quit();
             local?.Stop();
             return 0;
+        }
+
+        /// <summary>
+        /// The game-server stand-in the start runs unless --server names one: on a free port of this machine, keeping
+        /// its state in the data folder, so a relaunch on that folder meets the same server.
+        /// </summary>
+        public static GameServer LocalServer(string data)
+        {
+            return GameServer.Start(0, null, Path.Combine(data, "game-server.json"));
         }
 
         /// <summary>Runs one command; false ends the run.</summary>

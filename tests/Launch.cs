@@ -12,12 +12,12 @@ namespace Tests
 {
     /// <summary>
     /// A launch of the game from its start in a fresh data folder, with the game-server stand-in on a free
-    /// port of this machine; disposing quits the game and stops the server.
+    /// port of this machine, as the start runs it; disposing quits the game and stops the server.
     /// </summary>
     public sealed class Launch : IDisposable
     {
         public readonly string Data;
-        public readonly GameServer Server;
+        public GameServer Server { get; private set; }
         public GameHost Host { get; private set; }
 
         readonly bool ownServer;
@@ -27,7 +27,16 @@ namespace Tests
         {
             Data = data ?? Path.Combine(Path.GetTempPath(), "game-test-" + Path.GetRandomFileName());
             ownServer = server == null;
-            Server = server ?? GameServer.Start();
+            Server = server ?? Program.LocalServer(Data);
+            Relaunch();
+        }
+
+        /// <summary>Quits the running game and its own server, and starts both again on the same data folder.</summary>
+        public void RelaunchWithTheServer()
+        {
+            Host.Quit();
+            Server.Stop();
+            Server = Program.LocalServer(Data);
             Relaunch();
         }
 

@@ -28,10 +28,11 @@ namespace Tests
             launch.WaitForPage(SettingPage);
         }
 
-        /// <summary>Quits, starts the game again on the same save and logs in as the guest again.</summary>
-        static void LogInAgain(Launch launch)
+        /// <summary>Quits, starts the game (and its own server, if serverToo) again on the same save and logs in as the guest again.</summary>
+        static void LogInAgain(Launch launch, bool serverToo = false)
         {
-            launch.Relaunch();
+            if (serverToo) launch.RelaunchWithTheServer();
+            else launch.Relaunch();
             launch.WaitForPage("Page/Login/LoginPanel");
             launch.Host.Press("LoginPanel/GuestButton");
             Assert.True(launch.Host.FramesUntil(() => launch.PagePath == "Page/Main/MainPanel", 300), launch.Host.Show());
@@ -204,6 +205,10 @@ namespace Tests
 
                 launch.Host.Press("TopBar/MainButton");
                 launch.WaitForPage("Page/Main/MainPanel");
+                Assert.Equal("Runner", Launch.Label("MainRankingItem(Clone)/UserName"));
+
+                // A relaunch meets the same server: the one the start runs keeps its state in the data folder.
+                LogInAgain(launch, serverToo: true);
                 Assert.Equal("Runner", Launch.Label("MainRankingItem(Clone)/UserName"));
             }
         }

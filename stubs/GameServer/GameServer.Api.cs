@@ -1,10 +1,12 @@
 // Stand-in for the game's server: the answers. Each is computed from the request and what the server keeps per
 // account (UID): nickname, equipment, score, backup, posts, coupons used, friends and invitations, AP gifts and the
-// login reward. Success carries "shSuccess":0, a failure the client's error code (ApiManager's constants).
+// login reward. Success carries "shSuccess":0, a failure the client's error code (ApiManager's constants). With a
+// state file, what it keeps is read from the file when it starts and written to it when it changes.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.Json;
 using System.Text.Json.Nodes;
 
 public sealed partial class GameServer
@@ -40,13 +42,13 @@ public sealed partial class GameServer
         public JsonObject Slot;
         public JsonArray BackUpData;
         public bool BackUpTaken;
-        public readonly SortedDictionary<long, Post> Posts = new SortedDictionary<long, Post>();
-        public readonly HashSet<string> UsedCoupons = new HashSet<string>();
+        public SortedDictionary<long, Post> Posts = new SortedDictionary<long, Post>();
+        public HashSet<string> UsedCoupons = new HashSet<string>();
         public int LoginRewardCount;
         public long LastGetTime;
-        public readonly HashSet<long> Friends = new HashSet<long>();
-        public readonly HashSet<long> InvitedBy = new HashSet<long>();
-        public readonly Dictionary<long, long> ApSentAt = new Dictionary<long, long>();
+        public HashSet<long> Friends = new HashSet<long>();
+        public HashSet<long> InvitedBy = new HashSet<long>();
+        public Dictionary<long, long> ApSentAt = new Dictionary<long, long>();
     }
 
     /// <summary>What a coupon code sends to the mailbox: a client RewardType and an amount.</summary>
@@ -606,7 +608,43 @@ public sealed partial class GameServer
 
     #endregion
 
-    #region Seed and JSON
+    #region State, seed and JSON
+
+    /// <summary>What the server keeps, as its state file holds it.</summary>
+    sealed class State
+    {
+        public Dictionary<long, Account> Accounts;
+        public Dictionary<string, long> ByKey;
+        public Dictionary<long, string> Votes;
+        public long NextUid, NextPostId;
+    }
+
+    static readonly JsonSerializerOptions StateOptions = new JsonSerializerOptions { IncludeFields = true };
+    string stateFile, savedState;
+
+    void LoadState(string file)
+    {
+        stateFile = file;
+        if (file == null || !File.Exists(file)) return;
+        savedState = File.ReadAllText(file);
+        State state = JsonSerializer.Deserialize<State>(savedState, StateOptions);
+        foreach (var pair in state.Accounts) accounts[pair.Key] = pair.Value;
+        foreach (var pair in state.ByKey) byKey[pair.Key] = pair.Value;
+        foreach (var pair in state.Votes) votes[pair.Key] = pair.Value;
+        nextUid = state.NextUid;
+        nextPostId = state.NextPostId;
+    }
+
+    /// <summary>Writes the state file when what the server keeps has changed since it was last read or written.</summary>
+    void SaveState()
+    {
+        if (stateFile == null) return;
+        string text = JsonSerializer.Serialize(new State { Accounts = accounts, ByKey = byKey, Votes = votes, NextUid = nextUid, NextPostId = nextPostId }, StateOptions);
+        if (text == savedState) return;
+        Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(stateFile)));
+        File.WriteAllText(stateFile, text);
+        savedState = text;
+    }
 
     void LoadSeed(string folder)
     {

@@ -1,6 +1,6 @@
 // Stand-in for the game's server: an HTTP server on 127.0.0.1 that answers, in JSON, the API paths only the
 // server answers. The start and the tests run it on a free port: var server = GameServer.Start(); server.Url;
-// server.Stop(). Alone: dotnet run --project stubs/GameServer -- [--port N] [--seed DIR].
+// server.Stop(). Alone: dotnet run --project stubs/GameServer -- [--port N] [--seed DIR] (its state in memory).
 using System;
 using System.IO;
 using System.Net;
@@ -22,16 +22,17 @@ public sealed partial class GameServer : IDisposable
     /// Starts on port (0: a free one). seedFolder is where a new account's inventories and slots come from
     /// (WeaponInventory.json, CharacterInventory.json, Slot.json, each also read with a ".txt" suffix, such as
     /// the game's BasicData), and the posts it finds in its mailbox (Posts.json: "PostList", each post's fields as
-    /// the post list answers them); without it a new account has none.
+    /// the post list answers them); without it a new account has none. stateFile, when given, is where the server
+    /// keeps its state across starts; without it the state lives as long as the server.
     /// </summary>
-    public static GameServer Start(int port = 0, string seedFolder = null)
+    public static GameServer Start(int port = 0, string seedFolder = null, string stateFile = null)
     {
         for (int attempt = 0; ; attempt++)
         {
             int chosen = port != 0 ? port : FreePort();
             try
             {
-                return new GameServer(chosen, seedFolder);
+                return new GameServer(chosen, seedFolder, stateFile);
             }
             catch (HttpListenerException) when (port == 0 && attempt < 5)
             {
@@ -40,11 +41,12 @@ public sealed partial class GameServer : IDisposable
         }
     }
 
-    GameServer(int port, string seedFolder)
+    GameServer(int port, string seedFolder, string stateFile)
     {
         Port = port;
         Url = "http://127.0.0.1:" + port;
         LoadSeed(seedFolder);
+        LoadState(stateFile);
         listener.Prefixes.Add(Url + "/");
         listener.Start();
         loop = new Thread(Serve) { IsBackground = true, Name = "GameServer" };
@@ -88,6 +90,7 @@ public sealed partial class GameServer : IDisposable
             try
             {
                 Respond(context);
+                SaveState();
             }
             catch (Exception e)
             {
