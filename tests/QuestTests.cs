@@ -273,10 +273,12 @@ namespace Tests
             }
         }
 
-        /// <summary>Another player, on another device, with a nickname and a best score on the server.</summary>
+        /// <summary>Another player, on another device, with a nickname, a team and a best score on the server.</summary>
         static long Rival(Launch launch, string nickName, long score)
         {
-            string device = "{\"UserData\":{\"UserKey\":\"" + nickName + "-device\"}";
+            string device = "{\"UserData\":{\"UserKey\":\"" + nickName + "-device\",\"EquipItemInfo\":[" +
+                "{\"Type\":0,\"Level\":3,\"ItemID\":\"Hero_3\",\"Rank\":\"B\",\"SlotNum\":0,\"Grade\":0,\"Options\":\"Step\"}," +
+                "{\"Type\":1,\"Level\":1,\"ItemID\":\"Weapon_3\",\"Rank\":\"B\",\"SlotNum\":0,\"Grade\":0,\"Options\":\"\"}]}";
             Post(launch, "ReqChangeNickNameProcessor", device + ",\"NickName\":\"" + nickName + "\"}");
             Post(launch, "ReqSetRankingProcessor", device + ",\"Score\":" + score + "}");
             return System.Convert.ToInt64(Post(launch, "ReqUserInfoProcessor", device + "}")["UID"]);
@@ -351,14 +353,22 @@ namespace Tests
             {
                 long rival = Rival(launch, "Rival", 5000);
                 launch.LoginAsGuest(returning: true);
-                PlayRunToTheResultPage(launch, () =>
-                {
-                    // The recommended players the server gives (offline the game recommends its NPCs, "T3..."), and
-                    // the helper of this run taken from them.
-                    long me = System.Convert.ToInt64(Post(launch, "ReqUserInfoProcessor", "{\"UserData\":{\"UserKey\":\"" + SystemInfo.deviceUniqueIdentifier + "\"}}")["UID"]);
-                    Telreto.FxR.Api.ApiManager.Instance.Cache.Apply(Post(launch, "ReqFriendInfoProcessor", "{\"UID\":" + me + ",\"FriendType\":4,\"Max\":3}"));
-                    ModelManager.Instance.SettingStorage.SelectedFriend = "T4_" + rival;
-                });
+
+                // An online login: the ready popup's helpers are the server's other players and the game's own.
+                launch.Relaunch();
+                launch.WaitForPage("Page/Login/LoginPanel");
+                launch.Host.Press("LoginPanel/LoginButton");
+                Assert.True(launch.Host.FramesUntil(() => launch.PagePath == "Page/Main/MainPanel", 600), launch.Host.Show());
+                launch.Host.Frames(30);
+                if (launch.PopupOpen("NoticePopupPanel")) launch.Host.Press("NoticePopupPanel/CloseButton");
+                launch.OpenReadyPopup();
+                var rows = Object.FindObjectsOfType<Telreto.FxR.GUI.PartyItemController>().Where(r => r.gameObject.activeInHierarchy).ToList();
+                Assert.Contains(rows, r => r.FriendModel.UserId.StartsWith("T3_"));
+                rows.Single(r => r.FriendModel.UserId == "T4_" + rival).gameObject.SendMessage("OnClick");
+                launch.Host.Frames(30);
+                Assert.Equal("T4_" + rival, ModelManager.Instance.SettingStorage.SelectedFriend);
+                launch.StartRun();
+                launch.RunToTheResultPage();
 
                 Assert.True(launch.PopupOpen("AlertPopupPanel"), launch.Host.Show());
                 Assert.Equal("Add Rival as a friend?", AlertMessage());

@@ -448,9 +448,10 @@ public sealed partial class GameServer
         }
     }
 
+    /// <summary>The other players with a team (a leader to lend), who are not friends yet.</summary>
     IEnumerable<Account> Recommended(Account me)
     {
-        return accounts.Values.Where(a => a != me && !me.Friends.Contains(a.Uid)).OrderBy(a => a.Uid);
+        return accounts.Values.Where(a => a != me && !me.Friends.Contains(a.Uid) && Equipped(a, 0) != null).OrderBy(a => a.Uid);
     }
 
     JsonArray FriendCounts(Account me)

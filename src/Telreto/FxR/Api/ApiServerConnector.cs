@@ -12,7 +12,8 @@ namespace Telreto.FxR.Api
     /// Sends the API calls of ApiManager. CallApi posts to the game server; CallApiOffline answers
     /// on the device: with OfflineManager's handlers, with the local data OfflineManager holds,
     /// with GotchaStorage's draw helpers for the gotcha paths, and, for a path only the server
-    /// answers, with COUDE_NOT_CONNECT_TO_HOST.
+    /// answers, with COUDE_NOT_CONNECT_TO_HOST. An online player's recommended players it asks
+    /// the server for.
     ///
     /// Either way a non-zero "shSuccess" goes to onFailed with that code and the response.
     /// </summary>
@@ -192,6 +193,15 @@ namespace Telreto.FxR.Api
             if (_asyncHandlers.TryGetValue(apiPath, out asyncHandler))
             {
                 asyncHandler(request, datas => Route(datas, onResponse, onFailed));
+                return;
+            }
+
+            // An online player's recommended players are the server's other players; its friends stay
+            // the NPCs.
+            if (apiPath == "ReqFriendInfoProcessor" && !OfflineManager.Instance.IsOfflineMode && request != null &&
+                Convert.ToInt32(request["FriendType"]) == (int)FriendsStorage.FriendsType.RECOMMEND_FRIEND)
+            {
+                CallApi(ApiManager.Instance.DefaultServerUrl + "/" + apiPath, request, onResponse, onFailed, 30f);
                 return;
             }
 
