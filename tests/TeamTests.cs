@@ -144,6 +144,7 @@ namespace Tests
                 Press(launch, "BottomBar/Hidable/TeamSettingButton", 60);
                 Press(launch, "InventoryPanel/Page/Team/Slot3");
                 Assert.Equal("", Launch.Label("InventoryPanel/Page/Actor/ActorName"));
+                Assert.Equal("", Launch.Label("InventoryPanel/Page/Actor/WeaponName"));
 
                 Press(launch, "InventoryPanel/Page/Team/TeamMatchButton", 60);
                 Assert.Equal(3, new[] { SlotHero(0), SlotHero(1), SlotHero(2) }.Where(h => h != null).Distinct().Count());

@@ -190,12 +190,25 @@ namespace Telreto.FxR.GUI
 			}
 
 			/// <summary>
-			/// A null weapon leaves the previous weapon's labels on screen untouched.
+			/// A null weapon (none in the slot) shows no name, type, rank or options.
 			/// </summary>
 			public void setWeapon(WeaponModel _weapon)
 			{
+				foreach (UISprite _sprite in weaponSkill_Sprite)
+				{
+					_sprite.enabled = false;
+				}
+
+				foreach (UILabel2 _label in weaponSkill_Name)
+				{
+					_label.enabled = false;
+				}
+
 				if (_weapon == null)
 				{
+					weaponNameLabel.text = string.Empty;
+					equipWeaponLabel.text = string.Empty;
+					weaponRank.spriteName = string.Empty;
 					return;
 				}
 
@@ -215,16 +228,6 @@ namespace Telreto.FxR.GUI
 
 				weaponRank.spriteName = "common_rank_" + _weapon.Rank.ToLower();
 				weaponNameLabel.color = RankColor[ModelUtil.ToIntRank(_weapon.Rank)];
-
-				foreach (UISprite _sprite in weaponSkill_Sprite)
-				{
-					_sprite.enabled = false;
-				}
-
-				foreach (UILabel2 _label in weaponSkill_Name)
-				{
-					_label.enabled = false;
-				}
 
 				if (_weapon.OptionList.Count > 0)
 				{
