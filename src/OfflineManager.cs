@@ -841,6 +841,7 @@ public class OfflineManager : MonoBehaviour
             Crystal += summonStoneGoldToCrystal;
             FxRPlayerPrefs.SetInt("SummonStone_Gold", 0);
             FxRPlayerPrefs.DeleteKey("SummonStone_Gold");
+            ApiManager.Instance.Cache.Remove("SummonStone_Gold");
 
             if (summonStoneGoldToCrystal > 0)
             {
@@ -854,6 +855,7 @@ public class OfflineManager : MonoBehaviour
             Ruby += summonStoneRubyToRuby;
             FxRPlayerPrefs.SetInt("SummonStone_Ruby", 0);
             FxRPlayerPrefs.DeleteKey("SummonStone_Ruby");
+            ApiManager.Instance.Cache.Remove("SummonStone_Ruby");
 
             if (summonStoneRubyToRuby > 0)
             {

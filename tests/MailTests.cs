@@ -91,7 +91,7 @@ namespace Tests
         [Fact]
         public void TakingGoldSummonStonesExchangesThemForCrystalsAndSaysSoAfterTheAcceptPopup()
         {
-            using (var server = GameServer.Start(0, SeedWithPosts(out string data, Post(10, 2, "Gold stones"))))
+            using (var server = GameServer.Start(0, SeedWithPosts(out string data, Post(10, 2, "Gold stones"), Post(1, 1000, "Welcome gift"))))
             using (var launch = new Launch(data, server))
             {
                 launch.LoginAsGuest(returning: true);
@@ -103,6 +103,15 @@ namespace Tests
                 launch.Host.Press("AlertPopupPanel/Single/OkButton");
                 WaitForAlert(launch, "Summon Stones Exchanged");
                 Assert.Equal("0 ruby stones became 0 rubies and 2 gold stones became 60 crystals.", Launch.Label("AlertPopupPanel/Message"));
+                launch.Host.Press("AlertPopupPanel/Single/OkButton");
+
+                // The stones are exchanged once: taking the next post pays its rubies alone.
+                launch.Host.Press(Row + "/ReceiveButton");
+                WaitForAlert(launch, "Gift Received");
+                launch.Host.Press("AlertPopupPanel/Single/OkButton");
+                launch.Host.Frames(30);
+                Assert.False(launch.PopupOpen(Alert), launch.Host.Show());
+                Assert.Equal(60, OfflineManager.Instance.Crystal);
             }
         }
 
@@ -293,6 +302,15 @@ namespace Tests
                 Assert.False(launch.Active("MainPanel/DailyRewardButton/Notification"));
                 launch.Host.Press("RewardPopupPanel/OkButton");
                 Assert.True(launch.Host.FramesUntil(() => !launch.PopupOpen("RewardPopupPanel"), 60));
+
+                // The day's reward waits in the mailbox.
+                OpenMailbox(launch);
+                Assert.Equal(new[] { "Daily reward: day 1" }, Messages());
+                launch.Host.Press(Row + "/ReceiveButton");
+                WaitForAlert(launch, "Gift Received");
+                Assert.Equal(100, OfflineManager.Instance.Ruby);
+                launch.Host.Press("AlertPopupPanel/Single/OkButton");
+                launch.Host.Press("MessagePopupPanel/CloseButton");
 
                 launch.Host.Press("MainPanel/DailyRewardButton");
                 WaitForAlert(launch, "Daily Reward");

@@ -78,6 +78,14 @@ namespace Tests
 
                 launch.Host.Press("ResultStatPanel/Buttons/CloseButton");
                 Assert.True(launch.Host.FramesUntil(() => launch.PagePath == "Page/Main/MainPanel", 120), launch.Host.Show());
+
+                // The new best score takes the top of the ranking: the alert announces the post that is in the mailbox.
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("AlertPopupPanel"), 300), launch.Host.Show());
+                Assert.Equal("You have a new reward in your mailbox.", Launch.Label("AlertPopupPanel/Message"));
+                launch.Host.Press("AlertPopupPanel/Single/OkButton");
+                launch.Host.Press("TopBar/Hidables/MailBoxButton");
+                Assert.True(launch.Host.FramesUntil(() => launch.Active("MessageItem(Clone)/ItemInfo/Message"), 300), launch.Host.Show());
+                Assert.Equal("Top of the ranking: " + expected, Launch.Label("MessageItem(Clone)/ItemInfo/Message"));
             }
         }
     }

@@ -16,14 +16,14 @@ public sealed partial class GameServer
         ALREADY_TAKE_BACKUP_DATA = 110, FIND_NOT_FOUND_FRIEND_DATA = 112, INVALID_VALUE = 218;
 
     // The client's RewardType and post sender types.
-    const int REWARD_RUBY = 1, REWARD_AP = 2, REWARD_CRYSTAL = 3, REWARD_GOTCHA_MILEAGE = 5;
+    const int REWARD_RUBY = 1, REWARD_AP = 2, REWARD_CRYSTAL = 3, REWARD_GOTCHA_MILEAGE = 5, REWARD_PROMOTION_COUPON = 11;
     const int SENDER_FRIEND = 0, SENDER_GAME = 1, ITEM_NONE = -1;
 
     // The client's FriendsStorage.FriendsType.
     const int FRIEND_IN_GAME = 2, FRIEND_RECOMMEND = 4, FRIEND_INVITED = 5, FRIEND_ALL = 6;
 
     const long AP_SEND_COOLTIME = 3600, POST_LIFETIME = 7 * 24 * 3600;
-    const int LOGIN_REWARD_DAYS = 7, RANKING_TOP = 10, RANKING_AROUND = 2, RECOMMEND_COUNT = 10, SLOT_COUNT = 3;
+    const int LOGIN_REWARD_DAYS = 7, RANKING_TOP = 10, RANKING_AROUND = 2, RECOMMEND_COUNT = 10;
 
     sealed class Post
     {
@@ -38,8 +38,6 @@ public sealed partial class GameServer
         public string Version = "";
         public JsonArray EquipItemInfo = new JsonArray();
         public long Score;
-        public JsonArray WeaponInventory, CharacterInventory;
-        public JsonObject Slot;
         public JsonArray BackUpData;
         public bool BackUpTaken;
         public SortedDictionary<long, Post> Posts = new SortedDictionary<long, Post>();
@@ -71,9 +69,11 @@ public sealed partial class GameServer
     readonly Dictionary<long, string> votes = new Dictionary<long, string>();
     readonly Random random = new Random();
     long nextUid = 100001, nextPostId = 1;
-    JsonArray seedWeapons, seedCharacters;
-    JsonObject seedSlot;
     JsonArray seedPosts;
+
+    /// <summary>The game's daily reward table (day, type, amount), copied next to the server from the game's data.</summary>
+    static readonly JsonArray DailyRewards = JsonNode.Parse(File.ReadAllText(
+        Path.Combine(AppContext.BaseDirectory, "Resources", "Texts", "Data", "dailyReward.json.txt")))["DailyReward"].AsArray();
 
     /// <summary>The account the last request named: the paths that send no UID act on it.</summary>
     Account current;
@@ -95,12 +95,6 @@ public sealed partial class GameServer
             case "ReqUserInfoProcessor":
                 Account user = Identify(req);
                 return Ok(new JsonObject { ["UID"] = user.Uid, ["NickName"] = user.NickName });
-            case "ReqWeaponInventoryProcessor":
-                return Ok(new JsonObject { ["WeaponInventory"] = Identify(req).WeaponInventory.DeepClone() });
-            case "ReqCharacterInventoryProcessor":
-                return Ok(new JsonObject { ["CharacterInventory"] = Identify(req).CharacterInventory.DeepClone() });
-            case "ReqSlotProcessor":
-                return Ok((JsonObject)Identify(req).Slot.DeepClone());
             case "ReqFriendInfoProcessor": return FriendInfo(req);
             case "ReqSetRankingProcessor": return Ranking(req);
             case "ReqCouponProcessor": return UseCoupon(req);
@@ -162,18 +156,12 @@ public sealed partial class GameServer
         return account;
     }
 
-    /// <summary>A new account gets the seed's inventories and slots; a uid the server does not know is kept.</summary>
+    /// <summary>A new account gets the seed's posts; a uid the server does not know is kept.</summary>
     Account NewAccount(long uid)
     {
         if (uid <= 0) uid = nextUid++;
         else if (uid >= nextUid) nextUid = uid + 1;
-        var account = new Account
-        {
-            Uid = uid,
-            WeaponInventory = (JsonArray)seedWeapons.DeepClone(),
-            CharacterInventory = (JsonArray)seedCharacters.DeepClone(),
-            Slot = (JsonObject)seedSlot.DeepClone(),
-        };
+        var account = new Account { Uid = uid };
         accounts[uid] = account;
         SendSeedPosts(account);
         return account;
@@ -243,7 +231,10 @@ public sealed partial class GameServer
 
     #region Ranking and login reward
 
-    /// <summary>Keeps the account's best score; answers the top ranks, the ranks around the player and whether it just took the top.</summary>
+    /// <summary>
+    /// Keeps the account's best score; answers the top ranks, the ranks around the player and whether it just took the
+    /// top, for which it sends a promotion post to the mailbox.
+    /// </summary>
     JsonObject Ranking(JsonObject req)
     {
         Account me = Identify(req);
@@ -254,6 +245,8 @@ public sealed partial class GameServer
 
         List<Account> order = accounts.Values.OrderByDescending(a => a.Score).ThenBy(a => a.Uid).ToList();
         int mine = order.IndexOf(me);
+        bool achieved = improved && mine == 0 && me.Score > othersBest;
+        if (achieved) AddPost(me, REWARD_PROMOTION_COUPON, 0, "", SENDER_GAME, "Top of the ranking: " + me.Score);
         var top = new JsonArray();
         for (int i = 0; i < Math.Min(RANKING_TOP, order.Count); i++) top.Add(RankingEntry(order[i], i + 1, me));
         var around = new JsonArray();
@@ -263,7 +256,7 @@ public sealed partial class GameServer
         {
             ["MyRankingList"] = around,
             ["TotalRankingList"] = top,
-            ["IsAchieveScore"] = improved && mine == 0 && me.Score > othersBest,
+            ["IsAchieveScore"] = achieved,
         });
     }
 
@@ -281,7 +274,10 @@ public sealed partial class GameServer
         };
     }
 
-    /// <summary>A first login on a new day moves the count on (the day after the last one, else day 1 again); a second one that day answers 0.</summary>
+    /// <summary>
+    /// A first login on a new day moves the count on (the day after the last one, else day 1 again) and sends that
+    /// day's reward of the game's DailyReward table to the mailbox; a second one that day answers 0.
+    /// </summary>
     JsonObject LoginReward(JsonObject req)
     {
         Account me = Identify(req);
@@ -291,6 +287,8 @@ public sealed partial class GameServer
 
         me.LoginRewardCount = last == today.AddDays(-1) ? me.LoginRewardCount % LOGIN_REWARD_DAYS + 1 : 1;
         me.LastGetTime = Now;
+        JsonNode reward = DailyRewards.FirstOrDefault(row => Long(row["day"]) == me.LoginRewardCount);
+        if (reward != null) AddPost(me, (int)Long(reward["type"]), (int)Long(reward["amount"]), "", SENDER_GAME, "Daily reward: day " + me.LoginRewardCount);
         return Ok(new JsonObject { ["LoginRewardCount"] = me.LoginRewardCount, ["LastGetTime"] = me.LastGetTime });
     }
 
@@ -649,16 +647,7 @@ public sealed partial class GameServer
 
     void LoadSeed(string folder)
     {
-        seedWeapons = SeedFile(folder, "WeaponInventory.json")?["WeaponInventory"] as JsonArray ?? new JsonArray();
-        seedCharacters = SeedFile(folder, "CharacterInventory.json")?["CharacterInventory"] as JsonArray ?? new JsonArray();
-        seedSlot = SeedFile(folder, "Slot.json");
         seedPosts = SeedFile(folder, "Posts.json")?["PostList"] as JsonArray ?? new JsonArray();
-        if (seedSlot == null)
-        {
-            var slots = new JsonArray();
-            for (int i = 0; i < SLOT_COUNT; i++) slots.Add(new JsonObject { ["CharactorIdx"] = -1, ["WeaponIdx"] = -1 });
-            seedSlot = new JsonObject { ["SlotList"] = slots, ["RepresentSlotNum"] = 0 };
-        }
     }
 
     static JsonObject SeedFile(string folder, string name)

@@ -19,10 +19,9 @@ public sealed partial class GameServer : IDisposable
     public int Port { get; }
 
     /// <summary>
-    /// Starts on port (0: a free one). seedFolder is where a new account's inventories and slots come from
-    /// (WeaponInventory.json, CharacterInventory.json, Slot.json, each also read with a ".txt" suffix, such as
-    /// the game's BasicData), and the posts it finds in its mailbox (Posts.json: "PostList", each post's fields as
-    /// the post list answers them); without it a new account has none. stateFile, when given, is where the server
+    /// Starts on port (0: a free one). seedFolder is where the posts a new account finds in its mailbox come from
+    /// (Posts.json, also read with a ".txt" suffix: "PostList", each post's fields as the post list answers them);
+    /// without it a new account has none. stateFile, when given, is where the server
     /// keeps its state across starts; without it the state lives as long as the server.
     /// </summary>
     public static GameServer Start(int port = 0, string seedFolder = null, string stateFile = null)
