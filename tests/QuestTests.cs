@@ -280,8 +280,8 @@ namespace Tests
                 "{\"Type\":0,\"Level\":3,\"ItemID\":\"Hero_3\",\"Rank\":\"B\",\"SlotNum\":0,\"Grade\":0,\"Options\":\"Step\"}," +
                 "{\"Type\":1,\"Level\":1,\"ItemID\":\"Weapon_3\",\"Rank\":\"B\",\"SlotNum\":0,\"Grade\":0,\"Options\":\"\"}]}";
             Post(launch, "ReqChangeNickNameProcessor", device + ",\"NickName\":\"" + nickName + "\"}");
-            Post(launch, "ReqSetRankingProcessor", device + ",\"Score\":" + score + "}");
-            return System.Convert.ToInt64(Post(launch, "ReqUserInfoProcessor", device + "}")["UID"]);
+            var ranking = (System.Collections.ArrayList)Post(launch, "ReqSetRankingProcessor", device + ",\"Score\":" + score + "}")["MyRankingList"];
+            return System.Convert.ToInt64(ranking.Cast<System.Collections.Hashtable>().First(row => (bool)row["IsMine"])["UID"]);
         }
 
         /// <summary>The names and scores of the ranking rows shown, top to bottom.</summary>

@@ -85,16 +85,12 @@ public sealed partial class GameServer
         switch (path)
         {
             case "ReqCheckVersionProcessor":
-            case "ReqUseableItemInventoryProcessor":
             case "ReqIsPossibleUsingCouponProcessor":
                 Identify(req);
                 return Ok();
             case "ReqCreateUserProcessor":
             case "ReqLoginProcessor":
                 return Login(req);
-            case "ReqUserInfoProcessor":
-                Account user = Identify(req);
-                return Ok(new JsonObject { ["UID"] = user.Uid, ["NickName"] = user.NickName });
             case "ReqFriendInfoProcessor": return FriendInfo(req);
             case "ReqSetRankingProcessor": return Ranking(req);
             case "ReqCouponProcessor": return UseCoupon(req);
