@@ -120,6 +120,7 @@ namespace Tests
 
                 Assert.Equal(10 - price, OfflineManager.Instance.Crystal);
                 Assert.Equal("59:59", Launch.Label("GotchaPanel/RefreshTime"));
+                Assert.InRange(ModelManager.Instance.GotchaStorage.GotchaRefreshTimer, 3590, 3600);
                 Assert.Equal(4, ModelManager.Instance.GotchaStorage.GoldGotchaModelList.Count);
                 Assert.All(ModelManager.Instance.GotchaStorage.GoldGotchaModelList, m => Assert.True(m.DrawAble));
             }
@@ -152,7 +153,7 @@ namespace Tests
         }
 
         [Fact]
-        public void TheFirstVisitsShopTutorialRefreshesTheBoardsForFree()
+        public void TheFirstVisitsShopTutorialRefreshesTheBoardsAndDrawsFromTheGoldBoardForFreeAndEnds()
         {
             using (var launch = new Launch())
             {
@@ -170,10 +171,13 @@ namespace Tests
                 Assert.Equal(0, OfflineManager.Instance.Crystal);
                 Assert.Equal("59:59", Launch.Label("GotchaPanel/RefreshTime"));
 
-                // Any other button asks to leave the tutorial first.
-                launch.Host.Press("GotchaPanel/Draws/LowGotchaButton");
-                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("AlertPopupPanel"), 30), launch.Host.Show());
-                Assert.Equal(TextManager.Instance["Tutorial.Quit.Title"], Launch.Label("AlertPopupPanel/Title"));
+                int items = Inventory.Actors.Count + Inventory.Weapons.Count;
+                launch.Host.Press("GotchaPanel/Draws/HighGotchaButton");
+                Confirm(launch);
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("GotchaPopupPanel"), 600), launch.Host.Show());
+                Assert.Equal(items + 1, Inventory.Actors.Count + Inventory.Weapons.Count);
+                Assert.Equal(0, FxRPlayerPrefs.GetInt("SummonStone_Gold"));
+                Assert.Equal(TutorialManager.PhaseType.NONE, TutorialManager.Instance.currenPhaseType);
             }
         }
 

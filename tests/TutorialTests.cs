@@ -136,7 +136,7 @@ namespace Tests
         }
 
         [Fact]
-        public void TheSummonButtonEndsTheSummonStepAndTheSummonBoardStartsTheShopTutorial()
+        public void TheSummonButtonEndsTheSummonStepAndTheSummonBoardsTutorialLeadsFromTheFreeRefreshToTheGoldBoard()
         {
             using (var launch = new Launch())
             {
@@ -152,6 +152,12 @@ namespace Tests
                 launch.Host.Frames(5);
                 Assert.Equal("Refresh the board once for free.", Tooltip("ArrowTooltip"));
                 Assert.Equal("OnRefresh2ButtonPressed", GameHost.Find("GotchaPanel/Refresh2Button").GetComponent<UIButtonMessage>().functionName);
+
+                launch.Host.Press("GotchaPanel/Refresh2Button");
+                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("AlertPopupPanel"), 60), launch.Host.Show());
+                launch.Host.Press("AlertPopupPanel/Single/OkButton");
+                Assert.True(launch.Host.FramesUntil(() => Tooltip("ArrowTooltip") == "Summon from the gold board: this one is free.", 60), launch.Host.Show());
+                Assert.Equal("OnHighGotchaPressed", GameHost.Find("GotchaPanel/Draws/HighGotchaButton").GetComponent<UIButtonMessage>().functionName);
             }
         }
 
@@ -236,7 +242,7 @@ namespace Tests
         }
 
         [Fact]
-        public void TheEquipPopupsTutorialPointsAtEquipAndEquippingEndsIt()
+        public void TheEquipPopupsTutorialPointsAtEquipAndEquippingEndsItAndGivesTheButtonsBack()
         {
             using (var launch = new Launch())
             {
@@ -256,6 +262,8 @@ namespace Tests
                 launch.Host.Frames(30);
                 Assert.Equal(TutorialManager.PhaseType.NONE, Phase);
                 Assert.Equal(1, Record.Tutorial_Inventory);
+                Assert.False(launch.PopupOpen("ArrowTooltip"));
+                Assert.Equal("OnSellButtonPressed", GameHost.Find("InventoryPopupPanel/Popup/Buttons/SellButton").GetComponent<UIButtonMessage>().functionName);
             }
         }
 

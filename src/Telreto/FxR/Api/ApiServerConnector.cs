@@ -40,9 +40,9 @@ namespace Telreto.FxR.Api
         private const string GOTCHA_TABLE_FILE = "GotchaTable.json";
 
         /// <summary>
-        /// Seconds a gotcha table lasts before a new one is made; the data names no period.
+        /// Seconds a gotcha table lasts before a new one is made: an hour, as the board page says.
         /// </summary>
-        private const double GOTCHA_TABLE_LIFETIME = 6 * 60 * 60;
+        private const double GOTCHA_TABLE_LIFETIME = 60 * 60;
 
         /// <summary>
         /// Entries per board of a new gotcha table: gold holds S items, silver A, bronze B and C.

@@ -195,7 +195,9 @@ namespace Telreto.FxR.GUI{
 
 			if(TutorialManager.Instance != null &&
                TutorialManager.Instance.currenPhaseType == TutorialManager.PhaseType.SHOP){
-				if(closed.Equals("InfoPopupPanel")){
+				if(closed.Equals("OnRefreshSuccess")){
+					TutorialManager.Instance.NewNextPhase();
+					Tutorial_Shop();
 				}
 			}
         }
@@ -359,6 +361,7 @@ namespace Telreto.FxR.GUI{
             if(GotchaAction != null){
                 GotchaAction = null;
             }
+            TutorialManager.Instance.NewSkipPhase();
             ShowGotchaResult(savedResultGotcha);
         }
 

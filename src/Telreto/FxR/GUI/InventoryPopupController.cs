@@ -1766,6 +1766,7 @@ namespace Telreto.FxR.GUI
             if (TutorialManager.Instance != null && TutorialManager.Instance.currenPhaseType == TutorialManager.PhaseType.INVEN)
             {
                 TutorialManager.Instance.NewNextPhase();
+                TutorialManager.Instance.EndScene();
             }
         }
 
