@@ -170,6 +170,7 @@ namespace Tests
                 launch.Host.Frames(30);
                 Assert.Equal(0, OfflineManager.Instance.Crystal);
                 Assert.Equal("59:59", Launch.Label("GotchaPanel/RefreshTime"));
+                Assert.Equal("Summon from the gold board: this one is free.", Launch.Label("ArrowTooltip/Label"));
 
                 int items = Inventory.Actors.Count + Inventory.Weapons.Count;
                 launch.Host.Press("GotchaPanel/Draws/HighGotchaButton");

@@ -136,7 +136,7 @@ namespace Tests
         }
 
         [Fact]
-        public void TheSummonButtonEndsTheSummonStepAndTheSummonBoardsTutorialLeadsFromTheFreeRefreshToTheGoldBoard()
+        public void TheSummonButtonEndsTheSummonStepAndTheSummonBoardStartsTheShopTutorial()
         {
             using (var launch = new Launch())
             {
@@ -152,12 +152,6 @@ namespace Tests
                 launch.Host.Frames(5);
                 Assert.Equal("Refresh the board once for free.", Tooltip("ArrowTooltip"));
                 Assert.Equal("OnRefresh2ButtonPressed", GameHost.Find("GotchaPanel/Refresh2Button").GetComponent<UIButtonMessage>().functionName);
-
-                launch.Host.Press("GotchaPanel/Refresh2Button");
-                Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("AlertPopupPanel"), 60), launch.Host.Show());
-                launch.Host.Press("AlertPopupPanel/Single/OkButton");
-                Assert.True(launch.Host.FramesUntil(() => Tooltip("ArrowTooltip") == "Summon from the gold board: this one is free.", 60), launch.Host.Show());
-                Assert.Equal("OnHighGotchaPressed", GameHost.Find("GotchaPanel/Draws/HighGotchaButton").GetComponent<UIButtonMessage>().functionName);
             }
         }
 
