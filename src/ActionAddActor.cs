@@ -149,7 +149,7 @@ public class ActionAddActor : ActionBase
 		foreach(ActionDie actionKill in actionKillArray) {
 			if(actionKill != null) {
 				if(actionKill.name != "Die Automatically") {
-					return;
+					continue;
 				}
 				
 				if(this.life != -1) {
