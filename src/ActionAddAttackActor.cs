@@ -192,6 +192,11 @@ public class ActionAddAttackActor : ActionAddActor
 		this.burstOverrideWhenFirstPosition = 0;
 		this.multishotOverrideWhenFirstPosition = 1;
 		this.isBarrier = false;
+		this.checkVanguard = false;
+		this.isComboDamageBonus = false;
+		this.isOneTurnKill = false;
+		this.isSuperKnockBack = false;
+		this.isCritical = false;
 		strongerAgainstList.Clear();
 		killBonusList.Clear();
 
@@ -294,7 +299,9 @@ public class ActionAddAttackActor : ActionAddActor
 		}
 
 		
-		this.isPenetrating = true;
+		if(isInstaSkill) {
+			this.isPenetrating = true;
+		}
 	}
 
 	
@@ -373,6 +380,8 @@ public class ActionAddAttackActor : ActionAddActor
 			// Vanguard needs the attacker in first position with at least one other active hero.
 			if (this.checkVanguard && HeroController.Instance.ActiveHeroCount > 1) {
 				this.isVanguard = true;
+			} else {
+				this.isVanguard = false;
 			}
 		} else {
 			this.isVanguard = false;
