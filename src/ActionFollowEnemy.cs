@@ -54,11 +54,11 @@ public class ActionFollowEnemy : ActionBase
             }
             Vector2 distVec = target.transform.position - ownerActor.transform.position;
             distVec = new Vector3(distVec.x, distVec.y, 0);
+            float distance = distVec.magnitude;
             distVec = distVec.normalized;
-            // The normalized vector's sqrMagnitude is 1, so acceleration equals gravityConstant,
-            // 30 by default. At 60 frames per second that adds 0.5 to velocity each frame.
-            float distance = distVec.sqrMagnitude;
-            if (distance < maxRange)
+            // Acceleration is gravityConstant divided by the distance to the target, so the pull
+            // grows as the owner gets closer.
+            if (distance > 0 && distance < maxRange)
             {
                 Vector2 accelaration = (gravityConstant / distance) * distVec;
                 velocity += new Vector3(accelaration.x * Time.deltaTime, accelaration.y * Time.deltaTime, 0);
