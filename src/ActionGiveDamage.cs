@@ -253,6 +253,7 @@ public class ActionGiveDamage : ActionBase
             // Writes the fields directly, so the party and hero bonuses in the Damage and Critical
             // setters are not applied.
             damage = Convert.ToInt32(slotToActor.GetDictionaryFloat("Actor/Attack"));
+            criticalDamage = damage * (isOverPowerCritical ? 6 : 3);
             critical = slotToActor.GetDictionaryFloat("Actor/Critical");
         }
     }
