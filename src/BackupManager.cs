@@ -137,9 +137,7 @@ public partial class BackupManager : MonoBehaviour
             string serverData;
             OfflineManager.Instance.LoadOfflineData(BACKUP_DATA_KEY,out serverData);  
             var loadData = MiniJSON.jsonDecode(serverData) as Hashtable;
-            var tempData = loadData[BACKUP_DATA_KEY] as Hashtable;
-            SetPlayerPrefsData(tempData);
-            SetFileData(tempData);
+            SetBackupData(loadData);
         }
         else if (Input.GetKeyDown(KeyCode.S))
         {
@@ -264,8 +262,8 @@ public partial class BackupManager : MonoBehaviour
         byte[] compbyte;
         byte[] Buffer;
 
-        // ASCII encoding turns every non-ASCII character into '?', so text such as nicknames
-        // outside ASCII does not survive the round trip.
+        // The text is MiniJSON output, which writes every character outside printable ASCII as a
+        // \u escape, so ASCII loses nothing.
         Buffer = Encoding.ASCII.GetBytes(sBuffer);
         int buflen = Buffer.Length;
 
