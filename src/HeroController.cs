@@ -502,18 +502,26 @@ public class HeroController : MonoBehaviour
 		}
 		
 		if (isRandom) {
+			List<ObjectActorInteractive> orgOrder = new List<ObjectActorInteractive>(currentActiveHeroList);
+			SlotModel[] orgSlots = new SlotModel[ActiveHeroCount];
+			for (int i = 0; i < ActiveHeroCount; i++) {
+				orgSlots[i] = heroInfoList[NumberWhere(i)];
+			}
 			Shuffler.Shuffle(currentActiveHeroList);
+			for (int i = 0; i < ActiveHeroCount; i++) {
+				heroInfoList[NumberWhere(i)] = orgSlots[orgOrder.IndexOf(currentActiveHeroList[i])];
+			}
 		} else {
 			ObjectActorInteractive temp = currentActiveHeroList[0];
 			currentActiveHeroList[0] = currentActiveHeroList[1];
 			currentActiveHeroList[1] = temp;
-		}
 		
-		// Only the first two active entries of heroInfoList are swapped, even when the order was
-		// shuffled, so after a random shuffle the slot order follows only the front pair.
-		SlotModel slotTemp = heroInfoList[heroInfoList.Count - currentActiveHeroList.Count];
-		heroInfoList[heroInfoList.Count - currentActiveHeroList.Count] = heroInfoList[heroInfoList.Count - currentActiveHeroList.Count + 1];
-		heroInfoList[heroInfoList.Count - currentActiveHeroList.Count + 1] = slotTemp;
+			// Only the first two active entries of heroInfoList are swapped for a plain swap; a
+			// random shuffle reorders the slots above to follow the new party order.
+			SlotModel slotTemp = heroInfoList[heroInfoList.Count - currentActiveHeroList.Count];
+			heroInfoList[heroInfoList.Count - currentActiveHeroList.Count] = heroInfoList[heroInfoList.Count - currentActiveHeroList.Count + 1];
+			heroInfoList[heroInfoList.Count - currentActiveHeroList.Count + 1] = slotTemp;
+		}
 		
 		for (int i = 0; i < ActiveHeroCount; i++) {
 			currentActiveHeroList[i].transform.position = orgPosition[i];
@@ -862,6 +870,9 @@ public class HeroController : MonoBehaviour
 	private IEnumerator PartyAttackCoroutine(int start) {
 		if (NumberWhere(start) == -1 || PhaseController.Instance.CurrentGamePhase == GamePhase.TELEPORT) {	// 죽어있는 중이면
 			yield return new WaitForSeconds(Telreto.FxR.ModelManager.Instance.PartyStorage.Cycle(Telreto.FxR.PartyStorage.PartyBonusType.PartyAttack));
+			if (start >= currentActiveHeroList.Count) {
+				start = 1;
+			}
 		} else { 
 			if (heroInfoList[NumberWhere(start)].IsMeleeAttack) {	// 겁공인 경우
 				// Skip
@@ -925,9 +936,9 @@ public class HeroController : MonoBehaviour
 	}
 	
 	private void SetJumpingTargetList() {
-		if (jumpingTargetList == null) {
-			// Sized once from the max at first use, one entry per follower; a later change to the
-			// max count does not resize it.
+		if (jumpingTargetList == null || jumpingTargetList.Length != currentMaxHeroesCount - 1) {
+			// Sized from the max, one entry per follower; a later change to the max count
+			// resizes it.
 			jumpingTargetList = new ObjectActorInteractive[currentMaxHeroesCount - 1];
 		}
 		
