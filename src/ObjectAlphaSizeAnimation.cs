@@ -43,7 +43,10 @@ public class ObjectAlphaSizeAnimation : ObjectSpriteSequenceAnimation
 	public override void LoadResource(Telreto.FxR.SlotToActor slotToActor)
 	{
 		base.LoadResource(slotToActor);
-		this.originalScale = this.spriteToUse.transform.localScale;
+		if (this.spriteToUse.transform.localScale.y != 0f)
+		{
+			this.originalScale = this.spriteToUse.transform.localScale;
+		}
 		this.spriteToUse.transform.localScale = new Vector3(this.spriteToUse.transform.localScale.x,0f,this.spriteToUse.transform.localScale.z);
 	}
 
