@@ -159,9 +159,8 @@ public class ObjectBoneSystem : MonoBehaviour
                 if (shouldIgnorePivotSettings == false)
                 {
                     resultString = slotToActor.GetDictionaryString("Actor/Pivot");
-                    // The pivot string is read without a null check, so a slot without
-                    // "Actor/Pivot" makes this line throw.
-                    if (resultString.Equals("Knee"))
+                    // A slot without "Actor/Pivot" gets the default pivot.
+                    if (resultString != null && resultString.Equals("Knee"))
                         shouldChangePivotToKnee = true;
                     else
                         shouldChangePivotToKnee = false;
