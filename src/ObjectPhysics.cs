@@ -535,7 +535,9 @@ public class ObjectPhysics : MonoBehaviour
         // object stays airborne. Otherwise its horizontal drift is stopped.
         if (( !isOnWall ) && shouldCollidedPreviously != isOnGround && isOnGround)
         {
-			actor.OnLanding();
+			if ( actor != null ) {
+				actor.OnLanding();
+			}
 			if ( ySpeed > 0f ) {
 				isOnGround = false;
 			} else {
