@@ -1393,6 +1393,11 @@ public class OfflineManager : MonoBehaviour
         }
 
         levelUpTable["shSuccess"] = 0;
+        if (!isSuccess) {
+            Hashtable failTable = new Hashtable(levelUpTable);
+            failTable["update"] = new ArrayList();
+            return failTable;
+        }
         return levelUpTable;
     }
 
@@ -2340,12 +2345,12 @@ public class OfflineManager : MonoBehaviour
 	private Hashtable InventoryMaxCountChecker(InventoryType type) {
 		Hashtable rData = null;
         if(type == InventoryType.weapon) {
-			if (WeaponInventoryCount >= INVENTORY_MAX) {
+			if (WeaponInventoryMaxCount >= INVENTORY_MAX) {
 				rData = new Hashtable() { { "shSuccess", 212 } };
 			}
         }
         else {
-			if (CharacterInventoryCount >= INVENTORY_MAX) {
+			if (CharacterInventoryMaxCount >= INVENTORY_MAX) {
 				rData = new Hashtable() { { "shSuccess", 212 } };
 			}
         }
@@ -2968,7 +2973,7 @@ public class OfflineManager : MonoBehaviour
             returnData.Add("SummonStone_Gold", FxRPlayerPrefs.GetInt("SummonStone_Gold") + tmpSummon_Stone_Gold);
         }
         if (tmpSummon_Stone_Silver != 0) {
-            returnData.Add("SummonStone_Ruby", FxRPlayerPrefs.GetInt("SummonStone_Ruby") + tmpSummon_Stone_Silver);
+            returnData.Add("SummonStone_Silver", FxRPlayerPrefs.GetInt("SummonStone_Silver") + tmpSummon_Stone_Silver);
         }
         returnData.Add("shSuccess", 0);
 
