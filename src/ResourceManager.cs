@@ -17,9 +17,8 @@ public class ResourceManager : MonoBehaviour
     private static ResourceManager instance;
 
     /// <summary>
-    /// The lookup runs at most once: after the first attempt didFindBefore stays true, so a
-    /// later-created object is never found and this returns null. GameObject.Find returning null
-    /// throws here rather than logging.
+    /// The lookup repeats until an object is found; didFindBefore is set only after a successful
+    /// find. If GameObject.Find returns null, this logs and returns null.
     /// </summary>
     public static ResourceManager Instance
     {
@@ -27,12 +26,16 @@ public class ResourceManager : MonoBehaviour
         {
             if (instance == null && didFindBefore == false)
             {
-                instance = GameObject.Find(lookupName).GetComponent<ResourceManager>();
+                GameObject found = GameObject.Find(lookupName);
+                if (found != null)
+                {
+                    instance = found.GetComponent<ResourceManager>();
+                }
                 if (instance == null)
                 {
                     Debug.Log("Couldn't find GameObject: " + lookupName);
                 }
-                didFindBefore = true;
+                didFindBefore = instance != null;
                 return instance;
             }
             else
@@ -48,12 +51,13 @@ public class ResourceManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Clears the cached reference, but didFindBefore stays true, so Instance will not search again
-    /// after this object is destroyed.
+    /// Clears the cached reference and didFindBefore, so Instance searches again after this object
+    /// is destroyed.
     /// </summary>
     void OnDestroy()
     {
         instance = null;
+        didFindBefore = false;
     }
 
     private bool isInited;
