@@ -22,7 +22,8 @@ public class SceneLoadManager : MonoBehaviour
         {
             if (instance == null && didFindBefore == false)
             {
-                instance = GameObject.Find(lookupName).GetComponent<SceneLoadManager>();
+                GameObject found = GameObject.Find(lookupName);
+                instance = found != null ? found.GetComponent<SceneLoadManager>() : null;
                 if (instance == null)
                 {
                     Debug.Log("Couldn't find GameObject: " + lookupName);
