@@ -52,7 +52,7 @@ public static class StringUtil
 		// Every dot is kept, so text with two dots fails to parse.
 		Regex reg = new Regex("[^\\d.]");
 		string floatVal = reg.Replace(text, string.Empty);
-		return float.Parse(floatVal);
+		return float.Parse(floatVal, System.Globalization.CultureInfo.InvariantCulture);
 	}
 	
 	
