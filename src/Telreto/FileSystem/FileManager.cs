@@ -142,6 +142,9 @@ namespace Telreto.FileSystem {
 			} catch (System.IO.FileNotFoundException e) {
 				UnityEngine.Debug.LogError(e.Message);
 				return null;
+			} catch (System.IO.DirectoryNotFoundException e) {
+				UnityEngine.Debug.LogError(e.Message);
+				return null;
 			}
 
 			return _data;
@@ -167,6 +170,9 @@ namespace Telreto.FileSystem {
 			try {
 				_data = System.IO.File.ReadAllText (filePath);
 			} catch (System.IO.FileNotFoundException e) {
+				UnityEngine.Debug.LogError(e.Message);
+				return null;
+			} catch (System.IO.DirectoryNotFoundException e) {
 				UnityEngine.Debug.LogError(e.Message);
 				return null;
 			}
@@ -259,6 +265,9 @@ namespace Telreto.FileSystem {
 			if (directory.Exists) {
 				foreach (DirectoryInfo di in directory.GetDirectories()) {
 					DeleteAll(di.FullName);
+				}
+				foreach (FileInfo fi in directory.GetFiles()) {
+					fi.Delete();
 				}
 				return true;
 			} else {
