@@ -81,8 +81,9 @@ namespace Telreto.FxR.Api
                 if (instance == null && !didFindBefore)
                 {
                     // GameObject.Find returns null when no object has this name, and the
-                    // GetComponent call then throws.
-                    instance = GameObject.Find(lookupName).GetComponent<ApiManager>();
+                    // instance then stays null.
+                    var found = GameObject.Find(lookupName);
+                    instance = found != null ? found.GetComponent<ApiManager>() : null;
 
                     if (instance == null)
                     {
