@@ -351,9 +351,8 @@ namespace Telreto.FxR
                             model = _recommendFriendsIndexTable[friendApi.UserId];
                         }
 
-                        // This runs before the null check below, so an entry of an unhandled type
-                        // that carries Character and Weapon would dereference a null model.
-                        if (hash.ContainsKey("Character") && hash.ContainsKey("Weapon"))
+                        // An entry of an unhandled type has no model, so its slot is skipped.
+                        if (model != null && hash.ContainsKey("Character") && hash.ContainsKey("Weapon"))
                         {
                             model.Slot = this.GenerateSlotModel(model, hash);
                         }
@@ -470,10 +469,10 @@ namespace Telreto.FxR
             {
                 foreach (FriendModel friend in _friendModels)
                 {
-                    // Destroys only the FriendModel component, not its GameObject; the list and
+                    // Destroys the FriendModel GameObject with its children; the list and
                     // table are cleared after the loop so the iteration is not changed while it
                     // runs.
-                    DestroyImmediate(friend);
+                    DestroyImmediate(friend.gameObject);
                 }
 
                 _friendModels.Clear();
@@ -483,7 +482,7 @@ namespace Telreto.FxR
             {
                 foreach (FriendModel inviteFriend in _inviteFriendModels)
                 {
-                    DestroyImmediate(inviteFriend);
+                    DestroyImmediate(inviteFriend.gameObject);
                 }
 
                 _inviteFriendModels.Clear();
@@ -493,7 +492,7 @@ namespace Telreto.FxR
             {
                 foreach (FriendModel recommendFriend in _recommendFriendModels)
                 {
-                    DestroyImmediate(recommendFriend);
+                    DestroyImmediate(recommendFriend.gameObject);
                 }
 
                 _recommendFriendModels.Clear();
@@ -816,10 +815,10 @@ namespace Telreto.FxR
 
             for (int i = 0; i < _NPCRank.Length; i++)
             {
-                for (int j = 0; j < _NNCRankCount[_NPCRank[i]]; j++)
+                for (int j = 0; j < _NNCRankCount[_NPCRank[i]] && tempRankArray[_NPCRank[i]].Count > 0; j++)
                 {
                     // Random.Range with ints excludes the maximum. Picking removes the id, so no
-                    // id is chosen twice, but a rank needs at least as many friends as its count.
+                    // id is chosen twice, and a rank with too few friends stops when it runs out.
                     int value = UnityEngine.Random.Range(0, tempRankArray[_NPCRank[i]].Count);
                     npcFirendList.Add(tempRankArray[_NPCRank[i]][value]);
                     tempRankArray[_NPCRank[i]].RemoveAt(value);
