@@ -503,7 +503,8 @@ public class ResourceManager : MonoBehaviour
     {
         Init();
 
-        return (Resources.Load("GUI" + '/' + path) as GameObject).transform;
+        GameObject resource = Resources.Load("GUI" + '/' + path) as GameObject;
+        return resource == null ? null : resource.transform;
     }
 
     // Stage

@@ -29,7 +29,8 @@ namespace Telreto.FxR.GUI
 		{
 			if(target < subPanelPathList.Count)
 			{
-				GameObject obj = ((Component) ResourceManager.Instance.LoadGUIResource("OutGame/" + subPanelPathList[target])).gameObject;
+				Component res = (Component) ResourceManager.Instance.LoadGUIResource("OutGame/" + subPanelPathList[target]);
+				GameObject obj = res == null ? null : res.gameObject;
 				if(obj == null)
 				{
 					return;
