@@ -181,6 +181,7 @@ namespace Telreto.FxR.GUI
         public void ShowQuestNotification()
         {
             // A count of zero or less hides the badge; otherwise the count is shown as text.
+            if (ModelManager.Instance.QuestStorage == null) return;
             var questRemains = ModelManager.Instance.QuestStorage.GetStandbyPay(QuestType.All);
 
             if (questRemains <= 0)
