@@ -131,6 +131,7 @@ namespace Telreto.FxR.GUI
                 (int code, string message, Hashtable param) =>
                 {
                     GUIController.Instance.CloseEntityAllOverlayPanels();
+                    ErrorHandleUtil.ApiErrorHandler(code, message, param);
                 }    
             );
 
@@ -163,6 +164,7 @@ namespace Telreto.FxR.GUI
                 (int code, string message, Hashtable param) =>
                 {
                     GUIController.Instance.CloseEntityAllOverlayPanels();
+                    ErrorHandleUtil.ApiErrorHandler(code, message, param);
                 }    
             );
         }
