@@ -163,7 +163,7 @@ namespace Telreto.FxR.GUI
             var transform = gameObject.transform;
             // Destroys at once rather than at frame end, so the default page and popup below are
             // added to an already empty parent.
-            foreach (Transform obj in transform)
+            foreach (Transform obj in transform.Cast<Transform>().ToList())
             {
                 DestroyImmediate(obj.gameObject);
             }
