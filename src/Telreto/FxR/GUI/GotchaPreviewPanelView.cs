@@ -183,16 +183,16 @@ namespace Telreto.FxR.GUI
 
 			yield return new WaitForSeconds(shownFirst.duration);
 
-			// These two colour tweens target the same property at the same time. Channels above 1
-			// are clamped by the Color type's consumers, so 255 and 160 act as fully opaque.
+			// These two colour tweens target the same property one after the other: the second
+			// starts once the first has finished. Alpha stays within the 0..1 range.
 			HOTween.To(fadeBlack, sparkTime / 2,
-				new TweenParms().Prop("color", new Color(0, 0, 0, 255))
+				new TweenParms().Prop("color", new Color(0, 0, 0, 1))
 				.Delay(0)
 				.Ease(EaseType.Linear)
 				.Loops(1, LoopType.Restart));
 			HOTween.To(fadeBlack, sparkTime / 2,
-				new TweenParms().Prop("color", new Color(1, 1, 1, 160))
-				.Delay(0)
+				new TweenParms().Prop("color", new Color(1, 1, 1, 160f / 255f))
+				.Delay(sparkTime / 2)
 				.Ease(EaseType.Linear)
 				.Loops(1, LoopType.Restart));
 			
