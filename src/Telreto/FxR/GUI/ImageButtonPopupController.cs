@@ -64,7 +64,7 @@ namespace Telreto.FxR.GUI
 
             if (cache [configData] != null) {
                 Hashtable htConfig = cache[configData] as Hashtable;
-                if (htConfig [imageUrl] != null) {
+                if (imageUrl != null && htConfig [imageUrl] != null) {
                     string url = htConfig [imageUrl] as string;
                     imageButtonPopupView.SetBannerImage (url);
                 }
