@@ -51,8 +51,8 @@ namespace Telreto.FxR.GUI
 
 		private IEnumerator ShowWhiteCoroutine(float inTime, float stayingTime, float outTime)
 		{
-			// A negative inTime shows the card at once; otherwise it starts transparent and no
-			// fade-in is tweened.
+			// A negative inTime shows the card at once; otherwise it starts transparent and
+			// fades in over inTime.
 			if (inTime < 0)
 			{
 				fadeWhite.alpha = 1.0f;
@@ -66,6 +66,12 @@ namespace Telreto.FxR.GUI
 			else
 			{
 				fadeWhite.alpha = 0.0f;
+				Color targetColor = fadeWhite.color;
+				targetColor.a = 1.0f;
+				HOTween.To(fadeWhite, inTime,
+							new TweenParms()
+							.Prop("color", targetColor)
+						);
 				if (inTime + stayingTime > 0)
 				{
 					yield return new WaitForSeconds(inTime + stayingTime);
