@@ -120,6 +120,10 @@ namespace Telreto.FxR.GUI
         public void MakeList(InventoryItemType type, int start)
         {
             _itemModels.Clear();
+            if (type != inventoryTypeToUse)
+            {
+                _centeredIdx = -1;
+            }
             InventoryStorage invStorage = ModelManager.Instance.InventoryStorage;
             inventoryTypeToUse = type;
             if (type == InventoryItemType.ACTOR)
