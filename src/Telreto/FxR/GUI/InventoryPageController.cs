@@ -586,9 +586,9 @@ namespace Telreto.FxR.GUI
 				}
 				else if(this.inventoryListController.InventoryTypeToUse == InventoryItemType.WEAPON)
 				{
-					if(this.virtualSlotModel.WeaponModel != null)
+					WeaponModel weaponModelToWatch= this.inventoryStorage.GetWeaponByKey(this.tracedTrainInventorykey);
+					if(weaponModelToWatch != null)
 					{
-						WeaponModel weaponModelToWatch= this.inventoryStorage.GetWeaponByKey(this.tracedTrainInventorykey);
 						this.setWeaponItemFocus(weaponModelToWatch);
 						GotchaPopupEntityMetaData popupEntityMetaData = new GotchaPopupEntityMetaData{
 							Popup = GotchaPopupType.OPTIONCHANGE.ToString(), 
@@ -939,11 +939,15 @@ namespace Telreto.FxR.GUI
 			string inventeryKey = null;
 			if(this.curInventoryType == InventoryStorage.EquipType.Actor)
 			{
-				inventeryKey = this.virtualSelectModel.ActorModel.InventoryKey;
+				inventeryKey = this.virtualSelectModel.ActorModel != null ? this.virtualSelectModel.ActorModel.InventoryKey : null;
 			}
 			else
 			{
-				inventeryKey = this.virtualSelectModel.WeaponModel.InventoryKey;
+				inventeryKey = this.virtualSelectModel.WeaponModel != null ? this.virtualSelectModel.WeaponModel.InventoryKey : null;
+			}
+			if(inventeryKey == null)
+			{
+				return;
 			}
 			this.Equip(this.curInventoryType, inventeryKey, this.selectSlotFocus);
 		}
