@@ -284,6 +284,7 @@ namespace Telreto.FxR.GUI
 			// overload resumes after one frame. Either way the panels disabled in Init come back
 			// on only after this wait.
 			yield return new WaitForSeconds(1);
+			curSlotNumber = tagetSlotNum;
 			
 			if (inventoryListController != null && inventoryStorage != null)
 			{
