@@ -58,7 +58,13 @@ namespace Telreto.FxR.GUI
 				var textureModel = modelManager.TextureStorage[url];
 				if (textureModel != null)
 				{
-					textureModel.RetrieveTexture(url, OnTextureRetrieved);
+					textureModel.RetrieveTexture(url, retrieved =>
+					{
+						if (url == _url)
+						{
+							OnTextureRetrieved(retrieved);
+						}
+					});
 				}
 			}
 		}
