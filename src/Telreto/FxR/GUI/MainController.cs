@@ -1011,6 +1011,11 @@ namespace Telreto.FxR.GUI {
 
 		void AfterSwap()
 		{
+			if (this == null)
+			{
+				return;
+			}
+
 			InitMainview();
 
 			if( ModelManager.Instance.InventoryStorage != null)
