@@ -310,7 +310,7 @@ namespace Telreto.FxR.GUI
 
         /// <summary>
         /// Flips between the two tabs based on the saved FocusToGlobalRanking flag and stores the
-        /// new state. rankingTabType and the tab buttons are not changed here.
+        /// new state, including rankingTabType. The tab buttons are not changed here.
         /// </summary>
         public void Toggle()
         {
@@ -321,11 +321,13 @@ namespace Telreto.FxR.GUI
 
             if (!ModelManager.Instance.SettingStorage.LastOpenedWindow.FocusToGlobalRanking)
             {
+                rankingTabType = RankingTabType.RankingTabTypeGlobal;
                 InitTopScoreList();
                 ModelManager.Instance.SettingStorage.LastOpenedWindow.FocusToGlobalRanking = true;
             }
             else
             {
+                rankingTabType = RankingTabType.RankingTabTypeMy;
                 InitMyRivalList();
                 ModelManager.Instance.SettingStorage.LastOpenedWindow.FocusToGlobalRanking = false;
             }
