@@ -52,10 +52,10 @@ namespace Telreto.FxR.GUI
             Int64 score
             )
         {
-            // Routes this row's button message to OnItemSelected. SetGlobalItemInfo does not set
+            // Routes this row's button message to OnItemSelection. SetGlobalItemInfo does not set
             // this, so global rows keep whatever functionName is already configured.
             UIButtonMessage button = GetComponent<UIButtonMessage>();
-            button.functionName = "OnItemSelected";
+            button.functionName = "OnItemSelection";
             
             this.parentListController = parentListController;
             this.userId = userId;
