@@ -208,8 +208,14 @@ namespace Telreto.FxR.GUI
                 profileImage.gameObject.SetActive(false);
             }
 
-            score.alpha = 1f;
-            myRankingSprite.gameObject.SetActive(true);
+            if (score != null)
+            {
+                score.alpha = 1f;
+            }
+            if (myRankingSprite != null)
+            {
+                myRankingSprite.gameObject.SetActive(true);
+            }
         }
 
         void OnFriendModelChanged()
