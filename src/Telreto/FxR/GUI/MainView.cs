@@ -219,8 +219,8 @@ namespace Telreto.FxR.GUI
             // ModelUtil.ToIntRank(rank) indexes rankColor. For example, "S" gives "common_rank_s".
             // The colour is applied to the name label of the same slot.
             SetHeroRank(i, true);
-            if (i < heroRankList.Count && i < heroRankList.Count &&
-                heroRankList[i] != null && heroRankList[i] != null &&
+            if (i < heroRankList.Count && i < heroNameList.Count &&
+                heroRankList[i] != null && heroNameList[i] != null &&
                 rankColor.Count != 0)
             {
                 heroRankList[i].spriteName = "common_rank_" + rank.ToLower();
@@ -260,8 +260,8 @@ namespace Telreto.FxR.GUI
         public void SetWeaponRank(int i, string rank)
         {
             SetWeaponRank(i, true);
-            if (i < weaponRankList.Count && i < weaponRankList.Count &&
-                weaponRankList[i] != null && weaponRankList[i] != null &&
+            if (i < weaponRankList.Count && i < weaponNameList.Count &&
+                weaponRankList[i] != null && weaponNameList[i] != null &&
                 rankColor.Count != 0)
             {
                 weaponRankList[i].spriteName = "common_rank_" + rank.ToLower();
