@@ -162,7 +162,7 @@ namespace Telreto.FxR.GUI
         /// </summary>
         public bool isOverlayPanel
         {
-            get { return (bool)this["is_overlay_panel"]; }
+            get { return this["is_overlay_panel"] as bool? ?? false; }
             set { this["is_overlay_panel"] = value; }
         }
     }
