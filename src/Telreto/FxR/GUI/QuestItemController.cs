@@ -127,7 +127,8 @@ namespace Telreto.FxR.GUI
 				// cannot make up for another.
 				if (pValueAchive > pValueTarget) {
 					pValueAchive = pValueTarget;
-				} else if (pValueAchive == pValueTarget && pValueTarget == 0) {
+				}
+				if (pValueAchive == pValueTarget && pValueTarget == 0) {
 					if (questContainerToUse.ProgressCompleted) {
 						pValueAchive = 1;
 						pValueTarget = 1;
@@ -282,7 +283,7 @@ namespace Telreto.FxR.GUI
 				(code, message, param) =>
 				{
 					GUIController.Instance.CloseEntityAllOverlayPanels();
-					GUIController.Instance.CloseEntityAllOverlayPanels();
+					ErrorHandleUtil.ApiErrorHandler(code, message: message, param: param);
 			});
 		}
 
