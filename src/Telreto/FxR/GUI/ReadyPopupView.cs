@@ -659,6 +659,12 @@ namespace Telreto.FxR.GUI
                 var tween = partyOutline.GetComponentInChildren<TelretoTween>();
                 tween.Call("PartyOutline");
 
+                for (int tc = 0; tc < partyMembersList.Count; tc++)
+                {
+                    partyMembersList[tc].ActiveCheck = false;
+                }
+                returnIndex = -1;
+
                 // Members fill partyMembersList slots in the order of membersID. A party with more
                 // members than there are slots would index past the list.
                 for (int tr = 0; tr < membersID.Count; tr++)                  //초기화
@@ -679,7 +685,7 @@ namespace Telreto.FxR.GUI
                     }
                 }
 
-                // This scans every slot, including ones left over from earlier calls. returnIndex
+                // This scans every slot, and slots outside this party count as not owned. returnIndex
                 // ends up as the last slot that is not owned, and stays -1 if all are owned.
                 for (int ti = 0; ti < partyMembersList.Count; ti++)
                 {
@@ -713,9 +719,9 @@ namespace Telreto.FxR.GUI
                 bool Condition = false;
                 int count = 0;
                 List<string> deleteCloneList = subPartyMembers.Distinct().ToList();
-                // Both counts refer to the list after the hero was added, so the difference is 0
-                // when the hero was new and 1 when it was already there.
-                count = Math.Abs(deleteCloneList.Count-subPartyMembers.Count);
+                // Copies of the hero already present before it was added, so this is 0 when the
+                // hero was new.
+                count = subPartyMembers.Count(x => x == heroid) - 1;
                 subPartyMembers = deleteCloneList;
 
                 foreach (var v in subPartyList)
