@@ -285,7 +285,7 @@ namespace Telreto.FxR.GUI
 					}
 					weaponModel.PrevWeaponModel = null;
 
-					if(weaponModel.isMaxLevel)
+					if((ModelManager.Instance.QuestStorage != null) && (weaponModel.isMaxLevel))
 					{
 						// Same pattern for weapons, e.g. rank "B" gives "weapon_b_lv".
 						string momo = "weapon_" + weaponModel.Rank.ToLower() + "_lv" ;
