@@ -123,6 +123,10 @@ namespace Telreto.FxR.GUI
         /// </summary>
         public void OnMoneyRetrieved()
         {
+            if (ModelManager.Instance.UserDataStorage == null)
+            {
+                return;
+            }
             if (rubyLabel != null)
             {
                 rubyLabel.text = ModelManager.Instance.UserDataStorage.Money.ToString();
