@@ -93,11 +93,12 @@ namespace Telreto.FxR.GUI
         }
 
         /// <summary>
-        /// This handler does not check ItemStorage for null, although Init does.
+        /// This handler checks ItemStorage for null, as Init does.
         /// </summary>
         private void OnItemsChanged()
         {
             ItemStorage i = ModelManager.Instance.ItemStorage;
+            if (i == null) return;
             SetText(berserkAmount, i.BerserkCount);
             SetText(revivalAmount, i.RevivalCount);
         }
