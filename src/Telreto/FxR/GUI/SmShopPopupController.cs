@@ -112,9 +112,9 @@ namespace Telreto.FxR.GUI
 				break;
 			}
 
-			// The loop stops before Idx_N when the table has N keys. A gap in the sequence leaves
+			// The loop reads up to Idx_N when the table has N keys. A gap in the sequence leaves
 			// later slots unfilled.
-			for (int i = 1; i < shopStorage.Keys.Count; i++) {
+			for (int i = 1; i <= shopStorage.Keys.Count; i++) {
 
 				string key = "Idx_" + (i);
 
