@@ -75,9 +75,9 @@ namespace Telreto.FxR.GUI
 		private void AutoScale(string spritename)
 		{
 			Vector2 result = GetOriginVectorByName(spritename);
-			// Too wide but short enough: scale to fixed width. Example: 200x50 into 100x100 gives
-			// 100x25.
-			if (result.x > fixedWidth && result.y < fixedHeight)
+			// Too wide and relatively wider than the box: scale to fixed width. Example: 200x50
+			// into 100x100 gives 100x25.
+			if (result.x > fixedWidth && (result.y < fixedHeight || result.x * fixedHeight > result.y * fixedWidth))
 			{
 				item.transform.localScale = new Vector3(fixedWidth, result.y * (fixedWidth/result.x));
 			} else if (result.x < fixedWidth && result.y < fixedHeight)
