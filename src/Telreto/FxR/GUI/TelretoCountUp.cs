@@ -67,6 +67,7 @@ namespace Telreto.FxR.GUI
 		{
 			if(animationTarget.gameObject.activeInHierarchy)
 			{
+				resultText = text;
 				StopAnimateNumber();
 				StartCoroutine( AnimateNumber( prev, text ) );
 			}
@@ -128,7 +129,10 @@ namespace Telreto.FxR.GUI
 					string[] prevArray = reg.Split(prev);
 					
 					if(textArray.Length != 5 || prevArray.Length != 5)
+					{
 						Debug.LogError("Cannot make count Animation : No Number");
+						animationTarget.animateText = text;
+					}
 					else if(textArray[2].Length>0 && prevArray[2].Length>0)
 					{	
 						if(isSerialized)
@@ -173,6 +177,7 @@ namespace Telreto.FxR.GUI
 					else
 					{
 						Debug.LogError("Cannot make count Animation : No Number");
+						animationTarget.animateText = text;
 					}
 				}
 				else
