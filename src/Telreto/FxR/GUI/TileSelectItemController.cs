@@ -51,9 +51,11 @@ namespace Telreto.FxR.GUI
 
 
             }
-            // This runs right after the popup is requested, so the flag is already false when the
-            // ReadyPopup opens from the async callback.
-            ModelManager.Instance.TestStorage.TileJumpActive = false;
+            // Outside debug mode the tap only clears the flag.
+            else
+            {
+                ModelManager.Instance.TestStorage.TileJumpActive = false;
+            }
 
         }
     }
