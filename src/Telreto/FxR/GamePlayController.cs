@@ -104,7 +104,7 @@ namespace Telreto.FxR {
 				// at the end see the slots actually used.
 				ModelManager.Instance.PartyStorage.PartyList = HeroController.GetSlotsToUse();
 			}
-			string Mode_partyname = ModelManager.Instance.PartyStorage.ActivatedPartyName;
+			string Mode_partyname = ModelManager.Instance.PartyStorage != null ? ModelManager.Instance.PartyStorage.ActivatedPartyName : null;
 			long Mode_hellmodestate = Convert.ToInt64(ModelManager.Instance.SettingStorage.hellModeActive);
 
 			// The friend id must contain an underscore with a numeric part after it; otherwise
@@ -150,6 +150,7 @@ namespace Telreto.FxR {
 						return;
 					}, delegate (int code, string message, Hashtable param) {
 						GUIController.Instance.CloseEntityAllOverlayPanels();
+						WrapCallbackAction(failedAction)();
 						ErrorHandleUtil.ApiErrorHandler(code, message, param);
 						return;
 					});
