@@ -328,7 +328,7 @@ namespace Telreto.FxR
 			get
 			{
 				// The list is built from the container on first read and reused after that.
-				// RefreshStorage does not reset it.
+				// RefreshStorage resets it when it rebuilds the container.
 				if(heroIdList == null)
 				{
 					heroIdList = new List<string>();
@@ -417,6 +417,7 @@ namespace Telreto.FxR
 				// The container is cleared only when the base table has an "actor" section.
 				// Without one, the previous heroes stay as they were.
 				allHeroContainer.Clear();
+				heroIdList = null;
 				Hashtable htActors = htActorBaseInfo["actor"] as Hashtable;
 				foreach(string id in htActors.Keys)
 				{
@@ -453,6 +454,7 @@ namespace Telreto.FxR
 			if(htWeaponBaseInfo.ContainsKey("weapon"))
 			{
 				allWeaponContainer.Clear();
+				weaponIdList = null;
 				Hashtable htWeapons = htWeaponBaseInfo["weapon"] as Hashtable;
 				foreach(string id in htWeapons.Keys)
 				{
@@ -886,6 +888,10 @@ namespace Telreto.FxR
 			{
 				acterCollectCount = 0;
 				weaponCollectCount = 0;
+				if( collectData == null )
+				{
+					return;
+				}
 				Hashtable collectActorData;
 				if( collectData.ContainsKey("Actor") )
 				{
