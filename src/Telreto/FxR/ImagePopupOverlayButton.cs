@@ -30,6 +30,7 @@ namespace Telreto.FxR{
 		/// </summary>
 		public void Update(){
 			if(!(list == null) && list.ItemCount != 0){
+				shadow.SetActive(true);
 				Vector3 newPosition = shadow.transform.localPosition;
 				Vector3 size = shadow.GetComponentInChildren<UISlicedSprite>().transform.localScale;
 
