@@ -61,11 +61,15 @@ namespace Telreto.FxR
             
             string pack = FxRPlayerPrefs.GetString("PackageBuyCheckNew");
             
-            // A saved string is trusted as is; if the table grew since it was saved, the list is
-            // shorter than packageData.Count and later indexing past it throws.
+            // A saved string is read as is; if the table grew since it was saved, the list is
+            // padded with "N" up to packageData.Count.
             for(size = 0 ; size < pack.Length; size ++)
             {
                 packBuyCheck.Add(pack.Substring(size,1));
+            }
+            for(; size < packageData.Count; size ++)
+            {
+                packBuyCheck.Add("N");
             }
         }
 
