@@ -233,13 +233,13 @@ namespace Telreto.FxR
         }
 
         /// <summary>
-        /// Only the components are destroyed; their GameObjects remain under presentsParent.
+        /// Destroys each gift's GameObject under presentsParent together with its component.
         /// </summary>
         private void ClearPresentsModels()
         {
             foreach (PresentModel present in presents)
             {
-                UnityEngine.Object.DestroyImmediate(present);
+                UnityEngine.Object.DestroyImmediate(present.gameObject);
             }
             presents.Clear();
         }
