@@ -235,9 +235,9 @@ namespace Telreto.FxR
                 }
             }
 
-            // The test uses ||, so a non-null empty progress_check reaches All, which returns true
-            // for an empty collection.
-            if (progress_check != null || progress_check.Count > 0)
+            // An empty progress_check fails here, since All returns true for an empty
+            // collection.
+            if (progress_check != null && progress_check.Count > 0)
             {
                 return progress_check.Values.All(val =>
                 {
@@ -260,7 +260,7 @@ namespace Telreto.FxR
                 if (progress_check.ContainsKey(type)) progress_check[type] = CheckSucceed(type, progress[type].Value);
             }
 
-            if (progress_check != null || progress_check.Count > 0) ProgressCompleted = progress_check.Values.All(val =>
+            if (progress_check != null && progress_check.Count > 0) ProgressCompleted = progress_check.Values.All(val =>
                                                                                        {
                                                                                            bool b = true;
                                                                                            return val == b;
@@ -608,7 +608,7 @@ namespace Telreto.FxR
 
         /// <summary>
         /// Narrows 0..end by the additional stage objective. With end 30: More with 10 gives start
-        /// 30 and end 30; Less with 10 gives 0..10; Equal with 40 gives start 40 and end 30.
+        /// 10 and end 30; Less with 10 gives 0..10; Equal with 40 gives start 40 and end 30.
         /// Returns false and the full 0..end range when there is no stage objective.
         /// </summary>
         public bool GetStageRange(long end, out long startStage, out long endStage)
@@ -623,11 +623,11 @@ namespace Telreto.FxR
                 switch (temp.order_type)
                 {
                     case QuestObjectOrder.Equal:
-                        startStage = stageValue > end ? stageValue : end;
+                        startStage = stageValue;
                         endStage = stageValue > end ? end : stageValue;
                         break;
                     case QuestObjectOrder.More:
-                        startStage = stageValue > end ? stageValue : end;
+                        startStage = stageValue;
                         endStage = end;
                         break;
                     case QuestObjectOrder.Less:
