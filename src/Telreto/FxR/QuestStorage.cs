@@ -561,10 +561,10 @@ namespace Telreto.FxR
             }
 
             // Draws again until the id differs from the one replaced; with only one quest at that
-            // difficulty this loop never ends.
+            // difficulty the same id is kept.
             var data = allDailyQeustDifficult[questStorage[index].Difficulty];
             string newQuestID = index;
-            while(index == newQuestID)
+            while(index == newQuestID && data.Count > 1)
             {
                 newQuestID = data[UnityEngine.Random.Range(0, data.Count)];
             }
@@ -916,13 +916,12 @@ namespace Telreto.FxR
 
         public bool IsAllCompleted(QuestType type)
         {
-            // Returns false as soon as any stored quest is of a different type, not when one is
-            // unfinished.
+            // Returns false as soon as any stored quest of the given type is unfinished.
             bool isAllCompleted = true;
 
             foreach (var questData in questStorage)
             {
-                if (questData.Value.Type != type)
+                if (questData.Value.Type == type && !questData.Value.ProgressCompleted)
                 {
                     isAllCompleted = false;
                     break;
@@ -998,13 +997,13 @@ namespace Telreto.FxR
 
         void SaveQuestProgressData(QuestContainer questContainer)
         {
-            SaveQuestProgressData(questContainer, false);
+            SaveQuestProgressData(questContainer, questContainer.IsPaidReward);
         }
 
         void SaveQuestProgressData(QuestContainer questContainer, bool isReward)
         {
             var saveString = new StringBuilder();
-            // The reward flag is written from the argument, so any save without it writes False.
+            // The reward flag is written from the argument.
             saveString.AppendFormat("{0};{1};{2}", questContainer.ProgressFirstValue, questContainer.ProgressCompleted, isReward.ToString());
 
             // Daily progress is written with extra flags that achievement saves do not pass.
