@@ -125,10 +125,10 @@ namespace Telreto.FxR
 
         private void ClearSMSInviteModels()
         {
-            // DestroyImmediate removes only the SMSInviteModel component; the GameObject created
-            // for it in RefreshStorage stays under smsInviteParent.
+            // DestroyImmediate removes the GameObject created for each model in RefreshStorage,
+            // together with its SMSInviteModel component.
             foreach ( SMSInviteModel model in _smsinviteModels )
-                DestroyImmediate( model );
+                DestroyImmediate( model.gameObject );
 
             _smsinviteModels.Clear();
             _smsinvitesIndexTable.Clear();
