@@ -55,11 +55,11 @@ namespace Telreto.FxR
                 }
 
                 shadow.transform.localPosition = pos;
+                shadow.SetActive(true);
             }
             else
             {
-                // Only the empty branch ever sets the active state, so a shadow hidden here stays
-                // hidden when items come back.
+                // Hidden while the list is missing or empty; shown again once items come back.
                 shadow.SetActive(false);
             }
         }
