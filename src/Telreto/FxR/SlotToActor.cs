@@ -41,6 +41,10 @@ namespace Telreto.FxR
 			// The dictionaries must be filled before the bone system, animations and actions load,
 			// because they read their settings back through the GetDictionary methods.
 			SetDictionary (slotModelToUse);
+			if (slotModelToUse == null)
+			{
+				return;
+			}
 			
 			ObjectBoneSystem boneSystem = GetComponentInChildren<ObjectBoneSystem>();
 			if(boneSystem!=null)
@@ -68,7 +72,7 @@ namespace Telreto.FxR
 			
 			
 			ObjectActor actors = GetComponentInChildren<ObjectActor> ();
-			if(actors!=null)
+			if(actors!=null && slotModelToUse.ActorModel!=null)
 			{
 				// Sets both max HP and original max HP from the model life, then Reset sets
 				// current HP to that value.
@@ -104,6 +108,9 @@ namespace Telreto.FxR
 			dictionaryDictionary.Clear ();
 			stringDictionary.Clear ();
 			floatDictionary.Clear ();
+			if (slotModelToUse == null) {
+				return;
+			}
 			if (slotModelToUse.ActorModel != null) {
 			
 			#region ActorModel
@@ -139,12 +146,12 @@ namespace Telreto.FxR
 			#region WeaponModel
 			Dictionary<string,string> skinName = new Dictionary<string, string> ();
 			// Without a weapon, the left hand keeps the actor's skin and the right hand is given
-			// empty skin names. No weapon strings or floats are added, and the ActorModel values
-			// here are read even when that model is null.
+			// empty skin names. No weapon strings or floats are added, and the left-hand names
+			// are null when there is no actor model.
 			if (slotModelToUse.WeaponModel == null) 
 			{
-				skinName.Add ("handL_in", slotModelToUse.ActorModel.handL_in);
-				skinName.Add ("handL_out", slotModelToUse.ActorModel.handL_out);
+				skinName.Add ("handL_in", slotModelToUse.ActorModel != null ? slotModelToUse.ActorModel.handL_in : null);
+				skinName.Add ("handL_out", slotModelToUse.ActorModel != null ? slotModelToUse.ActorModel.handL_out : null);
 				skinName.Add ("handR_in", string.Empty);
 				skinName.Add ("handR_out", string.Empty);
 				dictionaryDictionary.Add ("Weapon/SkinNameList", skinName);
