@@ -152,9 +152,10 @@ namespace Telreto.FxR
 		}
 
 		public void StopBGM(){
-			// Only bgm is stopped here; title and gameOver keep playing if one of them is the
-			// current track.
+			// All three music sources are stopped here, whichever one is the current track.
 			bgm.Stop();
+			title.Stop();
+			gameOver.Stop();
 			isPlayingBGM = false;
 			currentBGMType = CurrentBGMType.NONE;
 		}
