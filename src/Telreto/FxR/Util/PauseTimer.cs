@@ -22,6 +22,8 @@ namespace Telreto.FxR.Util
         [SerializeField]
         private double _pausedTime;
 
+        private bool _pauseRecorded;
+
         public void OnApplicationPause(bool pause)
         {
             double currentTime = TimeUtil.UnixTimeNow();
@@ -29,11 +31,12 @@ namespace Telreto.FxR.Util
             if(pause)
             {
                 _pausedTime = currentTime;
+                _pauseRecorded = true;
             }
             else
             {                        
-                // On a resume with no recorded pause, _pausedTime keeps its serialized value.
-                if(currentTime - _pausedTime > _invokeTime)
+                // A resume with no recorded pause, such as the one at startup, sends nothing.
+                if(_pauseRecorded && currentTime - _pausedTime > _invokeTime)
                 {
                     _target.SendMessage(_methodName);
                 }
