@@ -147,7 +147,7 @@ public class TileController : MonoBehaviour {
 			}
 		}
 
-		foreach(TileBehaviour aTile in this.tileList) {
+		foreach(TileBehaviour aTile in this.tileList.ToList()) {
 			if(aTile.gameObject.activeSelf) {
 				CheckDeadzone(aTile);
 			}
