@@ -302,8 +302,8 @@ public class TileGroupSelector :	MonoBehaviour
 			}
 
 			if (berserkTileGroupName != null) {
-				selectedCandidates.Add (
-					this.tileGroups.Find (
+				selectedCandidates.AddRange (
+					this.tileGroups.FindAll (
 						n => n.NameOfGroup.Equals (berserkTileGroupName)
 					)
 				);
