@@ -13,7 +13,7 @@ public class TutorialManager : MonoBehaviour
     /// <summary>
     /// Lazy lookup of the scene object named by lookupName. The search runs only once: after the
     /// first try, a missing manager stays null and later calls do not search again. GameObject.Find
-    /// returns null when nothing matches, so GetComponent would throw before the null check below.
+    /// returns null when nothing matches, and that case is logged below.
     /// </summary>
     public static TutorialManager Instance
     {
@@ -21,7 +21,8 @@ public class TutorialManager : MonoBehaviour
         {
             if (instance == null && !didFindBefore)
             {
-                instance = GameObject.Find(lookupName).GetComponent<TutorialManager>();
+                var found = GameObject.Find(lookupName);
+                instance = found != null ? found.GetComponent<TutorialManager>() : null;
 
                 if (instance == null)
                 {
@@ -337,7 +338,7 @@ public class TutorialManager : MonoBehaviour
         // CloseCurrentAfterCoroutine for that step does nothing if it still fires.
         if (i+1 > tooltips.Count)
         {
-            if(!ButtonCheck && tooltips[i-1].TimeSkippable)
+            if(!ButtonCheck && i > 0 && i == tooltips.Count && tooltips[i-1].TimeSkippable)
             {
                 StopAllCoroutines();
                 TimeSkippableCheck = true;
@@ -591,8 +592,9 @@ public class TutorialManager : MonoBehaviour
         // then throw.
         UIButtonMessage[] buttons = root.GetComponentsInChildren<UIButtonMessage>();
 
-        // The saved mapping is rebuilt each time. If buttons are already blocked, the saved names
-        // are the rerouted ones, so ReturnButtons cannot bring back the names they had before.
+        // The saved mapping is rebuilt each time. Any earlier block is undone first, so the saved
+        // names are the ones the buttons had before blocking.
+        ReturnButtons();
         messageFromComponent.Clear();
 
         foreach (var button in buttons)
