@@ -136,6 +136,7 @@ public class VisualizationController : MonoBehaviour
         this.addTimeString = Telreto.FxR.TextManager.Instance["Ingame.Time"];
         this.attackRaiseString = Telreto.FxR.TextManager.Instance["Ingame.AttackRaise"];
         this.cooltimeDecreaseString = Telreto.FxR.TextManager.Instance["Ingame.CooltimeDecrease"];
+        this.invisibleString = Telreto.FxR.TextManager.Instance["Ingame.Invisible"];
 
         this.lightningString = Telreto.FxR.TextManager.Instance["Ingame.Lightning"];
         this.oneTurnKillString = Telreto.FxR.TextManager.Instance["Ingame.OneTurnKill"];
@@ -1113,7 +1114,7 @@ public class VisualizationController : MonoBehaviour
             this.addTimeString = Telreto.FxR.TextManager.Instance["Ingame.Time"];
             this.attackRaiseString = Telreto.FxR.TextManager.Instance["Ingame.AttackRaise"];
             this.cooltimeDecreaseString = Telreto.FxR.TextManager.Instance["Ingame.CooltimeDecrease"];
-
+            this.invisibleString = Telreto.FxR.TextManager.Instance["Ingame.Invisible"];
 
             this.lightningString = Telreto.FxR.TextManager.Instance["Ingame.Lightning"];
             this.oneTurnKillString = Telreto.FxR.TextManager.Instance["Ingame.OneTurnKill"];
