@@ -29,8 +29,10 @@ public class zzTransparencyCapture {
 				Color colorWhenBlack = blackBackground.GetPixel(col, row);
 				Color colorWhenWhite = whiteBackground.GetPixel(col, row);
 				
-				if(colorWhenBlack == Color.clear) 
+				if(getAlpha(colorWhenBlack.r, colorWhenWhite.r) <= 0f) {
+					whiteBackground.SetPixel(col, row, Color.clear);
 					continue;
+				}
 				
 				whiteBackground.SetPixel(col, row, getColor(colorWhenBlack, colorWhenWhite));
 			}
@@ -79,8 +81,8 @@ public class zzTransparencyCapture {
 	}
 	
 	private static Texture2D captureView(Rect pRect) {
-		// RGB24 holds no alpha, so transparency comes only from comparing the two renders.
-		Texture2D img = new Texture2D((int)pRect.width, (int)pRect.height, TextureFormat.RGB24, false);
+		// The framebuffer alpha is not relied on, so transparency comes only from comparing the two renders.
+		Texture2D img = new Texture2D((int)pRect.width, (int)pRect.height, TextureFormat.ARGB32, false);
 		img.ReadPixels(pRect, 0, 0, false);		
 		return img;
 	}
