@@ -59,9 +59,9 @@ namespace Telreto.FxR.GUI
             }
 			else
 			{
-                // This branch starts no fade-in tween. Alpha stays at 0 until the hide step sets
-                // it to 1.
                 fadeWhite.alpha = 0f;
+                // 페이드인
+                HOTween.To(fadeWhite, inTime, new TweenParms().Prop("alpha", 1f));
                 if (inTime + stayingTime > 0)
                 {
                     yield return new WaitForSeconds(inTime + stayingTime);
