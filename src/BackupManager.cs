@@ -55,7 +55,8 @@ public partial class BackupManager : MonoBehaviour
         {
             if (instance == null && !didFindBefore)
             {
-                instance = GameObject.Find(lookupName).GetComponent<BackupManager>();
+                GameObject found = GameObject.Find(lookupName);
+                instance = found != null ? found.GetComponent<BackupManager>() : null;
 
                 if (instance == null)
                 {
