@@ -16,7 +16,8 @@ public class MarketManager : MonoBehaviour
         {
             if (_instance == null && !_didFindBefore)
             {
-                _instance = (MarketManager)GameObject.Find(LookupName).GetComponent<MarketManager>();
+                GameObject found = GameObject.Find(LookupName);
+                _instance = found != null ? found.GetComponent<MarketManager>() : null;
 
                 if (_instance == null)
                 {
