@@ -26,7 +26,8 @@ public class OfflineManager : MonoBehaviour
         get {
             if (instance == null && !didFindBefore)
             {
-                instance = GameObject.Find(lookupName).GetComponent<OfflineManager>();
+                GameObject found = GameObject.Find(lookupName);
+                instance = found != null ? found.GetComponent<OfflineManager>() : null;
 				
                 if (instance == null)
                 {
