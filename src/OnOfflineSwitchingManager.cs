@@ -12,7 +12,8 @@ public class OnOfflineSwitchingManager : MonoBehaviour {
 			// The scene is searched only once. After the first attempt a missing instance stays
 			// null from then on.
 			if (instance == null && !didFindBefore) {
-				instance = GameObject.Find (lookupName).GetComponent<OnOfflineSwitchingManager>();
+				GameObject found = GameObject.Find (lookupName);
+				instance = found != null ? found.GetComponent<OnOfflineSwitchingManager>() : null;
 				if (instance == null) {
 					Debug.Log("Couldn't find GameObject: " + lookupName);
 				}
