@@ -46,8 +46,9 @@ namespace Telreto.FileSystem {
 			get {
 				if (instance == null && !didFindBefore) {
 					// GameObject.Find returns null when no active object has this name, and then
-					// GetComponent throws before didFindBefore is set.
-					instance = (FileManager)GameObject.Find (lookupName).GetComponent<FileManager> ();
+					// instance stays null.
+					GameObject found = GameObject.Find (lookupName);
+					instance = found != null ? found.GetComponent<FileManager> () : null;
 					if (instance == null) {
 						UnityEngine.Debug.Log ("Couldn't find GameObject: " + lookupName);
 					}
