@@ -1014,9 +1014,9 @@ public class VisualizationController : MonoBehaviour
     {
         if (number is float)
         {
-            if ((float)number >= float.Parse(Telreto.FxR.TextManager.Instance["Guidebook.Party." + type.ToString() + ".High.Upper"]))
+            if ((float)number >= float.Parse(Telreto.FxR.TextManager.Instance["Guidebook.Party." + type.ToString() + ".High.Upper"], System.Globalization.CultureInfo.InvariantCulture))
                 return (StringUtil.IngnoreColoring(Telreto.FxR.TextManager.Instance["Guidebook.Party." + type.ToString() + ".High.Content"]));
-            else if ((float)number >= float.Parse(Telreto.FxR.TextManager.Instance["Guidebook.Party." + type.ToString() + ".Middle.Upper"]))
+            else if ((float)number >= float.Parse(Telreto.FxR.TextManager.Instance["Guidebook.Party." + type.ToString() + ".Middle.Upper"], System.Globalization.CultureInfo.InvariantCulture))
                 return (StringUtil.IngnoreColoring(Telreto.FxR.TextManager.Instance["Guidebook.Party." + type.ToString() + ".Middle.Content"]));
             else
                 return (StringUtil.IngnoreColoring(Telreto.FxR.TextManager.Instance["Guidebook.Party." + type.ToString() + ".Low.Content"]));
