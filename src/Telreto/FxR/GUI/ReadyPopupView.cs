@@ -827,13 +827,13 @@ namespace Telreto.FxR.GUI
                 float checkValue = (float)number;
                 // Thresholds come from the text table and are checked from High down to Middle,
                 // with Low as the fallback. For example, with High.Upper 2 and Middle.Upper 1.5,
-                // the value 1.7 shows the Middle text. float.Parse uses the current culture and
-                // throws on a missing or malformed entry.
-                if (checkValue >= float.Parse(TextManager.Instance["Guidebook.Party." + type.ToString() + ".High.Upper"]))
+                // the value 1.7 shows the Middle text. float.Parse reads the dot-kept text in the
+                // invariant culture and throws on a missing or malformed entry.
+                if (checkValue >= float.Parse(TextManager.Instance["Guidebook.Party." + type.ToString() + ".High.Upper"], System.Globalization.CultureInfo.InvariantCulture))
                 {
                     return StringUtil.Coloring(TextManager.Instance["Guidebook.Party." + type.ToString() + ".High.Content"], colors);
                 }
-                if (checkValue >= float.Parse(TextManager.Instance["Guidebook.Party." + type.ToString() + ".Middle.Upper"]))
+                if (checkValue >= float.Parse(TextManager.Instance["Guidebook.Party." + type.ToString() + ".Middle.Upper"], System.Globalization.CultureInfo.InvariantCulture))
                 {
                     return StringUtil.Coloring(TextManager.Instance["Guidebook.Party." + type.ToString() + ".Middle.Content"], colors);
                 }
