@@ -170,13 +170,13 @@ namespace Telreto.FxR.GUI
         {
 			if(number is float)
             {
-				// float.Parse uses the current culture, so the table text must match its decimal
-				// separator.
-				if ((float)number >= float.Parse(TextManager.Instance["Guidebook.Party." + type.ToString() + ".High.Upper"]))
+				// The table text keeps a dot as decimal separator, so float.Parse reads it in the
+				// invariant culture.
+				if ((float)number >= float.Parse(TextManager.Instance["Guidebook.Party." + type.ToString() + ".High.Upper"], System.Globalization.CultureInfo.InvariantCulture))
 				{
 					return StringUtil.Coloring(TextManager.Instance["Guidebook.Party." + type.ToString() + ".High.Content"], colors);
 				}
-				if ((float)number >= float.Parse(TextManager.Instance["Guidebook.Party." + type.ToString() + ".Middle.Upper"]))
+				if ((float)number >= float.Parse(TextManager.Instance["Guidebook.Party." + type.ToString() + ".Middle.Upper"], System.Globalization.CultureInfo.InvariantCulture))
 				{
 					return StringUtil.Coloring(TextManager.Instance["Guidebook.Party." + type.ToString() + ".Middle.Content"], colors);
 				}
