@@ -92,9 +92,9 @@ namespace Telreto.FxR.GUI
 			else if(ModelManager.Instance.ShopStorage.SaleShopIndex == 2)   tapmenu = SmShopPopupController.SmTapMenu.SALEITEM_RUBY;
 			else if(ModelManager.Instance.ShopStorage.SaleShopIndex == 3)   tapmenu = SmShopPopupController.SmTapMenu.SALEITEM_STONE_LOW;
 
-			// Starts at 1 and stops before Keys.Count, so with N keys only Idx_1 to Idx_(N-1) are
-			// read. Every such key must exist or itemData is null.
-			for(int i = 1 ; i < itemList.Keys.Count ; ++i)
+			// Starts at 1 and reads up to Idx_N when the table has N keys. Every such key must
+			// exist or itemData is null.
+			for(int i = 1 ; i <= itemList.Keys.Count ; ++i)
 			{				
 				string itemIdx = "Idx_" + i;
 				Hashtable itemData = itemList[itemIdx] as Hashtable;
