@@ -595,7 +595,7 @@ namespace Telreto.FxR.GUI
 					GUIController.Instance.OpenEntityPopup(popupPath, metaData);
                     weaponModel.PrevWeaponModel = null;
 
-                    if (weaponModel.isMaxLevel)
+                    if (ModelManager.Instance.QuestStorage != null && weaponModel.isMaxLevel)
                     {
                         string getString = "weapon_" + weaponModel.Rank.ToLower() + "_lv";
                         QuestObjectiveType checkObjective = EnumParser.Parse(getString, QuestObjectiveType.Unknown);
