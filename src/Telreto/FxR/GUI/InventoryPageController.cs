@@ -741,7 +741,7 @@ namespace Telreto.FxR.GUI
 					GUIController.Instance.OpenEntityPopup(popupPath, popupEntityMetaData);
 					weaponWithKey.PrevWeaponModel = null;
 
-					if(weaponWithKey.isMaxLevel)
+					if((ModelManager.Instance.QuestStorage != null) && (weaponWithKey.isMaxLevel))
 					{
 						string level = "weapon_" + weaponWithKey.Rank.ToLower() + "_lv";
 						QuestObjectiveType objType = EnumParser.Parse<QuestObjectiveType>(level, QuestObjectiveType.Unknown);
