@@ -332,6 +332,7 @@ namespace Telreto.FxR.GUI
         private void OnItemsChanged()
         {
             ItemStorage itemStorage = ModelManager.Instance.ItemStorage;
+            if (itemStorage == null) return;
             berserkAmount.text = itemStorage.BerserkCount.ToString();
             revivalAmount.text = itemStorage.RevivalCount.ToString();
             shieldAmount.text = itemStorage.ShieldCount.ToString();
@@ -341,6 +342,10 @@ namespace Telreto.FxR.GUI
 
         public void OnMoneyRetrieved()
         {
+            if (ModelManager.Instance.UserDataStorage == null)
+            {
+                return;
+            }
             if (rubyLabel != null)
             {
                 rubyLabel.text = ModelManager.Instance.UserDataStorage.Money.ToString();
