@@ -71,6 +71,10 @@ namespace Telreto.FxR.GUI
 
         public void OnMoneyRetrieved()
         {
+            if (ModelManager.Instance.UserDataStorage == null)
+            {
+                return;
+            }
 
             if (rubyLabel != null)
             {
