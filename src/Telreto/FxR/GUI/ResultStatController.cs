@@ -445,7 +445,7 @@ namespace Telreto.FxR.GUI
 				},
 				(code, message, param) =>
 				{
-					return;
+					ErrorHandleUtil.ApiErrorHandler(code, message, param);
 				}
 				);
 			}
