@@ -145,6 +145,10 @@ namespace Tests
                 Press(launch, "InventoryPanel/Page/Team/Slot3");
                 Assert.Equal("", Launch.Label("InventoryPanel/Page/Actor/ActorName"));
                 Assert.Equal("", Launch.Label("InventoryPanel/Page/Actor/WeaponName"));
+                // Equip with nothing picked leaves the team as it is.
+                Press(launch, "InventoryPanel/Page/Buttons/EquipButton", 60);
+                Assert.Null(SlotHero(2));
+                Assert.Equal("Cole", SlotHero(0));
 
                 Press(launch, "InventoryPanel/Page/Team/TeamMatchButton", 60);
                 Assert.Equal(3, new[] { SlotHero(0), SlotHero(1), SlotHero(2) }.Where(h => h != null).Distinct().Count());
@@ -258,6 +262,30 @@ namespace Tests
                 Assert.True(launch.PopupOpen("GotchaPopupPanel"), launch.Host.Show());
                 Assert.Equal(10 - price, OfflineManager.Instance.Crystal);
                 Assert.Single(Actor("Cole").OptionList);
+            }
+        }
+
+        [Fact]
+        public void TheTeamPagesOptionChangeShowsItsResultForAWeaponPickedForASlotWithoutOne()
+        {
+            using (var launch = new Launch())
+            {
+                launch.LoginAsGuest(returning: true);
+                OpenEquipPanel(launch, 2);
+                Press(launch, "InventoryPopupPanel/Popup/Tabs/WeaponTab");
+                Press(launch, "InventoryPopupPanel/Popup/Buttons/EquipButton", 60);
+                Press(launch, "TopBar/MainButton", 60);
+
+                OfflineManager.Instance.Crystal = 10;
+                Press(launch, "BottomBar/Hidable/TeamSettingButton", 60);
+                Press(launch, "InventoryPanel/Page/Team/Slot3");
+                if (launch.PopupOpen("AlertPopupPanel")) Press(launch, "AlertPopupPanel/Double/OkButton");
+                Press(launch, "InventoryPanel/Page/Tabs/WeaponTab");
+                PressRow(launch, Weapon("Dagger"));
+                Press(launch, "InventoryPanel/Page/Buttons/SkillChangeButton");
+                Press(launch, "OpChangePopupPanel/OkButton", 60);
+                Assert.True(launch.PopupOpen("GotchaPopupPanel"), launch.Host.Show());
+                Assert.Equal("Lv.1 Dagger", Launch.Label("GotchaPopupPanel/ItemName"));
             }
         }
 
