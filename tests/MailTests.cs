@@ -65,6 +65,11 @@ namespace Tests
                 Assert.Equal("2 / 100", Launch.Label("MessagePopupPanel/Count"));
                 Assert.Equal("2", Launch.Label("MailBoxButton/Notification/Count"));
                 Assert.Equal(new[] { "Welcome gift", "Crystals for you" }, Messages());
+                // Opened again, the mailbox loads its posts in place of the old ones.
+                launch.Host.Press("MessagePopupPanel/CloseButton");
+                launch.Host.Frames(10);
+                OpenMailbox(launch);
+                Assert.Equal(2, Start.GameHost.Find("ModelManager/Presents").transform.childCount);
 
                 launch.Host.Press(Row + "/ReceiveButton");
                 WaitForAlert(launch, "Gift Received");
