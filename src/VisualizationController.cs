@@ -136,6 +136,7 @@ public class VisualizationController : MonoBehaviour
         this.addTimeString = Telreto.FxR.TextManager.Instance["Ingame.Time"];
         this.attackRaiseString = Telreto.FxR.TextManager.Instance["Ingame.AttackRaise"];
         this.cooltimeDecreaseString = Telreto.FxR.TextManager.Instance["Ingame.CooltimeDecrease"];
+        this.invisibleString = Telreto.FxR.TextManager.Instance["Ingame.Invisible"];
 
         this.lightningString = Telreto.FxR.TextManager.Instance["Ingame.Lightning"];
         this.oneTurnKillString = Telreto.FxR.TextManager.Instance["Ingame.OneTurnKill"];
@@ -1013,9 +1014,9 @@ public class VisualizationController : MonoBehaviour
     {
         if (number is float)
         {
-            if ((float)number >= float.Parse(Telreto.FxR.TextManager.Instance["Guidebook.Party." + type.ToString() + ".High.Upper"]))
+            if ((float)number >= float.Parse(Telreto.FxR.TextManager.Instance["Guidebook.Party." + type.ToString() + ".High.Upper"], System.Globalization.CultureInfo.InvariantCulture))
                 return (StringUtil.IngnoreColoring(Telreto.FxR.TextManager.Instance["Guidebook.Party." + type.ToString() + ".High.Content"]));
-            else if ((float)number >= float.Parse(Telreto.FxR.TextManager.Instance["Guidebook.Party." + type.ToString() + ".Middle.Upper"]))
+            else if ((float)number >= float.Parse(Telreto.FxR.TextManager.Instance["Guidebook.Party." + type.ToString() + ".Middle.Upper"], System.Globalization.CultureInfo.InvariantCulture))
                 return (StringUtil.IngnoreColoring(Telreto.FxR.TextManager.Instance["Guidebook.Party." + type.ToString() + ".Middle.Content"]));
             else
                 return (StringUtil.IngnoreColoring(Telreto.FxR.TextManager.Instance["Guidebook.Party." + type.ToString() + ".Low.Content"]));
@@ -1113,7 +1114,7 @@ public class VisualizationController : MonoBehaviour
             this.addTimeString = Telreto.FxR.TextManager.Instance["Ingame.Time"];
             this.attackRaiseString = Telreto.FxR.TextManager.Instance["Ingame.AttackRaise"];
             this.cooltimeDecreaseString = Telreto.FxR.TextManager.Instance["Ingame.CooltimeDecrease"];
-
+            this.invisibleString = Telreto.FxR.TextManager.Instance["Ingame.Invisible"];
 
             this.lightningString = Telreto.FxR.TextManager.Instance["Ingame.Lightning"];
             this.oneTurnKillString = Telreto.FxR.TextManager.Instance["Ingame.OneTurnKill"];

@@ -46,8 +46,9 @@ namespace Telreto.FileSystem {
 			get {
 				if (instance == null && !didFindBefore) {
 					// GameObject.Find returns null when no active object has this name, and then
-					// GetComponent throws before didFindBefore is set.
-					instance = (FileManager)GameObject.Find (lookupName).GetComponent<FileManager> ();
+					// instance stays null.
+					GameObject found = GameObject.Find (lookupName);
+					instance = found != null ? found.GetComponent<FileManager> () : null;
 					if (instance == null) {
 						UnityEngine.Debug.Log ("Couldn't find GameObject: " + lookupName);
 					}
@@ -142,6 +143,9 @@ namespace Telreto.FileSystem {
 			} catch (System.IO.FileNotFoundException e) {
 				UnityEngine.Debug.LogError(e.Message);
 				return null;
+			} catch (System.IO.DirectoryNotFoundException e) {
+				UnityEngine.Debug.LogError(e.Message);
+				return null;
 			}
 
 			return _data;
@@ -167,6 +171,9 @@ namespace Telreto.FileSystem {
 			try {
 				_data = System.IO.File.ReadAllText (filePath);
 			} catch (System.IO.FileNotFoundException e) {
+				UnityEngine.Debug.LogError(e.Message);
+				return null;
+			} catch (System.IO.DirectoryNotFoundException e) {
 				UnityEngine.Debug.LogError(e.Message);
 				return null;
 			}
@@ -259,6 +266,9 @@ namespace Telreto.FileSystem {
 			if (directory.Exists) {
 				foreach (DirectoryInfo di in directory.GetDirectories()) {
 					DeleteAll(di.FullName);
+				}
+				foreach (FileInfo fi in directory.GetFiles()) {
+					fi.Delete();
 				}
 				return true;
 			} else {

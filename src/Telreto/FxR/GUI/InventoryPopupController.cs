@@ -284,6 +284,7 @@ namespace Telreto.FxR.GUI
 			// overload resumes after one frame. Either way the panels disabled in Init come back
 			// on only after this wait.
 			yield return new WaitForSeconds(1);
+			curSlotNumber = tagetSlotNum;
 			
 			if (inventoryListController != null && inventoryStorage != null)
 			{
@@ -594,7 +595,7 @@ namespace Telreto.FxR.GUI
 					GUIController.Instance.OpenEntityPopup(popupPath, metaData);
                     weaponModel.PrevWeaponModel = null;
 
-                    if (weaponModel.isMaxLevel)
+                    if (ModelManager.Instance.QuestStorage != null && weaponModel.isMaxLevel)
                     {
                         string getString = "weapon_" + weaponModel.Rank.ToLower() + "_lv";
                         QuestObjectiveType checkObjective = EnumParser.Parse(getString, QuestObjectiveType.Unknown);

@@ -332,6 +332,7 @@ namespace Telreto.FxR.GUI
         private void OnItemsChanged()
         {
             ItemStorage itemStorage = ModelManager.Instance.ItemStorage;
+            if (itemStorage == null) return;
             berserkAmount.text = itemStorage.BerserkCount.ToString();
             revivalAmount.text = itemStorage.RevivalCount.ToString();
             shieldAmount.text = itemStorage.ShieldCount.ToString();
@@ -341,6 +342,10 @@ namespace Telreto.FxR.GUI
 
         public void OnMoneyRetrieved()
         {
+            if (ModelManager.Instance.UserDataStorage == null)
+            {
+                return;
+            }
             if (rubyLabel != null)
             {
                 rubyLabel.text = ModelManager.Instance.UserDataStorage.Money.ToString();
@@ -659,6 +664,12 @@ namespace Telreto.FxR.GUI
                 var tween = partyOutline.GetComponentInChildren<TelretoTween>();
                 tween.Call("PartyOutline");
 
+                for (int tc = 0; tc < partyMembersList.Count; tc++)
+                {
+                    partyMembersList[tc].ActiveCheck = false;
+                }
+                returnIndex = -1;
+
                 // Members fill partyMembersList slots in the order of membersID. A party with more
                 // members than there are slots would index past the list.
                 for (int tr = 0; tr < membersID.Count; tr++)                  //초기화
@@ -679,7 +690,7 @@ namespace Telreto.FxR.GUI
                     }
                 }
 
-                // This scans every slot, including ones left over from earlier calls. returnIndex
+                // This scans every slot, and slots outside this party count as not owned. returnIndex
                 // ends up as the last slot that is not owned, and stays -1 if all are owned.
                 for (int ti = 0; ti < partyMembersList.Count; ti++)
                 {
@@ -713,9 +724,9 @@ namespace Telreto.FxR.GUI
                 bool Condition = false;
                 int count = 0;
                 List<string> deleteCloneList = subPartyMembers.Distinct().ToList();
-                // Both counts refer to the list after the hero was added, so the difference is 0
-                // when the hero was new and 1 when it was already there.
-                count = Math.Abs(deleteCloneList.Count-subPartyMembers.Count);
+                // Copies of the hero already present before it was added, so this is 0 when the
+                // hero was new.
+                count = subPartyMembers.Count(x => x == heroid) - 1;
                 subPartyMembers = deleteCloneList;
 
                 foreach (var v in subPartyList)
@@ -821,13 +832,13 @@ namespace Telreto.FxR.GUI
                 float checkValue = (float)number;
                 // Thresholds come from the text table and are checked from High down to Middle,
                 // with Low as the fallback. For example, with High.Upper 2 and Middle.Upper 1.5,
-                // the value 1.7 shows the Middle text. float.Parse uses the current culture and
-                // throws on a missing or malformed entry.
-                if (checkValue >= float.Parse(TextManager.Instance["Guidebook.Party." + type.ToString() + ".High.Upper"]))
+                // the value 1.7 shows the Middle text. float.Parse reads the dot-kept text in the
+                // invariant culture and throws on a missing or malformed entry.
+                if (checkValue >= float.Parse(TextManager.Instance["Guidebook.Party." + type.ToString() + ".High.Upper"], System.Globalization.CultureInfo.InvariantCulture))
                 {
                     return StringUtil.Coloring(TextManager.Instance["Guidebook.Party." + type.ToString() + ".High.Content"], colors);
                 }
-                if (checkValue >= float.Parse(TextManager.Instance["Guidebook.Party." + type.ToString() + ".Middle.Upper"]))
+                if (checkValue >= float.Parse(TextManager.Instance["Guidebook.Party." + type.ToString() + ".Middle.Upper"], System.Globalization.CultureInfo.InvariantCulture))
                 {
                     return StringUtil.Coloring(TextManager.Instance["Guidebook.Party." + type.ToString() + ".Middle.Content"], colors);
                 }
