@@ -66,8 +66,7 @@ namespace UnityEngine
             var m = type.GetMethods(flags).FirstOrDefault(x => x.Name == methodName && x.GetParameters().Length == args.Length);
             if (m == null)
                 throw new AndroidJavaException("java.lang.NoSuchMethodError: " + type.Name + "." + methodName);
-            var result = m.Invoke(target, args);
-            return result;
+            return m.Invoke(target, args);
         }
     }
 

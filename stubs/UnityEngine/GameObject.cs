@@ -14,7 +14,6 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool isAsset;
         internal bool dontDestroyOnLoad;
-        internal bool awakened;
         bool activeSelfValue = true;
         Transform transformValue;
 

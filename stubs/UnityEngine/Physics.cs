@@ -163,12 +163,12 @@ namespace UnityEngine
 
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction)
         {
-            return Raycast(origin, direction, float.PositiveInfinity, -5);
+            return Raycast(origin, direction, float.PositiveInfinity, Physics.DefaultRaycastLayers);
         }
 
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance)
         {
-            return Raycast(origin, direction, distance, -5);
+            return Raycast(origin, direction, distance, Physics.DefaultRaycastLayers);
         }
 
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
@@ -201,7 +201,7 @@ namespace UnityEngine
 
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius)
         {
-            return OverlapCircleAll(point, radius, -5);
+            return OverlapCircleAll(point, radius, Physics.DefaultRaycastLayers);
         }
 
         static bool Overlap(Bounds a, Bounds b)

@@ -22,9 +22,9 @@ namespace UnityEngine
         string errorText;
         volatile bool done;
 
-        public WWW(string url) : this(url, null, (Dictionary<string, string>)null) { }
+        public WWW(string url) : this(url, null, null) { }
 
-        public WWW(string url, byte[] postData) : this(url, postData, (Dictionary<string, string>)null) { }
+        public WWW(string url, byte[] postData) : this(url, postData, null) { }
 
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Mathf (math value type).
+// Stand-in for the Unity engine: Mathf (math helpers).
 using System;
 
 namespace UnityEngine

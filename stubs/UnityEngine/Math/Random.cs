@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Random (math value type).
+// Stand-in for the Unity engine: Random (the global random generator).
 using System;
 
 namespace UnityEngine
@@ -53,8 +53,7 @@ namespace UnityEngine
         /// <summary>A float in [min, max], both ends included.</summary>
         public static float Range(float min, float max)
         {
-            float t = value;
-            return min + (max - min) * t;
+            return min + (max - min) * value;
         }
 
         /// <summary>
