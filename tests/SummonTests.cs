@@ -308,7 +308,6 @@ namespace Tests
                 OpenBoardPage(launch);
 
                 // A board platform: the INFO popup of what it holds.
-                var platform = GameHost.Find("GotchaPanel/Boards/SilverBoard/GotchaPlatform(Clone)");
                 launch.Host.Press("GotchaPanel/Boards/SilverBoard/GotchaPlatform(Clone)");
                 Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("GotchaPopupPanel"), 30), launch.Host.Show());
                 Assert.Equal(TextManager.Instance["Gotcha.GotchaTitle.Info"], Launch.Label("GotchaPopupPanel/Title"));
