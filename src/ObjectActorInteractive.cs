@@ -166,37 +166,37 @@ public class ObjectActorInteractive : ObjectActor
 		}
 		if (this.cachedListOfActions.Count != 0)
 		{
-			foreach (ActionBase current in this.cachedListOfActions)
+			foreach (ActionBase action in this.cachedListOfActions)
 			{
-				if (current.EventType == EventTypeForAction.ATTACKED)
+				if (action.EventType == EventTypeForAction.ATTACKED)
 				{
-					current.ApplyAction();
+					action.ApplyAction();
 				}
-				if (current.EventType == EventTypeForAction.ATTACKED_CRITICAL && isCritical)
+				if (action.EventType == EventTypeForAction.ATTACKED_CRITICAL && isCritical)
 				{
-					current.ApplyAction();
+					action.ApplyAction();
 				}
 			}
 		}
 		if (this.cachedListOfAnimation.Count != 0 && this.playAnimation)
 		{
-			foreach (ObjectAnimation current2 in this.cachedListOfAnimation)
+			foreach (ObjectAnimation animation in this.cachedListOfAnimation)
 			{
-				if (current2.StartingEvent == EventTypeForAction.ATTACKED)
+				if (animation.StartingEvent == EventTypeForAction.ATTACKED)
 				{
-					current2.StartAnimation();
+					animation.StartAnimation();
 				}
-				if (current2.StopEvent == EventTypeForAction.ATTACKED)
+				if (animation.StopEvent == EventTypeForAction.ATTACKED)
 				{
-					current2.StopAnimation();
+					animation.StopAnimation();
 				}
-				if (current2.StartingEvent == EventTypeForAction.ATTACKED_CRITICAL && isCritical)
+				if (animation.StartingEvent == EventTypeForAction.ATTACKED_CRITICAL && isCritical)
 				{
-					current2.StartAnimation();
+					animation.StartAnimation();
 				}
-				if (current2.StopEvent == EventTypeForAction.ATTACKED_CRITICAL && isCritical)
+				if (animation.StopEvent == EventTypeForAction.ATTACKED_CRITICAL && isCritical)
 				{
-					current2.StopAnimation();
+					animation.StopAnimation();
 				}
 			}
 		}
@@ -306,15 +306,15 @@ public class ObjectActorInteractive : ObjectActor
 		if (this.CurrentHP == 0f && bonusWhenKilled != null)
 		{
 			// check bonus
-			foreach (NameIntPair current3 in bonusWhenKilled)
+			foreach (NameIntPair bonus in bonusWhenKilled)
 			{
-				if (current3 != null && current3.name.Equals("Ruby"))
+				if (bonus != null && bonus.name.Equals("Ruby"))
 				{
-					ScoreController.Instance.AddGold(current3.value);
+					ScoreController.Instance.AddGold(bonus.value);
 				}
-				else if (current3 != null && current3.name.Equals("RubyIfBarrier") && base.gameObject.layer == LayerMask.NameToLayer("Barrier"))
+				else if (bonus != null && bonus.name.Equals("RubyIfBarrier") && base.gameObject.layer == LayerMask.NameToLayer("Barrier"))
 				{
-					ScoreController.Instance.AddGold(current3.value);
+					ScoreController.Instance.AddGold(bonus.value);
 				}
 			}
 		}
@@ -334,25 +334,25 @@ public class ObjectActorInteractive : ObjectActor
 		}
 		if (this.cachedListOfActions.Count != 0)
 		{
-			foreach (ActionBase current in this.cachedListOfActions)
+			foreach (ActionBase action in this.cachedListOfActions)
 			{
-				if (current.EventType == EventTypeForAction.OTHER_ENTERING)
+				if (action.EventType == EventTypeForAction.OTHER_ENTERING)
 				{
-					current.ApplyAction(otherActor as ObjectActorInteractive);
+					action.ApplyAction(otherActor as ObjectActorInteractive);
 				}
 			}
 		}
 		if (this.cachedListOfAnimation.Count != 0 && this.playAnimation)
 		{
-			foreach (ObjectAnimation current2 in this.cachedListOfAnimation)
+			foreach (ObjectAnimation animation in this.cachedListOfAnimation)
 			{
-				if (current2.StartingEvent == EventTypeForAction.OTHER_ENTERING)
+				if (animation.StartingEvent == EventTypeForAction.OTHER_ENTERING)
 				{
-					current2.StartAnimation();
+					animation.StartAnimation();
 				}
-				if (current2.StopEvent == EventTypeForAction.OTHER_ENTERING)
+				if (animation.StopEvent == EventTypeForAction.OTHER_ENTERING)
 				{
-					current2.StopAnimation();
+					animation.StopAnimation();
 				}
 			}
 		}
@@ -366,25 +366,25 @@ public class ObjectActorInteractive : ObjectActor
 		}
 		if (this.cachedListOfActions.Count != 0)
 		{
-			foreach (ActionBase current in this.cachedListOfActions)
+			foreach (ActionBase action in this.cachedListOfActions)
 			{
-				if (current.EventType == EventTypeForAction.OTHER_STAYING)
+				if (action.EventType == EventTypeForAction.OTHER_STAYING)
 				{
-					current.ApplyAction(otherActor as ObjectActorInteractive);
+					action.ApplyAction(otherActor as ObjectActorInteractive);
 				}
 			}
 		}
 		if (this.cachedListOfAnimation.Count != 0 && this.playAnimation)
 		{
-			foreach (ObjectAnimation current2 in this.cachedListOfAnimation)
+			foreach (ObjectAnimation animation in this.cachedListOfAnimation)
 			{
-				if (current2.StartingEvent == EventTypeForAction.OTHER_STAYING)
+				if (animation.StartingEvent == EventTypeForAction.OTHER_STAYING)
 				{
-					current2.StartAnimation();
+					animation.StartAnimation();
 				}
-				if (current2.StopEvent == EventTypeForAction.OTHER_STAYING)
+				if (animation.StopEvent == EventTypeForAction.OTHER_STAYING)
 				{
-					current2.StopAnimation();
+					animation.StopAnimation();
 				}
 			}
 		}
@@ -398,25 +398,25 @@ public class ObjectActorInteractive : ObjectActor
 		}
 		if (this.cachedListOfActions.Count != 0)
 		{
-			foreach (ActionBase current in this.cachedListOfActions)
+			foreach (ActionBase action in this.cachedListOfActions)
 			{
-				if (current.EventType == EventTypeForAction.OTHER_EXITING)
+				if (action.EventType == EventTypeForAction.OTHER_EXITING)
 				{
-					current.ApplyAction(otherActor as ObjectActorInteractive);
+					action.ApplyAction(otherActor as ObjectActorInteractive);
 				}
 			}
 		}
 		if (this.cachedListOfAnimation.Count != 0 && this.playAnimation)
 		{
-			foreach (ObjectAnimation current2 in this.cachedListOfAnimation)
+			foreach (ObjectAnimation animation in this.cachedListOfAnimation)
 			{
-				if (current2.StartingEvent == EventTypeForAction.OTHER_EXITING)
+				if (animation.StartingEvent == EventTypeForAction.OTHER_EXITING)
 				{
-					current2.StartAnimation();
+					animation.StartAnimation();
 				}
-				if (current2.StopEvent == EventTypeForAction.OTHER_EXITING)
+				if (animation.StopEvent == EventTypeForAction.OTHER_EXITING)
 				{
-					current2.StopAnimation();
+					animation.StopAnimation();
 				}
 			}
 		}
@@ -430,25 +430,25 @@ public class ObjectActorInteractive : ObjectActor
 		}
 		if (this.cachedListOfActions.Count != 0)
 		{
-			foreach (ActionBase current in this.cachedListOfActions)
+			foreach (ActionBase action in this.cachedListOfActions)
 			{
-				if (current.EventType == EventTypeForAction.FLOATING)
+				if (action.EventType == EventTypeForAction.FLOATING)
 				{
-					current.ApplyAction();
+					action.ApplyAction();
 				}
 			}
 		}
 		if (this.cachedListOfAnimation.Count != 0 && this.playAnimation)
 		{
-			foreach (ObjectAnimation current2 in this.cachedListOfAnimation)
+			foreach (ObjectAnimation animation in this.cachedListOfAnimation)
 			{
-				if (current2.StartingEvent == EventTypeForAction.FLOATING)
+				if (animation.StartingEvent == EventTypeForAction.FLOATING)
 				{
-					current2.StartAnimation();
+					animation.StartAnimation();
 				}
-				if (current2.StopEvent == EventTypeForAction.FLOATING)
+				if (animation.StopEvent == EventTypeForAction.FLOATING)
 				{
-					current2.StopAnimation();
+					animation.StopAnimation();
 				}
 			}
 		}
@@ -464,25 +464,25 @@ public class ObjectActorInteractive : ObjectActor
 		this.jumpCount = 0;
 		if (this.cachedListOfActions.Count != 0)
 		{
-			foreach (ActionBase current in this.cachedListOfActions)
+			foreach (ActionBase action in this.cachedListOfActions)
 			{
-				if (current.EventType == EventTypeForAction.LANDING)
+				if (action.EventType == EventTypeForAction.LANDING)
 				{
-					current.ApplyAction();
+					action.ApplyAction();
 				}
 			}
 		}
 		if (this.cachedListOfAnimation.Count != 0 && this.playAnimation)
 		{
-			foreach (ObjectAnimation current2 in this.cachedListOfAnimation)
+			foreach (ObjectAnimation animation in this.cachedListOfAnimation)
 			{
-				if (current2.StartingEvent == EventTypeForAction.LANDING)
+				if (animation.StartingEvent == EventTypeForAction.LANDING)
 				{
-					current2.StartAnimation();
+					animation.StartAnimation();
 				}
-				if (current2.StopEvent == EventTypeForAction.LANDING)
+				if (animation.StopEvent == EventTypeForAction.LANDING)
 				{
-					current2.StopAnimation();
+					animation.StopAnimation();
 				}
 			}
 		}
@@ -503,25 +503,25 @@ public class ObjectActorInteractive : ObjectActor
 		}
 		if (this.cachedListOfActions.Count != 0)
 		{
-			foreach (ActionBase current in this.cachedListOfActions)
+			foreach (ActionBase action in this.cachedListOfActions)
 			{
-				if (current.EventType == EventTypeForAction.BERSERK_START)
+				if (action.EventType == EventTypeForAction.BERSERK_START)
 				{
-					current.ApplyAction();
+					action.ApplyAction();
 				}
 			}
 		}
 		if (this.cachedListOfAnimation.Count != 0 && this.playAnimation)
 		{
-			foreach (ObjectAnimation current2 in this.cachedListOfAnimation)
+			foreach (ObjectAnimation animation in this.cachedListOfAnimation)
 			{
-				if (current2.StartingEvent == EventTypeForAction.BERSERK_START)
+				if (animation.StartingEvent == EventTypeForAction.BERSERK_START)
 				{
-					current2.StartAnimation();
+					animation.StartAnimation();
 				}
-				if (current2.StopEvent == EventTypeForAction.BERSERK_START)
+				if (animation.StopEvent == EventTypeForAction.BERSERK_START)
 				{
-					current2.StopAnimation();
+					animation.StopAnimation();
 				}
 			}
 		}
@@ -535,25 +535,25 @@ public class ObjectActorInteractive : ObjectActor
 		}
 		if (this.cachedListOfActions.Count != 0)
 		{
-			foreach (ActionBase current in this.cachedListOfActions)
+			foreach (ActionBase action in this.cachedListOfActions)
 			{
-				if (current.EventType == EventTypeForAction.BERSERK_END)
+				if (action.EventType == EventTypeForAction.BERSERK_END)
 				{
-					current.ApplyAction();
+					action.ApplyAction();
 				}
 			}
 		}
 		if (this.cachedListOfAnimation.Count != 0 && this.playAnimation)
 		{
-			foreach (ObjectAnimation current2 in this.cachedListOfAnimation)
+			foreach (ObjectAnimation animation in this.cachedListOfAnimation)
 			{
-				if (current2.StartingEvent == EventTypeForAction.BERSERK_END)
+				if (animation.StartingEvent == EventTypeForAction.BERSERK_END)
 				{
-					current2.StartAnimation();
+					animation.StartAnimation();
 				}
-				if (current2.StopEvent == EventTypeForAction.BERSERK_END)
+				if (animation.StopEvent == EventTypeForAction.BERSERK_END)
 				{
-					current2.StopAnimation();
+					animation.StopAnimation();
 				}
 			}
 		}
@@ -567,25 +567,25 @@ public class ObjectActorInteractive : ObjectActor
 		}
 		if (this.cachedListOfActions.Count != 0)
 		{
-			foreach (ActionBase current in this.cachedListOfActions)
+			foreach (ActionBase action in this.cachedListOfActions)
 			{
-				if (current.EventType == EventTypeForAction.MAGNET_START)
+				if (action.EventType == EventTypeForAction.MAGNET_START)
 				{
-					current.ApplyAction();
+					action.ApplyAction();
 				}
 			}
 		}
 		if (this.cachedListOfAnimation.Count != 0 && this.playAnimation)
 		{
-			foreach (ObjectAnimation current2 in this.cachedListOfAnimation)
+			foreach (ObjectAnimation animation in this.cachedListOfAnimation)
 			{
-				if (current2.StartingEvent == EventTypeForAction.MAGNET_START)
+				if (animation.StartingEvent == EventTypeForAction.MAGNET_START)
 				{
-					current2.StartAnimation();
+					animation.StartAnimation();
 				}
-				if (current2.StopEvent == EventTypeForAction.MAGNET_START)
+				if (animation.StopEvent == EventTypeForAction.MAGNET_START)
 				{
-					current2.StopAnimation();
+					animation.StopAnimation();
 				}
 			}
 		}
@@ -599,25 +599,25 @@ public class ObjectActorInteractive : ObjectActor
 		}
 		if (this.cachedListOfActions.Count != 0)
 		{
-			foreach (ActionBase current in this.cachedListOfActions)
+			foreach (ActionBase action in this.cachedListOfActions)
 			{
-				if (current.EventType == EventTypeForAction.MAGNET_END)
+				if (action.EventType == EventTypeForAction.MAGNET_END)
 				{
-					current.ApplyAction();
+					action.ApplyAction();
 				}
 			}
 		}
 		if (this.cachedListOfAnimation.Count != 0 && this.playAnimation)
 		{
-			foreach (ObjectAnimation current2 in this.cachedListOfAnimation)
+			foreach (ObjectAnimation animation in this.cachedListOfAnimation)
 			{
-				if (current2.StartingEvent == EventTypeForAction.MAGNET_END)
+				if (animation.StartingEvent == EventTypeForAction.MAGNET_END)
 				{
-					current2.StartAnimation();
+					animation.StartAnimation();
 				}
-				if (current2.StopEvent == EventTypeForAction.MAGNET_END)
+				if (animation.StopEvent == EventTypeForAction.MAGNET_END)
 				{
-					current2.StopAnimation();
+					animation.StopAnimation();
 				}
 			}
 		}
@@ -631,25 +631,25 @@ public class ObjectActorInteractive : ObjectActor
 		}
 		if (this.cachedListOfActions.Count != 0)
 		{
-			foreach (ActionBase current in this.cachedListOfActions)
+			foreach (ActionBase action in this.cachedListOfActions)
 			{
-				if (current.EventType == EventTypeForAction.RESURRECT)
+				if (action.EventType == EventTypeForAction.RESURRECT)
 				{
-					current.ApplyAction();
+					action.ApplyAction();
 				}
 			}
 		}
 		if (this.cachedListOfAnimation.Count != 0 && this.playAnimation)
 		{
-			foreach (ObjectAnimation current2 in this.cachedListOfAnimation)
+			foreach (ObjectAnimation animation in this.cachedListOfAnimation)
 			{
-				if (current2.StartingEvent == EventTypeForAction.RESURRECT)
+				if (animation.StartingEvent == EventTypeForAction.RESURRECT)
 				{
-					current2.StartAnimation();
+					animation.StartAnimation();
 				}
-				if (current2.StopEvent == EventTypeForAction.RESURRECT)
+				if (animation.StopEvent == EventTypeForAction.RESURRECT)
 				{
-					current2.StopAnimation();
+					animation.StopAnimation();
 				}
 			}
 		}
@@ -663,25 +663,25 @@ public class ObjectActorInteractive : ObjectActor
 		}
 		if (this.cachedListOfActions.Count != 0)
 		{
-			foreach (ActionBase current in this.cachedListOfActions)
+			foreach (ActionBase action in this.cachedListOfActions)
 			{
-				if (current.EventType == EventTypeForAction.NEED_BUOYANCY)
+				if (action.EventType == EventTypeForAction.NEED_BUOYANCY)
 				{
-					current.ApplyAction();
+					action.ApplyAction();
 				}
 			}
 		}
 		if (this.cachedListOfAnimation.Count != 0 && this.playAnimation)
 		{
-			foreach (ObjectAnimation current2 in this.cachedListOfAnimation)
+			foreach (ObjectAnimation animation in this.cachedListOfAnimation)
 			{
-				if (current2.StartingEvent == EventTypeForAction.NEED_BUOYANCY)
+				if (animation.StartingEvent == EventTypeForAction.NEED_BUOYANCY)
 				{
-					current2.StartAnimation();
+					animation.StartAnimation();
 				}
-				if (current2.StopEvent == EventTypeForAction.NEED_BUOYANCY)
+				if (animation.StopEvent == EventTypeForAction.NEED_BUOYANCY)
 				{
-					current2.StopAnimation();
+					animation.StopAnimation();
 				}
 			}
 		}
@@ -720,25 +720,25 @@ public class ObjectActorInteractive : ObjectActor
 		}
 		if (this.cachedListOfActions.Count != 0)
 		{
-			foreach (ActionBase current in this.cachedListOfActions)
+			foreach (ActionBase action in this.cachedListOfActions)
 			{
-				if (current.EventType == EventTypeForAction.ATTACK_RAISE_START)
+				if (action.EventType == EventTypeForAction.ATTACK_RAISE_START)
 				{
-					current.ApplyAction();
+					action.ApplyAction();
 				}
 			}
 		}
 		if (this.cachedListOfAnimation.Count != 0 && this.playAnimation)
 		{
-			foreach (ObjectAnimation current2 in this.cachedListOfAnimation)
+			foreach (ObjectAnimation animation in this.cachedListOfAnimation)
 			{
-				if (current2.StartingEvent == EventTypeForAction.ATTACK_RAISE_START)
+				if (animation.StartingEvent == EventTypeForAction.ATTACK_RAISE_START)
 				{
-					current2.StartAnimation();
+					animation.StartAnimation();
 				}
-				if (current2.StopEvent == EventTypeForAction.ATTACK_RAISE_START)
+				if (animation.StopEvent == EventTypeForAction.ATTACK_RAISE_START)
 				{
-					current2.StopAnimation();
+					animation.StopAnimation();
 				}
 			}
 		}
@@ -752,25 +752,25 @@ public class ObjectActorInteractive : ObjectActor
 		}
 		if (this.cachedListOfActions.Count != 0)
 		{
-			foreach (ActionBase current in this.cachedListOfActions)
+			foreach (ActionBase action in this.cachedListOfActions)
 			{
-				if (current.EventType == EventTypeForAction.ATTACK_RAISE_END)
+				if (action.EventType == EventTypeForAction.ATTACK_RAISE_END)
 				{
-					current.ApplyAction();
+					action.ApplyAction();
 				}
 			}
 		}
 		if (this.cachedListOfAnimation.Count != 0 && this.playAnimation)
 		{
-			foreach (ObjectAnimation current2 in this.cachedListOfAnimation)
+			foreach (ObjectAnimation animation in this.cachedListOfAnimation)
 			{
-				if (current2.StartingEvent == EventTypeForAction.ATTACK_RAISE_END)
+				if (animation.StartingEvent == EventTypeForAction.ATTACK_RAISE_END)
 				{
-					current2.StartAnimation();
+					animation.StartAnimation();
 				}
-				if (current2.StopEvent == EventTypeForAction.ATTACK_RAISE_END)
+				if (animation.StopEvent == EventTypeForAction.ATTACK_RAISE_END)
 				{
-					current2.StopAnimation();
+					animation.StopAnimation();
 				}
 			}
 		}
@@ -784,25 +784,25 @@ public class ObjectActorInteractive : ObjectActor
 		}
 		if (this.cachedListOfActions.Count != 0)
 		{
-			foreach (ActionBase current in this.cachedListOfActions)
+			foreach (ActionBase action in this.cachedListOfActions)
 			{
-				if (current.EventType == EventTypeForAction.COOL_TIME_DECREASE_START)
+				if (action.EventType == EventTypeForAction.COOL_TIME_DECREASE_START)
 				{
-					current.ApplyAction();
+					action.ApplyAction();
 				}
 			}
 		}
 		if (this.cachedListOfAnimation.Count != 0 && this.playAnimation)
 		{
-			foreach (ObjectAnimation current2 in this.cachedListOfAnimation)
+			foreach (ObjectAnimation animation in this.cachedListOfAnimation)
 			{
-				if (current2.StartingEvent == EventTypeForAction.COOL_TIME_DECREASE_START)
+				if (animation.StartingEvent == EventTypeForAction.COOL_TIME_DECREASE_START)
 				{
-					current2.StartAnimation();
+					animation.StartAnimation();
 				}
-				if (current2.StopEvent == EventTypeForAction.COOL_TIME_DECREASE_START)
+				if (animation.StopEvent == EventTypeForAction.COOL_TIME_DECREASE_START)
 				{
-					current2.StopAnimation();
+					animation.StopAnimation();
 				}
 			}
 		}
@@ -816,25 +816,25 @@ public class ObjectActorInteractive : ObjectActor
 		}
 		if (this.cachedListOfActions.Count != 0)
 		{
-			foreach (ActionBase current in this.cachedListOfActions)
+			foreach (ActionBase action in this.cachedListOfActions)
 			{
-				if (current.EventType == EventTypeForAction.COOL_TIME_DECREASE_END)
+				if (action.EventType == EventTypeForAction.COOL_TIME_DECREASE_END)
 				{
-					current.ApplyAction();
+					action.ApplyAction();
 				}
 			}
 		}
 		if (this.cachedListOfAnimation.Count != 0 && this.playAnimation)
 		{
-			foreach (ObjectAnimation current2 in this.cachedListOfAnimation)
+			foreach (ObjectAnimation animation in this.cachedListOfAnimation)
 			{
-				if (current2.StartingEvent == EventTypeForAction.COOL_TIME_DECREASE_END)
+				if (animation.StartingEvent == EventTypeForAction.COOL_TIME_DECREASE_END)
 				{
-					current2.StartAnimation();
+					animation.StartAnimation();
 				}
-				if (current2.StopEvent == EventTypeForAction.COOL_TIME_DECREASE_END)
+				if (animation.StopEvent == EventTypeForAction.COOL_TIME_DECREASE_END)
 				{
-					current2.StopAnimation();
+					animation.StopAnimation();
 				}
 			}
 		}
@@ -848,25 +848,25 @@ public class ObjectActorInteractive : ObjectActor
 		}
 		if (this.cachedListOfActions.Count != 0)
 		{
-			foreach (ActionBase current in this.cachedListOfActions)
+			foreach (ActionBase action in this.cachedListOfActions)
 			{
-				if (current.EventType == EventTypeForAction.LIGHTNING)
+				if (action.EventType == EventTypeForAction.LIGHTNING)
 				{
-					current.ApplyAction();
+					action.ApplyAction();
 				}
 			}
 		}
 		if (this.cachedListOfAnimation.Count != 0 && this.playAnimation)
 		{
-			foreach (ObjectAnimation current2 in this.cachedListOfAnimation)
+			foreach (ObjectAnimation animation in this.cachedListOfAnimation)
 			{
-				if (current2.StartingEvent == EventTypeForAction.LIGHTNING)
+				if (animation.StartingEvent == EventTypeForAction.LIGHTNING)
 				{
-					current2.StartAnimation();
+					animation.StartAnimation();
 				}
-				if (current2.StopEvent == EventTypeForAction.LIGHTNING)
+				if (animation.StopEvent == EventTypeForAction.LIGHTNING)
 				{
-					current2.StopAnimation();
+					animation.StopAnimation();
 				}
 			}
 		}
@@ -879,25 +879,25 @@ public class ObjectActorInteractive : ObjectActor
 	{
 		if (this.cachedListOfActions.Count != 0)
 		{
-			foreach (ActionBase current in this.cachedListOfActions)
+			foreach (ActionBase action in this.cachedListOfActions)
 			{
-				if (current.EventType == EventTypeForAction.EXPLOSION)
+				if (action.EventType == EventTypeForAction.EXPLOSION)
 				{
-					current.ApplyAction();
+					action.ApplyAction();
 				}
 			}
 		}
 		if (this.cachedListOfAnimation.Count != 0 && this.playAnimation)
 		{
-			foreach (ObjectAnimation current2 in this.cachedListOfAnimation)
+			foreach (ObjectAnimation animation in this.cachedListOfAnimation)
 			{
-				if (current2.StartingEvent == EventTypeForAction.EXPLOSION)
+				if (animation.StartingEvent == EventTypeForAction.EXPLOSION)
 				{
-					current2.StartAnimation();
+					animation.StartAnimation();
 				}
-				if (current2.StopEvent == EventTypeForAction.EXPLOSION)
+				if (animation.StopEvent == EventTypeForAction.EXPLOSION)
 				{
-					current2.StopAnimation();
+					animation.StopAnimation();
 				}
 			}
 		}
@@ -911,25 +911,25 @@ public class ObjectActorInteractive : ObjectActor
 		}
 		if (this.cachedListOfActions.Count != 0)
 		{
-			foreach (ActionBase current in this.cachedListOfActions)
+			foreach (ActionBase action in this.cachedListOfActions)
 			{
-				if (current.EventType == EventTypeForAction.CHANGED_POSITION)
+				if (action.EventType == EventTypeForAction.CHANGED_POSITION)
 				{
-					current.ApplyAction();
+					action.ApplyAction();
 				}
 			}
 		}
 		if (this.cachedListOfAnimation.Count != 0 && this.playAnimation)
 		{
-			foreach (ObjectAnimation current2 in this.cachedListOfAnimation)
+			foreach (ObjectAnimation animation in this.cachedListOfAnimation)
 			{
-				if (current2.StartingEvent == EventTypeForAction.CHANGED_POSITION)
+				if (animation.StartingEvent == EventTypeForAction.CHANGED_POSITION)
 				{
-					current2.StartAnimation();
+					animation.StartAnimation();
 				}
-				if (current2.StopEvent == EventTypeForAction.CHANGED_POSITION)
+				if (animation.StopEvent == EventTypeForAction.CHANGED_POSITION)
 				{
-					current2.StopAnimation();
+					animation.StopAnimation();
 				}
 			}
 		}
@@ -943,25 +943,25 @@ public class ObjectActorInteractive : ObjectActor
 		}
 		if (this.cachedListOfActions.Count != 0)
 		{
-			foreach (ActionBase current in this.cachedListOfActions)
+			foreach (ActionBase action in this.cachedListOfActions)
 			{
-				if (current.EventType == EventTypeForAction.SHIELD_START)
+				if (action.EventType == EventTypeForAction.SHIELD_START)
 				{
-					current.ApplyAction();
+					action.ApplyAction();
 				}
 			}
 		}
 		if (this.cachedListOfAnimation.Count != 0 && this.playAnimation)
 		{
-			foreach (ObjectAnimation current2 in this.cachedListOfAnimation)
+			foreach (ObjectAnimation animation in this.cachedListOfAnimation)
 			{
-				if (current2.StartingEvent == EventTypeForAction.SHIELD_START)
+				if (animation.StartingEvent == EventTypeForAction.SHIELD_START)
 				{
-					current2.StartAnimation();
+					animation.StartAnimation();
 				}
-				if (current2.StopEvent == EventTypeForAction.SHIELD_START)
+				if (animation.StopEvent == EventTypeForAction.SHIELD_START)
 				{
-					current2.StopAnimation();
+					animation.StopAnimation();
 				}
 			}
 		}
@@ -975,25 +975,25 @@ public class ObjectActorInteractive : ObjectActor
 		}
 		if (this.cachedListOfActions.Count != 0)
 		{
-			foreach (ActionBase current in this.cachedListOfActions)
+			foreach (ActionBase action in this.cachedListOfActions)
 			{
-				if (current.EventType == EventTypeForAction.SHIELD_END)
+				if (action.EventType == EventTypeForAction.SHIELD_END)
 				{
-					current.ApplyAction();
+					action.ApplyAction();
 				}
 			}
 		}
 		if (this.cachedListOfAnimation.Count != 0 && this.playAnimation)
 		{
-			foreach (ObjectAnimation current2 in this.cachedListOfAnimation)
+			foreach (ObjectAnimation animation in this.cachedListOfAnimation)
 			{
-				if (current2.StartingEvent == EventTypeForAction.SHIELD_END)
+				if (animation.StartingEvent == EventTypeForAction.SHIELD_END)
 				{
-					current2.StartAnimation();
+					animation.StartAnimation();
 				}
-				if (current2.StopEvent == EventTypeForAction.SHIELD_END)
+				if (animation.StopEvent == EventTypeForAction.SHIELD_END)
 				{
-					current2.StopAnimation();
+					animation.StopAnimation();
 				}
 			}
 		}
@@ -1007,25 +1007,25 @@ public class ObjectActorInteractive : ObjectActor
 		}
 		if (this.cachedListOfActions.Count != 0)
 		{
-			foreach (ActionBase current in this.cachedListOfActions)
+			foreach (ActionBase action in this.cachedListOfActions)
 			{
-				if (current.EventType == EventTypeForAction.SHIELD_BREAK)
+				if (action.EventType == EventTypeForAction.SHIELD_BREAK)
 				{
-					current.ApplyAction();
+					action.ApplyAction();
 				}
 			}
 		}
 		if (this.cachedListOfAnimation.Count != 0 && this.playAnimation)
 		{
-			foreach (ObjectAnimation current2 in this.cachedListOfAnimation)
+			foreach (ObjectAnimation animation in this.cachedListOfAnimation)
 			{
-				if (current2.StartingEvent == EventTypeForAction.SHIELD_BREAK)
+				if (animation.StartingEvent == EventTypeForAction.SHIELD_BREAK)
 				{
-					current2.StartAnimation();
+					animation.StartAnimation();
 				}
-				if (current2.StopEvent == EventTypeForAction.SHIELD_BREAK)
+				if (animation.StopEvent == EventTypeForAction.SHIELD_BREAK)
 				{
-					current2.StopAnimation();
+					animation.StopAnimation();
 				}
 			}
 		}
@@ -1057,25 +1057,25 @@ public class ObjectActorInteractive : ObjectActor
 		this.jumpCount++;
 		if (this.cachedListOfActions.Count != 0)
 		{
-			foreach (ActionBase current in this.cachedListOfActions)
+			foreach (ActionBase action in this.cachedListOfActions)
 			{
-				if (current.EventType == EventTypeForAction.JUMPING)
+				if (action.EventType == EventTypeForAction.JUMPING)
 				{
-					current.ApplyAction();
+					action.ApplyAction();
 				}
 			}
 		}
 		if (this.cachedListOfAnimation.Count != 0 && this.playAnimation)
 		{
-			foreach (ObjectAnimation current2 in this.cachedListOfAnimation)
+			foreach (ObjectAnimation animation in this.cachedListOfAnimation)
 			{
-				if (current2.StartingEvent == EventTypeForAction.JUMPING)
+				if (animation.StartingEvent == EventTypeForAction.JUMPING)
 				{
-					current2.StartAnimation();
+					animation.StartAnimation();
 				}
-				if (current2.StopEvent == EventTypeForAction.JUMPING)
+				if (animation.StopEvent == EventTypeForAction.JUMPING)
 				{
-					current2.StopAnimation();
+					animation.StopAnimation();
 				}
 			}
 		}
@@ -1092,25 +1092,25 @@ public class ObjectActorInteractive : ObjectActor
 		this.jumpCount++;
 		if (this.cachedListOfActions.Count != 0)
 		{
-			foreach (ActionBase current in this.cachedListOfActions)
+			foreach (ActionBase action in this.cachedListOfActions)
 			{
-				if (current.EventType == EventTypeForAction.DOUBLEJUMPING)
+				if (action.EventType == EventTypeForAction.DOUBLEJUMPING)
 				{
-					current.ApplyAction();
+					action.ApplyAction();
 				}
 			}
 		}
 		if (this.cachedListOfAnimation.Count != 0 && this.playAnimation)
 		{
-			foreach (ObjectAnimation current2 in this.cachedListOfAnimation)
+			foreach (ObjectAnimation animation in this.cachedListOfAnimation)
 			{
-				if (current2.StartingEvent == EventTypeForAction.DOUBLEJUMPING)
+				if (animation.StartingEvent == EventTypeForAction.DOUBLEJUMPING)
 				{
-					current2.StartAnimation();
+					animation.StartAnimation();
 				}
-				if (current2.StopEvent == EventTypeForAction.DOUBLEJUMPING)
+				if (animation.StopEvent == EventTypeForAction.DOUBLEJUMPING)
 				{
-					current2.StopAnimation();
+					animation.StopAnimation();
 				}
 			}
 		}
@@ -1122,31 +1122,31 @@ public class ObjectActorInteractive : ObjectActor
 		float num = 0f;
 		if (this.cachedListOfActions.Count != 0)
 		{
-			foreach (ActionBase current in this.cachedListOfActions)
+			foreach (ActionBase action in this.cachedListOfActions)
 			{
-				if (current.EventType == EventTypeForAction.ATTACKING)
+				if (action.EventType == EventTypeForAction.ATTACKING)
 				{
 					// Cooldowns stopped 0.3 seconds ago or less are left out of num; num ends up
 					// as the longest time left on any cooldown.
-					if (current.IsCooling && current.TimeSinceStopped > 0.3f)
+					if (action.IsCooling && action.TimeSinceStopped > 0.3f)
 					{
-						num = Mathf.Max(current.CoolTime - current.TimeSinceStopped, num);
+						num = Mathf.Max(action.CoolTime - action.TimeSinceStopped, num);
 					}
-					current.ApplyAction();
+					action.ApplyAction();
 				}
 			}
 		}
 		if (this.cachedListOfAnimation.Count != 0 && this.playAnimation)
 		{
-			foreach (ObjectAnimation current2 in this.cachedListOfAnimation)
+			foreach (ObjectAnimation animation in this.cachedListOfAnimation)
 			{
-				if (current2.StartingEvent == EventTypeForAction.ATTACKING)
+				if (animation.StartingEvent == EventTypeForAction.ATTACKING)
 				{
-					current2.StartAnimation();
+					animation.StartAnimation();
 				}
-				if (current2.StopEvent == EventTypeForAction.ATTACKING)
+				if (animation.StopEvent == EventTypeForAction.ATTACKING)
 				{
-					current2.StopAnimation();
+					animation.StopAnimation();
 				}
 			}
 		}
