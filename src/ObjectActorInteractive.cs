@@ -234,7 +234,7 @@ public class ObjectActorInteractive : ObjectActor
 		}
 		// A one-kill is a hit that takes the actor from full HP to 0 in one go. With MaxHP 50, 60
 		// damage is a one-kill but 30 then 30 is not.
-		bool flag = hpBefore == this.MaxHP && this.currentHP == 0f;
+		bool isOneKill = hpBefore == this.MaxHP && this.currentHP == 0f;
 		// During berserk only the clash effect is shown; the one-kill and HP-change pop-ups are
 		// skipped.
 		if (this.objectLifeAnimation != null && HeroController.Instance.HeroEffect.IsBerserk)
@@ -245,7 +245,7 @@ public class ObjectActorInteractive : ObjectActor
 		{
 			if (damage >= 0f && this.objectLifeAnimation != null)
 			{
-				if (flag)
+				if (isOneKill)
 				{
 					this.objectLifeAnimation.ShowOnekill(false);
 				}
@@ -268,10 +268,10 @@ public class ObjectActorInteractive : ObjectActor
 			// Score multiplier starts at 1 and each bonus multiplies into it. Example: MaxHP 100,
 			// one-kill bonus 2, berserk with the option off (0.5) and a berserk party bonus of 1
 			// gives 100 * 2 * 0.5 * 1 = 100.
-			float num = 1f;
-			if (flag && HeroController.Instance.FirstHero != null)
+			float scoreMultiplier = 1f;
+			if (isOneKill && HeroController.Instance.FirstHero != null)
 			{
-				num *= HeroController.Instance.FirstHero.OnekillBonus;
+				scoreMultiplier *= HeroController.Instance.FirstHero.OnekillBonus;
 			}
 			if (HeroController.Instance.HeroEffect.IsBerserk)
 			{
@@ -283,23 +283,23 @@ public class ObjectActorInteractive : ObjectActor
 				else
 				{
 					// half
-				    num *= 0.5f;
+				    scoreMultiplier *= 0.5f;
 				}
-			    num *= Telreto.FxR.ModelManager.Instance.PartyStorage.Multiplied(Telreto.FxR.PartyStorage.PartyBonusType.BerserkScoreBonus);
+			    scoreMultiplier *= Telreto.FxR.ModelManager.Instance.PartyStorage.Multiplied(Telreto.FxR.PartyStorage.PartyBonusType.BerserkScoreBonus);
 			}
 			
 			if (Telreto.FxR.ModelManager.Instance.SettingStorage.hellModeActive)
 			{
-			    num *= ScoreController.Instance.HellModeMultipleValue;
+			    scoreMultiplier *= ScoreController.Instance.HellModeMultipleValue;
 			}
 			
 			if (Telreto.FxR.ModelManager.Instance.PartyStorage.IsActivatedParty(Telreto.FxR.PartyStorage.PartyBonusType.KillScoreBonus))
 			{
-			    num *= Telreto.FxR.ModelManager.Instance.PartyStorage.Multiplied(Telreto.FxR.PartyStorage.PartyBonusType.KillScoreBonus);
+			    scoreMultiplier *= Telreto.FxR.ModelManager.Instance.PartyStorage.Multiplied(Telreto.FxR.PartyStorage.PartyBonusType.KillScoreBonus);
 			}
 			
 			// The score is MaxHP times the multiplier, with the fraction dropped by the int cast.
-			ScoreController.Instance.AddScore((int)(this.MaxHP * num));
+			ScoreController.Instance.AddScore((int)(this.MaxHP * scoreMultiplier));
 		}
 		// Gem bonuses are paid only on a kill. "RubyIfBarrier" entries pay only when this object
 		// is on the Barrier layer, and null entries are skipped.
@@ -1119,18 +1119,18 @@ public class ObjectActorInteractive : ObjectActor
 	public void Attack()
 	{
 		this.Init();
-		float num = 0f;
+		float longestCooldown = 0f;
 		if (this.cachedListOfActions.Count != 0)
 		{
 			foreach (ActionBase action in this.cachedListOfActions)
 			{
 				if (action.EventType == EventTypeForAction.ATTACKING)
 				{
-					// Cooldowns stopped 0.3 seconds ago or less are left out of num; num ends up
+					// Cooldowns stopped 0.3 seconds ago or less are left out of longestCooldown, which ends up
 					// as the longest time left on any cooldown.
 					if (action.IsCooling && action.TimeSinceStopped > 0.3f)
 					{
-						num = Mathf.Max(action.CoolTime - action.TimeSinceStopped, num);
+						longestCooldown = Mathf.Max(action.CoolTime - action.TimeSinceStopped, longestCooldown);
 					}
 					action.ApplyAction();
 				}
