@@ -208,26 +208,26 @@ namespace Telreto.FxR{
 				
 				ArrayList list = cache ["WeaponInventory"] as ArrayList;
 				if (list != null) {
-					foreach (Hashtable hashtable2 in list) {
-						Hashtable hashtable = hashtable2 ["Value"] as Hashtable;
-						string @string = hashtable2 ["Key"].ToString ();
+					foreach (Hashtable entry in list) {
+						Hashtable itemData = entry ["Value"] as Hashtable;
+						string inventoryKey = entry ["Key"].ToString ();
 
-						if (hashtable != null) {
-							GameObject gameObject = new GameObject (@string);
-							gameObject.transform.parent = this.weaponParent.transform;
-							WeaponModel weaponModel2 = gameObject.AddComponent<WeaponModel> ();
+						if (itemData != null) {
+							GameObject modelObject = new GameObject (inventoryKey);
+							modelObject.transform.parent = this.weaponParent.transform;
+							WeaponModel model = modelObject.AddComponent<WeaponModel> ();
 
-							if (weaponModel2 != null) {
-								weaponModel2.Init (hashtable);
-								weaponModel2.InventoryKey = @string;
+							if (model != null) {
+								model.Init (itemData);
+								model.InventoryKey = inventoryKey;
 							}
 
 							// Only weapons that existed before receive previous stats; new ones
 							// keep none.
-							if (this.tempWeapons.ContainsKey (@string) == true) {
-								this.tempWeapons [@string].SetPrevious (weaponModel2);
+							if (this.tempWeapons.ContainsKey (inventoryKey) == true) {
+								this.tempWeapons [inventoryKey].SetPrevious (model);
 							}
-							this.weapons.Add (weaponModel2);
+							this.weapons.Add (model);
 						}
 					}
 					
@@ -264,25 +264,25 @@ namespace Telreto.FxR{
 				
 				ArrayList list = cache ["CharacterInventory"] as ArrayList;
 				if (list != null) {
-					foreach (Hashtable hashtable2 in list) 
+					foreach (Hashtable entry in list) 
 					{
-						Hashtable hashtable = hashtable2 ["Value"] as Hashtable;
-						string @string = hashtable2 ["Key"].ToString ();
+						Hashtable itemData = entry ["Value"] as Hashtable;
+						string inventoryKey = entry ["Key"].ToString ();
 
-						if (hashtable != null) 
+						if (itemData != null) 
 						{
-							GameObject gameObject = new GameObject (@string);
-							gameObject.transform.parent = this.actorParent.transform;
-							ActorModel actorModel2 = gameObject.AddComponent<ActorModel> ();
+							GameObject modelObject = new GameObject (inventoryKey);
+							modelObject.transform.parent = this.actorParent.transform;
+							ActorModel model = modelObject.AddComponent<ActorModel> ();
 
-							if (actorModel2 != null) {
-								actorModel2.Init (hashtable);
-								actorModel2.InventoryKey = @string;
+							if (model != null) {
+								model.Init (itemData);
+								model.InventoryKey = inventoryKey;
 							}
-							if (this.tempActors.ContainsKey (@string) == true) {
-								this.tempActors [@string].SetPrevious (actorModel2);
+							if (this.tempActors.ContainsKey (inventoryKey) == true) {
+								this.tempActors [inventoryKey].SetPrevious (model);
 							}
-							this.actors.Add (actorModel2);
+							this.actors.Add (model);
 						}
 					}
 					
