@@ -314,12 +314,12 @@ namespace Telreto.FxR{
 				if (list != null) {
 					// Index counts every list entry, so slot names keep their server position even
 					// when an entry is not a table.
-					int num = 0;
+					int slotIndex = 0;
 					foreach (object obj in list) {
 						Hashtable hashtable = obj as Hashtable;
 						
 						if (hashtable != null) {
-							GameObject gameObject = new GameObject (num.ToString ());
+							GameObject gameObject = new GameObject (slotIndex.ToString ());
 							gameObject.transform.parent = this.slotParent.transform;
 							SlotModel slotModel = gameObject.AddComponent<SlotModel> ();
 							
@@ -331,16 +331,16 @@ namespace Telreto.FxR{
 							}
 							
 							if (hashtable.ContainsKey ("CharactorIdx") == true) {
-								string inventoryKey2 = hashtable ["CharactorIdx"].ToString ();
-								if (this.HasActor (inventoryKey2) == true) {
-									slotModel.ActorModel = this.GetActorByKey (inventoryKey2);
+								string actorKey = hashtable ["CharactorIdx"].ToString ();
+								if (this.HasActor (actorKey) == true) {
+									slotModel.ActorModel = this.GetActorByKey (actorKey);
 								}
 							}
 							
 							this.slotList.Add (slotModel);
 						}
 						
-						num++;
+						slotIndex++;
 					}
 				}
 			}
