@@ -195,14 +195,14 @@ public class StageController : MonoBehaviour {
 	private void LoadBGM() {
         UnLoadBGM();
 
-		var transform = Instantiate(ResourceManager.Instance.LoadStageResource("BGM")) as Transform;
+		var bgmTransform = Instantiate(ResourceManager.Instance.LoadStageResource("BGM")) as Transform;
 		// Removes the 6-character suffix Unity adds to instantiated object names.
-		transform.name = transform.name.Substring(0, transform.name.Length - 6);
+		bgmTransform.name = bgmTransform.name.Substring(0, bgmTransform.name.Length - 6);
 
-		if (transform != null) {
-			transform.parent = this.transform;
+		if (bgmTransform != null) {
+			bgmTransform.parent = this.transform;
 
-			SoundController.Instance.BGM = transform.GetComponent<AudioSource>();
+			SoundController.Instance.BGM = bgmTransform.GetComponent<AudioSource>();
 		}
 	}
 
