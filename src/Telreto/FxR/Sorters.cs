@@ -563,19 +563,19 @@ namespace Telreto.FxR
             nullItem.WeaponInvenKey = string.Empty;
 
             var baseAttack = _actor.Attack;
-            // Base interval without a weapon. Example: speed 50 gives 2, and get2 becomes 20.
+            // Base interval without a weapon. Example: speed 50 gives 2, and cooltimeScore becomes 20.
             var baseCoolTIme = 1 / (_actor.Speed / 100);
-            var get1 = baseAttack * attackPoint;
-            var get2 = (baseCoolTIme / 0.1f) * 1;
+            var attackScore = baseAttack * attackPoint;
+            var cooltimeScore = (baseCoolTIme / 0.1f) * 1;
 
-            var OptionPoint = 0f;
+            var optionScore = 0f;
             // optionList still holds whatever the previous call left, so the no-weapon score
             // depends on the actor scored before this one.
             foreach (string s in this.optionList)
             {
-                OptionPoint += this.OptionPoint(s);
+                optionScore += this.OptionPoint(s);
             }
-            nullItem.TotalPoint = (int)get1 + (int)get2 + (int)OptionPoint;
+            nullItem.TotalPoint = (int)attackScore + (int)cooltimeScore + (int)optionScore;
 
             foreach (var weapon in Weapons)
             {
@@ -616,20 +616,20 @@ namespace Telreto.FxR
 
                 float getCoolTime = weapon.Cooltime / (_actor.Speed / 100);
 
-                float get3 = getAttack * attackPoint;
+                float weaponAttackScore = getAttack * attackPoint;
                 
-                var listType = this.WeaponTypePoint(weapon.type);
+                var typeWeight = this.WeaponTypePoint(weapon.type);
                 
                 // The cooltime term rises as the weapon gets slower, weighted by this type's
                 // configured point.
-                float get4 = (getCoolTime / 0.1f) * listType;
-                float OptionPoint2 = 0f;
+                float weaponCooltimeScore = (getCoolTime / 0.1f) * typeWeight;
+                float weaponOptionScore = 0f;
 
                 foreach (string s in this.optionList)
                 {
-                    OptionPoint2 += this.OptionPoint(s);
+                    weaponOptionScore += this.OptionPoint(s);
                 }
-                newWepInfo.TotalPoint = (int)get3 + (int)get4 + (int)OptionPoint2;
+                newWepInfo.TotalPoint = (int)weaponAttackScore + (int)weaponCooltimeScore + (int)weaponOptionScore;
                 checkWepInfo.Add(newWepInfo);
             }
 
