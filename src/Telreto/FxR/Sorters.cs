@@ -374,9 +374,9 @@ namespace Telreto.FxR
 
                 // A missing weapon counts as 10 attack and a missing actor as 0, so empty slots
                 // still get a value.
-                var skievattack = (weapon != null) ? weapon.Attack : 10;
+                var weaponAttack = (weapon != null) ? weapon.Attack : 10;
                 var actorattack = (actor != null) ? actor.Attack : 0;
-                var attack = (int)actorattack + (int)skievattack + (int)slot.BonusAttack;
+                var attack = (int)actorattack + (int)weaponAttack + (int)slot.BonusAttack;
 
                 return attack;
             }
