@@ -322,8 +322,8 @@ namespace Telreto.FxR
             {
                 // Lower speed values come first, and non-sendable friends get +10, which usually
                 // puts them after sendable friends but does not guarantee it.
-                return ifZero(a, b, Sorters.FloatCompare(GetVal2(GetTotalSpeed(a.Slot), a),
-                                    GetVal2(GetTotalSpeed(b.Slot), b)));
+                return ifZero(a, b, Sorters.FloatCompare(AddTenIfNotSendable(GetTotalSpeed(a.Slot), a),
+                                    AddTenIfNotSendable(GetTotalSpeed(b.Slot), b)));
             }
 
             public static int SortByRank(FriendModel a, FriendModel b)
@@ -352,7 +352,7 @@ namespace Telreto.FxR
                 return val;
             }
 
-            private static float GetVal2(float val, FriendModel a)
+            private static float AddTenIfNotSendable(float val, FriendModel a)
             {
                 if (a.ApSendable == false)
                 {
