@@ -33,14 +33,14 @@ public class FontManager : MonoBehaviour
         {
             if (instance == null)
             {
-                GameObject hgO = GameObject.Find(lookupName);
-                if (hgO == null)
+                GameObject managerObject = GameObject.Find(lookupName);
+                if (managerObject == null)
                 {
                     return null;
                 }
                 else
                 {
-                    instance = hgO.GetComponent<FontManager>();
+                    instance = managerObject.GetComponent<FontManager>();
                     return instance;
                 }
             }
