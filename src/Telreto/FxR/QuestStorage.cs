@@ -748,7 +748,7 @@ namespace Telreto.FxR
         {
             // Keyed by difficulty, so the lowest difficulty comes first; a second unfinished quest
             // at the same difficulty throws and is only logged, so the first one found stays.
-            SortedDictionary<int, string> dicijongQuestLev = new SortedDictionary<int, string>();
+            SortedDictionary<int, string> questIdByDifficulty = new SortedDictionary<int, string>();
             foreach (var questData in questStorage)
             {
                 if (questData.Value.Type == QuestType.Quest)
@@ -763,7 +763,7 @@ namespace Telreto.FxR
                     {
                         try
                         {
-                            dicijongQuestLev.Add(questData.Value.Difficulty, questData.Value.Quest_id);
+                            questIdByDifficulty.Add(questData.Value.Difficulty, questData.Value.Quest_id);
                         }
                         catch (Exception e)
                         {
@@ -772,12 +772,12 @@ namespace Telreto.FxR
                     }
                 }
             }
-            if (dicijongQuestLev.Count == 0)
+            if (questIdByDifficulty.Count == 0)
             {
                 return null;
             }
 
-            return dicijongQuestLev.First().Value;
+            return questIdByDifficulty.First().Value;
         }
 
         //^ 현재 퀘스트의 상태가 성공한 퀘스트의 갯수
