@@ -239,11 +239,7 @@ namespace Telreto.FxR
             // collection.
             if (progress_check != null && progress_check.Count > 0)
             {
-                return progress_check.Values.All(val =>
-                {
-                    bool b = true;
-                    return val == b;
-                });
+                return progress_check.Values.All(val => val);
             }
 
             return false;
@@ -260,11 +256,7 @@ namespace Telreto.FxR
                 if (progress_check.ContainsKey(type)) progress_check[type] = CheckSucceed(type, progress[type].Value);
             }
 
-            if (progress_check != null && progress_check.Count > 0) ProgressCompleted = progress_check.Values.All(val =>
-                                                                                       {
-                                                                                           bool b = true;
-                                                                                           return val == b;
-                                                                                       });
+            if (progress_check != null && progress_check.Count > 0) ProgressCompleted = progress_check.Values.All(val => val);
             else ProgressCompleted = false;
 
             if (ProgressCompleted) succeed = true;
