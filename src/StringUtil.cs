@@ -14,8 +14,7 @@ public static class StringUtil
 	
 	public static string Zerofill(int target, int length)
     {
-		string _instarget = target.ToString();
-		return _instarget.PadLeft(length, '0');
+		return target.ToString().PadLeft(length, '0');
     }
 	
 	public static bool Contains(string[] array, string target)
