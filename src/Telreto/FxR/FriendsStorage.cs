@@ -326,7 +326,7 @@ namespace Telreto.FxR
 
                             model = _friendsIndexTable[friendApi.UserId];
                         }
-                        else if ((int)friendListType == 5)
+                        else if (friendListType == 5)
                         {
                             friendApi.SetFriend(friendApi.UserId);
 
@@ -338,7 +338,7 @@ namespace Telreto.FxR
 
                             model = _inviteFriendsIndexTable[friendApi.UserId];
                         }
-                        else if ((int)friendListType == 4)
+                        else if (friendListType == 4)
                         {
                             friendApi.SetFriend(friendApi.UserId);
 
@@ -478,7 +478,7 @@ namespace Telreto.FxR
                 _friendModels.Clear();
                 _friendsIndexTable.Clear();
             }
-            else if ((int)friendListType == 5)
+            else if (friendListType == 5)
             {
                 foreach (FriendModel inviteFriend in _inviteFriendModels)
                 {
@@ -488,7 +488,7 @@ namespace Telreto.FxR
                 _inviteFriendModels.Clear();
                 _inviteFriendsIndexTable.Clear();
             }
-            else if ((int)friendListType == 4)
+            else if (friendListType == 4)
             {
                 foreach (FriendModel recommendFriend in _recommendFriendModels)
                 {
