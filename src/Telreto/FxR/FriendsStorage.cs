@@ -312,7 +312,7 @@ namespace Telreto.FxR
 
                         // Types 6 and 3 both fill the main friend list, type 5 fills the invite
                         // list and type 4 the recommend list; any other type creates no model.
-                        if (friendListType == 6 || friendListType == 3)
+                        if (friendListType == (int)FriendsType.BOOKED_FRIEND_ALL || friendListType == (int)FriendsType.NPC_FRIEND)
                         {
                             friendApi.SetFriend(friendApi.UserId);
 
@@ -326,7 +326,7 @@ namespace Telreto.FxR
 
                             model = _friendsIndexTable[friendApi.UserId];
                         }
-                        else if (friendListType == 5)
+                        else if (friendListType == (int)FriendsType.INVITED_FRIEND)
                         {
                             friendApi.SetFriend(friendApi.UserId);
 
@@ -338,7 +338,7 @@ namespace Telreto.FxR
 
                             model = _inviteFriendsIndexTable[friendApi.UserId];
                         }
-                        else if (friendListType == 4)
+                        else if (friendListType == (int)FriendsType.RECOMMEND_FRIEND)
                         {
                             friendApi.SetFriend(friendApi.UserId);
 
@@ -465,7 +465,7 @@ namespace Telreto.FxR
         //-----------------------------------------------------------------
         private void ClearFriendModels(int friendListType)
         {
-            if (friendListType == 6 || friendListType == 3)
+            if (friendListType == (int)FriendsType.BOOKED_FRIEND_ALL || friendListType == (int)FriendsType.NPC_FRIEND)
             {
                 foreach (FriendModel friend in _friendModels)
                 {
@@ -478,7 +478,7 @@ namespace Telreto.FxR
                 _friendModels.Clear();
                 _friendsIndexTable.Clear();
             }
-            else if (friendListType == 5)
+            else if (friendListType == (int)FriendsType.INVITED_FRIEND)
             {
                 foreach (FriendModel inviteFriend in _inviteFriendModels)
                 {
@@ -488,7 +488,7 @@ namespace Telreto.FxR
                 _inviteFriendModels.Clear();
                 _inviteFriendsIndexTable.Clear();
             }
-            else if (friendListType == 4)
+            else if (friendListType == (int)FriendsType.RECOMMEND_FRIEND)
             {
                 foreach (FriendModel recommendFriend in _recommendFriendModels)
                 {
@@ -622,7 +622,7 @@ namespace Telreto.FxR
         public void DeleteFriendModel(int friendListType, FriendModel friendModel)
         {
             // 친구 모델 삭제
-            if (friendListType == 6 || friendListType == 3)	// 친구 목록
+            if (friendListType == (int)FriendsType.BOOKED_FRIEND_ALL || friendListType == (int)FriendsType.NPC_FRIEND)	// 친구 목록
             {
                 foreach (FriendModel friend in _friendModels)
                 {
@@ -639,7 +639,7 @@ namespace Telreto.FxR
                 // 삭제검색내용 삭제
                 _friendsIndexTable.Remove(friendModel.UserId);
             }
-            else if (friendListType == 5)	// 친구 초대 목록
+            else if (friendListType == (int)FriendsType.INVITED_FRIEND)	// 친구 초대 목록
             {
                 foreach (FriendModel inviteFriend in _inviteFriendModels)
                 {
@@ -653,7 +653,7 @@ namespace Telreto.FxR
                 }
                 _inviteFriendsIndexTable.Remove(friendModel.UserId);
             }
-            else if (friendListType == 4)   // 추천 친구 목록
+            else if (friendListType == (int)FriendsType.RECOMMEND_FRIEND)   // 추천 친구 목록
             {
                 foreach (FriendModel recommendFriend in _recommendFriendModels)
                 {
