@@ -386,20 +386,20 @@ namespace Telreto.FxR
                                 {
                                     // Ranks other than S, A and B keep a cooldown of 0, so the
                                     // timer always comes out as 0 for them.
-                                    long offCT = 0;
+                                    long joinRaceCoolTime = 0;
                                     if (_friend.ActorRank.Equals("S"))
                                     {
-                                        offCT = ModelManager.Instance.FriendsStorage.JoinRaceCoolTime_S;
+                                        joinRaceCoolTime = ModelManager.Instance.FriendsStorage.JoinRaceCoolTime_S;
                                     }
                                     else if (_friend.ActorRank.Equals("A"))
                                     {
-                                        offCT = ModelManager.Instance.FriendsStorage.JoinRaceCoolTime_A;
+                                        joinRaceCoolTime = ModelManager.Instance.FriendsStorage.JoinRaceCoolTime_A;
                                     }
                                     else if (_friend.ActorRank.Equals("B"))
                                     {
-                                        offCT = ModelManager.Instance.FriendsStorage.JoinRaceCoolTime_B;
+                                        joinRaceCoolTime = ModelManager.Instance.FriendsStorage.JoinRaceCoolTime_B;
                                     }
-                                    _friend.FriendApi.ApSentTimer = ((unixNow - coolTime) > offCT) ? 0 : offCT - (unixNow - coolTime);
+                                    _friend.FriendApi.ApSentTimer = ((unixNow - coolTime) > joinRaceCoolTime) ? 0 : joinRaceCoolTime - (unixNow - coolTime);
                                 }
                             }
                         }
