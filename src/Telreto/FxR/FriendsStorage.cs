@@ -842,21 +842,21 @@ namespace Telreto.FxR
 
         public List<FriendModel> getNpcFriend(bool reLoad)
         {
-            List<FriendModel> friend2 = new List<FriendModel>();
-            ArrayList firendIdList = setNpcFriend(reLoad);
+            List<FriendModel> npcFriends = new List<FriendModel>();
+            ArrayList npcIdList = setNpcFriend(reLoad);
             for (int i = 0; i < Friends.Count; i++)
             {
-                for (int k = 0; k < firendIdList.Count; k++)
+                for (int k = 0; k < npcIdList.Count; k++)
                 {
                     // The result keeps the Friends order, not the order of the stored id list.
-                    if (Friends[i].UserId.Equals(firendIdList[k] as string))
+                    if (Friends[i].UserId.Equals(npcIdList[k] as string))
                     {
-                        friend2.Add(Friends[i]);
+                        npcFriends.Add(Friends[i]);
                     }
                 }
 
             }
-            return friend2;
+            return npcFriends;
         }
 
         public bool ReLoadNpc = false;
