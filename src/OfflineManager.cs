@@ -1031,16 +1031,16 @@ public class OfflineManager : MonoBehaviour
                 int level = int.Parse(value["Level"].ToString()) + 1;
                 int reinforceVal = value.ContainsKey("ReinforceVal") ? int.Parse(value["ReinforceVal"].ToString()) : 0;
 
-                string nameTest = value["Name"].ToString();
-                string rankTest = value["Rank"].ToString();
+                string itemName = value["Name"].ToString();
+                string itemRank = value["Rank"].ToString();
 
                 value["Level"] = level;
-                value["Attack"] = GetCalcAttack(nameTest, level, reinforceVal, type);
+                value["Attack"] = GetCalcAttack(itemName, level, reinforceVal, type);
                 if (value.ContainsKey("Speed")) {
-                    value["Speed"] = GetCalcSpeed(nameTest, level, reinforceVal);
+                    value["Speed"] = GetCalcSpeed(itemName, level, reinforceVal);
                 }
-                value["IsTrainingMax"] = IsTraningMax(rankTest, level);
-                value["SellPrice"] = GetCalcSellPrice(rankTest, level);
+                value["IsTrainingMax"] = IsTraningMax(itemRank, level);
+                value["SellPrice"] = GetCalcSellPrice(itemRank, level);
 
                 (priceInfoList[0] as Hashtable)["Price"] = GetCalcTrainingPrice(level + 1);
                 (priceInfoList[0] as Hashtable)["PriceType"] = (int)GetCalcTrainingPriceType(level + 1);
