@@ -3072,9 +3072,9 @@ public class OfflineManager : MonoBehaviour
 
     public Hashtable GetMessageAllReward(Hashtable req) {
         int ruby = Convert.ToInt32(req["Ruby"]);
-        Dictionary<RewardType, int> ruServerData = new Dictionary<RewardType, int>();
+        Dictionary<RewardType, int> rewardTotals = new Dictionary<RewardType, int>();
         Dictionary<string, int> useableData = new Dictionary<string, int>();
-        ArrayList characters = new ArrayList();
+        ArrayList newItems = new ArrayList();
         foreach (PresentModel present in ModelManager.Instance.PresentStorage.Presents) {
 			if (present != null) {
 			    RewardType type = present.RewardType;
@@ -3087,7 +3087,7 @@ public class OfflineManager : MonoBehaviour
 								}
 
                                 string id = present.Item_id;
-                                characters.Add(MakeCharacter(id));
+                                newItems.Add(MakeCharacter(id));
                                 break;
                             }
                         case InventoryType.weapon: {
@@ -3097,7 +3097,7 @@ public class OfflineManager : MonoBehaviour
 									}
 
                                 string id = present.Item_id;
-                                characters.Add(MakeWeapon(id));
+                                newItems.Add(MakeWeapon(id));
                                 break;
                             }
                         case InventoryType.useable: {
@@ -3110,17 +3110,17 @@ public class OfflineManager : MonoBehaviour
                     }
                 }
                 else {
-                    if (!ruServerData.ContainsKey(present.RewardType)) {
-                        ruServerData.Add(present.RewardType, 0);
+                    if (!rewardTotals.ContainsKey(present.RewardType)) {
+                        rewardTotals.Add(present.RewardType, 0);
                     }
 
-                    ruServerData[present.RewardType] += present.Amount;
+                    rewardTotals[present.RewardType] += present.Amount;
                 }
             }
         }
 
         Hashtable data = new Hashtable();
-        foreach (KeyValuePair<RewardType, int> value in ruServerData) {
+        foreach (KeyValuePair<RewardType, int> value in rewardTotals) {
             if (value.Key == RewardType.ruby) {
                 data.Add("Ruby", ruby + value.Value);
             }
@@ -3156,10 +3156,10 @@ public class OfflineManager : MonoBehaviour
             data.Add(value.Key, value.Value);
         }
 
-        if (characters.Count > 0) {
+        if (newItems.Count > 0) {
             data.Add("SlotList", slotData["SlotList"]);
             data.Add("RepresentSlotNum", slotData["RepresentSlotNum"]);
-            data.Add("update", characters);
+            data.Add("update", newItems);
         }
         data.Add("shSuccess", 0);
         return data;
