@@ -1136,14 +1136,12 @@ public class OfflineManager : MonoBehaviour
 
     private ArrayList GetOptionList_Actor(string name) {
         Hashtable baseInfo = ModelManager.Instance.LocalDataStorage.GetActorBaseInfo(name);
-        ArrayList list = baseInfo["Options"] as ArrayList;
-        return list;
+        return baseInfo["Options"] as ArrayList;
     }
 
     private ArrayList GetOptionList_Weapon(string name) {
         Hashtable baseInfo = ModelManager.Instance.LocalDataStorage.GetWeaponBaseInfo(name);
-        ArrayList list = baseInfo["Options"] as ArrayList;
-        return list;
+        return baseInfo["Options"] as ArrayList;
     }
 
 
@@ -1198,8 +1196,7 @@ public class OfflineManager : MonoBehaviour
     private int GetCalcTrainingPrice(int level) {
         Hashtable curLevelInfo = ModelManager.Instance.LocalDataStorage.GetItemLvUpCost(level);
         if (curLevelInfo != null) {
-            int price = int.Parse(curLevelInfo["Cost"].ToString());
-            return price;
+            return int.Parse(curLevelInfo["Cost"].ToString());
         }
 
         return (-1);
@@ -1208,8 +1205,7 @@ public class OfflineManager : MonoBehaviour
     private TraningPriceType GetCalcTrainingPriceType(int level) {
         Hashtable curLevelInfo = ModelManager.Instance.LocalDataStorage.GetItemLvUpCost(level);
         if (curLevelInfo != null) {
-            TraningPriceType priceType = (TraningPriceType)(int.Parse(curLevelInfo["CostType"].ToString()));
-            return priceType;
+            return (TraningPriceType)(int.Parse(curLevelInfo["CostType"].ToString()));
         }
 
         return TraningPriceType.Ruby;
