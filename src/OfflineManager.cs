@@ -1017,14 +1017,14 @@ public class OfflineManager : MonoBehaviour
                     if (TutorialManager.Instance.currenPhaseType != TutorialManager.PhaseType.INVEN) {
                         if (ruby < int.Parse((priceInfoList[0] as Hashtable)["Price"].ToString()))
                         {
-                            return new Hashtable() { { "shSuccess", 206 } };
+                            return new Hashtable() { { "shSuccess", ApiManager.NOT_ENOUGH_PAYMENT } };
                         }
                     }
                 }
                 else {
                     if (crystal < int.Parse((priceInfoList[0] as Hashtable)["Price"].ToString()))
                     {
-                        return new Hashtable() { { "shSuccess", 206 } };
+                        return new Hashtable() { { "shSuccess", ApiManager.NOT_ENOUGH_PAYMENT } };
                     }
                 }
 
@@ -1242,7 +1242,7 @@ public class OfflineManager : MonoBehaviour
             }
         }
 
-        return new Hashtable() { { "shSuccess", 218 } };
+        return new Hashtable() { { "shSuccess", ApiManager.INVALID_VALUE } };
     }
 
     public Hashtable ItemChangeOption(Hashtable req) {
@@ -1278,7 +1278,7 @@ public class OfflineManager : MonoBehaviour
                 Hashtable value = item["Value"] as Hashtable;
 
                 if (crystal < ModelManager.Instance.InventoryStorage.OptionChangePrice) {
-                    return new Hashtable() { { "shSuccess", 206 } };
+                    return new Hashtable() { { "shSuccess", ApiManager.NOT_ENOUGH_PAYMENT } };
                 }
 
                 string rank = value.ContainsKey("Rank") ? value["Rank"] as string : "C";
@@ -1321,7 +1321,7 @@ public class OfflineManager : MonoBehaviour
         bool isSuccess = (bool)req["reinforceResult"];
 
         if (Ruby < price) {
-			return new Hashtable() { { "shSuccess", 206 } };
+			return new Hashtable() { { "shSuccess", ApiManager.NOT_ENOUGH_PAYMENT } };
         }
 
         string result;
@@ -1405,7 +1405,7 @@ public class OfflineManager : MonoBehaviour
         int price = int.Parse(req["price"].ToString());
 
         if (Ruby < price) {
-            return new Hashtable() { { "shSuccess", 206 } };
+            return new Hashtable() { { "shSuccess", ApiManager.NOT_ENOUGH_PAYMENT } };
         }
 
         string result;
@@ -1514,12 +1514,12 @@ public class OfflineManager : MonoBehaviour
 
         Hashtable result = new Hashtable();
         if (price > Ruby) {
-            result.Add("shSuccess", 206); //not enough
+            result.Add("shSuccess", ApiManager.NOT_ENOUGH_PAYMENT); //not enough
         }
         else {
             int count = AddItem(id);
             if (count == -1) {
-                result.Add("shSuccess", 220); //over max count
+                result.Add("shSuccess", ApiManager.USEABLE_ITEM_MAX); //over max count
             }
             else {
                 result.Add(id, count);
@@ -1536,7 +1536,7 @@ public class OfflineManager : MonoBehaviour
         int ruby = Convert.ToInt32(req["Ruby"]);
         Hashtable result = new Hashtable();
         if (price > ruby) {
-            result.Add("shSuccess", 206d); //not enough
+            result.Add("shSuccess", (double)ApiManager.NOT_ENOUGH_PAYMENT); //not enough
         }
         else {
             result.Add("Ruby", InsertRuby(-price));
@@ -2358,12 +2358,12 @@ public class OfflineManager : MonoBehaviour
 		Hashtable rData = null;
         if(type == InventoryType.weapon) {
 			if (WeaponInventoryCount >= WeaponInventoryMaxCount) {
-				rData = new Hashtable() { { "shSuccess", 212 } };
+				rData = new Hashtable() { { "shSuccess", ApiManager.INVENTORY_MAX } };
 			}
         }
         else {
 			if (CharacterInventoryCount >= CharacterInventoryMaxCount) {
-				rData = new Hashtable() { { "shSuccess", 212 } };
+				rData = new Hashtable() { { "shSuccess", ApiManager.INVENTORY_MAX } };
 			}
         }
 		return rData;
@@ -2593,7 +2593,7 @@ public class OfflineManager : MonoBehaviour
         int price = Convert.ToInt32(shopProduct["price"]);
 
         if (price < 0 || Crystal < price) {
-            return new Hashtable() { { "shSuccess", 206 } };
+            return new Hashtable() { { "shSuccess", ApiManager.NOT_ENOUGH_PAYMENT } };
         }
         Hashtable result = GetQuestReward(req);
 
@@ -2737,7 +2737,7 @@ public class OfflineManager : MonoBehaviour
             case ProductType.SHOP_RUBY: {
                     int price = int.Parse(productItem["price"].ToString());
                     if (price > ruby) {
-                        return new Hashtable() { { "shSuccess", 206 } };
+                        return new Hashtable() { { "shSuccess", ApiManager.NOT_ENOUGH_PAYMENT } };
                     }
                     ruby -= int.Parse(productItem["price"].ToString());
                     break;
@@ -2745,7 +2745,7 @@ public class OfflineManager : MonoBehaviour
             case ProductType.SHOP_CRYSTAL: {
                     int price = int.Parse(productItem["price"].ToString());
                     if (price > crystal) {
-                        return new Hashtable() { { "shSuccess", 206 } };
+                        return new Hashtable() { { "shSuccess", ApiManager.NOT_ENOUGH_PAYMENT } };
                     }
                     crystal -= int.Parse(productItem["price"].ToString());
                     break;
@@ -2784,7 +2784,7 @@ public class OfflineManager : MonoBehaviour
 
         var intPrice = Convert.ToInt32(price);
         if ((priceType == 0 && Ruby < intPrice) || (priceType == 1 && Crystal < intPrice)) {
-            return new Hashtable() { { "shSuccess", 206 } };
+            return new Hashtable() { { "shSuccess", ApiManager.NOT_ENOUGH_PAYMENT } };
         }
 
         if (priceType == 0) {
@@ -2831,7 +2831,7 @@ public class OfflineManager : MonoBehaviour
         string price = productItemType["price"] as string;
         var intPrice = Convert.ToInt32(price);
         if (1 == priceType && Crystal < intPrice) {
-            return new Hashtable() { { "shSuccess", 206 } };
+            return new Hashtable() { { "shSuccess", ApiManager.NOT_ENOUGH_PAYMENT } };
         }
 
         result.Add("Crystal", Crystal - intPrice);
