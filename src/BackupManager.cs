@@ -33,7 +33,7 @@ public partial class BackupManager : MonoBehaviour
     /// under the same name.
     /// </summary>
     private readonly string BACKUP_DATA_KEY = "BackUpData";
-    private readonly string PLAYERPER_KEY = "UnityBackupData";
+    private readonly string PLAYER_PREFS_KEY = "UnityBackupData";
 
     private List<string> keyData = new List<string>();
 
@@ -218,7 +218,7 @@ public partial class BackupManager : MonoBehaviour
     /// </summary>
     private void SetPlayerPrefsData(Hashtable data)
     {
-        var prefData = data[PLAYERPER_KEY] as Hashtable;
+        var prefData = data[PLAYER_PREFS_KEY] as Hashtable;
         if (prefData == null)
             return;
 
@@ -238,7 +238,7 @@ public partial class BackupManager : MonoBehaviour
         var packet = CHAPacketInfo.SendPacketInfo();//메타정보
         var sendData = new Hashtable();
 
-        sendData.Add(PLAYERPER_KEY, MakeUnityBackupData());
+        sendData.Add(PLAYER_PREFS_KEY, MakeUnityBackupData());
 
         foreach (var backupKey in backupSaveList)
         {
