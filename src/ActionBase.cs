@@ -249,7 +249,7 @@ public class ActionBase : MonoBehaviour
     }
     #endregion
 
-    #region Monobehavior
+    #region MonoBehaviour
     private void Start()
     {
         Init();
