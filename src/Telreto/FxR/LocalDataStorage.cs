@@ -404,8 +404,7 @@ namespace Telreto.FxR
                 {
                     // This unboxing cast throws if the value is stored as anything other than
                     // double.
-                    int value = (int)((double)itemInfo[rank]);
-                    return value;
+                    return (int)((double)itemInfo[rank]);
                 }
                 else
                 {
@@ -717,8 +716,7 @@ namespace Telreto.FxR
                 Hashtable table = preferPartyHashTable["attack"] as Hashtable;
                 Hashtable data = table["AttackPoint"] as Hashtable;
 
-                int value = (int)((double)data["value"]);
-                return value;
+                return (int)((double)data["value"]);
             }
             else
             {
@@ -739,8 +737,7 @@ namespace Telreto.FxR
                 Hashtable table = preferPartyHashTable["speed"] as Hashtable;
                 Hashtable data = table["SpeedPoint"] as Hashtable;
 
-                int value = (int)((double)data["value"]);
-                return value;
+                return (int)((double)data["value"]);
             }
             else
             {
