@@ -363,8 +363,7 @@ public class ActionAddAttackActor : ActionAddActor
 	
 	protected override ObjectActor AskGenerateObjectActor ()
 	{
-		ObjectActor generatedObjectActor = ObjectController.Instance.AddObjectActor(this.targetPrefabName);
-		return generatedObjectActor;
+		return ObjectController.Instance.AddObjectActor(this.targetPrefabName);
 	}
 
 	protected override void ProcessApplying ()
