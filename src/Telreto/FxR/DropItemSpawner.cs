@@ -164,8 +164,7 @@ namespace Telreto.FxR
 				#endregion
 			} else {
 				#region item
-				ObjectActor actor = ObjectController.Instance.AddObjectActor(objectToDrop);
-				return actor;
+				return ObjectController.Instance.AddObjectActor(objectToDrop);
 				#endregion
 			}
         }
