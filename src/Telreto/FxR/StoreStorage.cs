@@ -478,8 +478,7 @@ namespace Telreto.FxR
 			ArrayList list = MiniJSON.jsonDecode(data) as ArrayList;
 			for(int index = list.Count - 1; index >= 0; --index)
 			{
-				object obj = list[index];
-				Hashtable tile = obj as Hashtable;
+				Hashtable tile = list[index] as Hashtable;
 				tileNameList.Add(tile["Name"] as string);
 			}
 		}
