@@ -79,9 +79,8 @@ namespace Telreto.FxR
         /// SmsInvite 초대정보 새로고침
         /// </summary>
         /// 
-        public void RefreshStorage( ArrayList arlist )
+        public void RefreshStorage( ArrayList list )
         {
-            ArrayList list = arlist;
             if ( list != null )
             {
                 /*
