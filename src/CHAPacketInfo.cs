@@ -46,12 +46,12 @@ public class CHAPacketInfo
 		ArrayList PlayCountData = new ArrayList();
 		Hashtable data1 = new Hashtable();
 		// Play count key 0 is normal mode and key 1 is hell mode.
-		data1.Add("Key", (int)0);
+		data1.Add("Key", 0);
 		data1.Add("Value", ModelManager.Instance.SettingStorage.UserRecord.NormalPlayCount);
 		PlayCountData.Add(data1);
 		
 		Hashtable data2 = new Hashtable();
-		data2.Add("Key", (int)1);
+		data2.Add("Key", 1);
 		data2.Add("Value", ModelManager.Instance.SettingStorage.UserRecord.HellPlayCount);
 		PlayCountData.Add(data2);
 		inuserData.Add("PlayCount", PlayCountData);
@@ -98,7 +98,7 @@ public class CHAPacketInfo
 						if(dataInfo.ContainsKey("ReinforceVal"))
 							temphash.Add ("Grade", dataInfo["ReinforceVal"]);
 						else
-							temphash.Add ("Grade", (int)0);
+							temphash.Add ("Grade", 0);
 						
 						temphash.Add ("Rank", dataInfo["Rank"]);
 						
