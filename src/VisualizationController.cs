@@ -331,34 +331,34 @@ public class VisualizationController : MonoBehaviour
     /// </summary>
     public void ShowRubies(int count)
     {
-        Color color = new Color();
-        Color color2 = new Color();
-        Color color3 = new Color();
-        Color color4 = new Color();
+        Color topColor = new Color();
+        Color bottomColor = new Color();
+        Color outlineColor = new Color();
+        Color shadowColor = new Color();
 
         if (count == 1)
         {
-            color = Telreto.FxR.GUI.HUDController.Instance.ruby1ColorTop;
-            color2 = Telreto.FxR.GUI.HUDController.Instance.ruby1ColorBottom;
-            color3 = Telreto.FxR.GUI.HUDController.Instance.ruby1ColorOutline;
-            color4 = Telreto.FxR.GUI.HUDController.Instance.ruby1ColorShadow;
+            topColor = Telreto.FxR.GUI.HUDController.Instance.ruby1ColorTop;
+            bottomColor = Telreto.FxR.GUI.HUDController.Instance.ruby1ColorBottom;
+            outlineColor = Telreto.FxR.GUI.HUDController.Instance.ruby1ColorOutline;
+            shadowColor = Telreto.FxR.GUI.HUDController.Instance.ruby1ColorShadow;
         }
         else if (count == 5)
         {
-            color = Telreto.FxR.GUI.HUDController.Instance.ruby2ColorTop;
-            color2 = Telreto.FxR.GUI.HUDController.Instance.ruby2ColorBottom;
-            color3 = Telreto.FxR.GUI.HUDController.Instance.ruby2ColorOutline;
-            color4 = Telreto.FxR.GUI.HUDController.Instance.ruby2ColorShadow;
+            topColor = Telreto.FxR.GUI.HUDController.Instance.ruby2ColorTop;
+            bottomColor = Telreto.FxR.GUI.HUDController.Instance.ruby2ColorBottom;
+            outlineColor = Telreto.FxR.GUI.HUDController.Instance.ruby2ColorOutline;
+            shadowColor = Telreto.FxR.GUI.HUDController.Instance.ruby2ColorShadow;
         }
         else if (count == 10)
         {
-            color = Telreto.FxR.GUI.HUDController.Instance.ruby3ColorTop;
-            color2 = Telreto.FxR.GUI.HUDController.Instance.ruby3ColorBottom;
-            color3 = Telreto.FxR.GUI.HUDController.Instance.ruby3ColorOutline;
-            color4 = Telreto.FxR.GUI.HUDController.Instance.ruby3ColorShadow;
+            topColor = Telreto.FxR.GUI.HUDController.Instance.ruby3ColorTop;
+            bottomColor = Telreto.FxR.GUI.HUDController.Instance.ruby3ColorBottom;
+            outlineColor = Telreto.FxR.GUI.HUDController.Instance.ruby3ColorOutline;
+            shadowColor = Telreto.FxR.GUI.HUDController.Instance.ruby3ColorShadow;
         }
 
-        this.ShowHUD(string.Format(this.rubiesString, count.ToString()), color, color2, color3, color4);
+        this.ShowHUD(string.Format(this.rubiesString, count.ToString()), topColor, bottomColor, outlineColor, shadowColor);
     }
 
     /// <summary>
