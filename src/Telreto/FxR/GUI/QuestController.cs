@@ -128,17 +128,17 @@ namespace Telreto.FxR.GUI
             // Setting none forces the tab handler below to run, because each tab button does
             // nothing when its tab is already the current one.
             this.TapType = QuestTapType.none;
-            int num = ModelManager.Instance.QuestStorage.GetStandbyPay(QuestType.Quest);
-            this.questView.NotificationQuest.gameObject.SetActive((num > 0) ? true : false);
-            if (num > 0)
+            int questRewardsWaiting = ModelManager.Instance.QuestStorage.GetStandbyPay(QuestType.Quest);
+            this.questView.NotificationQuest.gameObject.SetActive((questRewardsWaiting > 0) ? true : false);
+            if (questRewardsWaiting > 0)
             {
-                this.questView.NotificationQuestCount = num.ToString();
+                this.questView.NotificationQuestCount = questRewardsWaiting.ToString();
             }
-            int num2 = ModelManager.Instance.QuestStorage.GetStandbyPay(QuestType.Unique);
-            this.questView.NotificationAchievement.gameObject.SetActive((num2 > 0) ? true : false);
-            if (num2 > 0)
+            int achievementRewardsWaiting = ModelManager.Instance.QuestStorage.GetStandbyPay(QuestType.Unique);
+            this.questView.NotificationAchievement.gameObject.SetActive((achievementRewardsWaiting > 0) ? true : false);
+            if (achievementRewardsWaiting > 0)
             {
-                this.questView.NotificationAchievementCount = num2.ToString();
+                this.questView.NotificationAchievementCount = achievementRewardsWaiting.ToString();
             }
             // Opens the achievement tab only when it alone has unclaimed rewards; in every other
             // case the daily tab opens.
@@ -189,17 +189,17 @@ namespace Telreto.FxR.GUI
             {
                 this.SetAchievementLabel();
             }
-            int num = ModelManager.Instance.QuestStorage.GetStandbyPay(QuestType.Quest);
-            this.questView.NotificationQuest.gameObject.SetActive((num > 0) ? true : false);
-            if (num > 0)
+            int questRewardsWaiting = ModelManager.Instance.QuestStorage.GetStandbyPay(QuestType.Quest);
+            this.questView.NotificationQuest.gameObject.SetActive((questRewardsWaiting > 0) ? true : false);
+            if (questRewardsWaiting > 0)
             {
-                this.questView.NotificationQuestCount = num.ToString();
+                this.questView.NotificationQuestCount = questRewardsWaiting.ToString();
             }
-            int num2 = ModelManager.Instance.QuestStorage.GetStandbyPay(QuestType.Unique);
-            this.questView.NotificationAchievement.gameObject.SetActive((num2 > 0) ? true : false);
-            if (num2 > 0)
+            int achievementRewardsWaiting = ModelManager.Instance.QuestStorage.GetStandbyPay(QuestType.Unique);
+            this.questView.NotificationAchievement.gameObject.SetActive((achievementRewardsWaiting > 0) ? true : false);
+            if (achievementRewardsWaiting > 0)
             {
-                this.questView.NotificationAchievementCount = num2.ToString();
+                this.questView.NotificationAchievementCount = achievementRewardsWaiting.ToString();
             }
             SetVislbleListIndex(isVisibleIndexChanged, isEnter);
         }
@@ -456,20 +456,20 @@ namespace Telreto.FxR.GUI
         {
             // A recycled row is reused and only rebound. A new row is created only when the list
             // has none to give.
-            Transform transform = recycle;
-            if (transform == null)
+            Transform row = recycle;
+            if (row == null)
             {
-                transform = this.MakeItemToAdd();
+                row = this.MakeItemToAdd();
             }
             SortedDictionary<string, QuestContainer> questItems = ModelManager.Instance.QuestStorage.QuestDictionary;
-            QuestItemController component = transform.GetComponent<QuestItemController>();
+            QuestItemController itemController = row.GetComponent<QuestItemController>();
             // Both tabs read the model from the shared dictionary. For achievements the key is the
             // container's Quest_id, so an entry must still exist there.
             QuestContainer model = questItems[(this.TapType == QuestTapType.TapQuest) ? this.questList[idx] : this.achievementContainerList[idx].Quest_id];
-            component.SetItemInfo(model, this.TapType);
+            itemController.SetItemInfo(model, this.TapType);
             // Stores the list position on the row so it knows its own index.
-            component.Count = idx;
-            return transform;
+            itemController.Count = idx;
+            return row;
         }
 
         private void TapItemChange()
