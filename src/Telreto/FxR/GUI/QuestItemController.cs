@@ -255,7 +255,7 @@ namespace Telreto.FxR.GUI
 				},
 				(Hashtable datas) =>
 				{
-					var preoler = transform.root.GetComponentInChildren<QuestController>();
+					var questController = transform.root.GetComponentInChildren<QuestController>();
 					
 					if(questToUse != null)
 					{
@@ -276,7 +276,7 @@ namespace Telreto.FxR.GUI
 					
 					// The list is told to rebuild with true after a claim, while instant
 					// completion passes false.
-					preoler.OnItemListChanged(true);
+					questController.OnItemListChanged(true);
 					
 					GUIController.Instance.CloseEntityAllOverlayPanels();
 				},
@@ -308,14 +308,14 @@ namespace Telreto.FxR.GUI
 					},
 					(Hashtable datas) =>
 					{
-						var preoler = transform.root.GetComponentInChildren<QuestController>();
+						var questController = transform.root.GetComponentInChildren<QuestController>();
 						
 						if(questToUse != null)
 						{
 							questItemView.SetItemInfo(questToUse, questToUse.Type == QuestType.Quest ? QuestController.QuestTapType.TapQuest : QuestController.QuestTapType.TapAchievement);
 						}
 						
-						preoler.OnItemListChanged(false);
+						questController.OnItemListChanged(false);
 						
 						GUIController.Instance.CloseEntityAllOverlayPanels();
 					},
