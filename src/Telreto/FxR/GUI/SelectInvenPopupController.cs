@@ -259,8 +259,8 @@ namespace Telreto.FxR.GUI
 					{
 						// The quest objective name is built from the rank, e.g. rank "A" gives
 						// "character_a_lv"; names that do not parse become Unknown.
-						string momo = "character_" + actorModel.Rank.ToLower() + "_lv";
-						var questObjective = EnumParser.Parse<QuestObjectiveType>(momo, QuestObjectiveType.Unknown);
+						string objectiveName = "character_" + actorModel.Rank.ToLower() + "_lv";
+						var questObjective = EnumParser.Parse<QuestObjectiveType>(objectiveName, QuestObjectiveType.Unknown);
 						
 						ModelManager.Instance.QuestStorage.StoreQuestObject(questObjective, "1");
 					}
@@ -288,8 +288,8 @@ namespace Telreto.FxR.GUI
 					if((ModelManager.Instance.QuestStorage != null) && (weaponModel.isMaxLevel))
 					{
 						// Same pattern for weapons, e.g. rank "B" gives "weapon_b_lv".
-						string momo = "weapon_" + weaponModel.Rank.ToLower() + "_lv" ;
-						var questObjective = EnumParser.Parse<QuestObjectiveType>(momo, QuestObjectiveType.Unknown);
+						string objectiveName = "weapon_" + weaponModel.Rank.ToLower() + "_lv" ;
+						var questObjective = EnumParser.Parse<QuestObjectiveType>(objectiveName, QuestObjectiveType.Unknown);
 						
 						ModelManager.Instance.QuestStorage.StoreQuestObject(questObjective, "1");
 					}
@@ -537,8 +537,8 @@ namespace Telreto.FxR.GUI
 						
 						if(virtualSlotModel.ActorModel.ReinforceVal >= 5) {
 							string title = TextManager.Instance["ReinforceCompose.pop_selectTarget"];
-							string mgs = TextManager.Instance["ReinforceCompose.selectLimit_Maxreinforce"];
-							PopupUtil.ShowAlertPopup(title, mgs);
+							string message = TextManager.Instance["ReinforceCompose.selectLimit_Maxreinforce"];
+							PopupUtil.ShowAlertPopup(title, message);
 							return;
 						} 
 					} else {
@@ -547,28 +547,28 @@ namespace Telreto.FxR.GUI
 						for(int i = 0; i < inventoryStorage.SlotList.Count;i++) {
 							if(virtualSlotModel.ActorModel == inventoryStorage.SlotList[i].ActorModel) {
 								string title = TextManager.Instance["ReinforceCompose.pop_selectTarget"];
-								string mgs = TextManager.Instance["ReinforceCompose.selectLimit_slot"];
-								PopupUtil.ShowAlertPopup(title, mgs);
+								string message = TextManager.Instance["ReinforceCompose.selectLimit_slot"];
+								PopupUtil.ShowAlertPopup(title, message);
 								return;
 							}
 						}
 						
 						if(virtualSlotModel.ActorModel.Rank.Equals("S")) {
 							string title = TextManager.Instance["ReinforceCompose.pop_selectTarget"];
-							string mgs = TextManager.Instance["ReinforceCompose.selectLimit_NotS"];
-							PopupUtil.ShowAlertPopup(title, mgs);
+							string message = TextManager.Instance["ReinforceCompose.selectLimit_NotS"];
+							PopupUtil.ShowAlertPopup(title, message);
 							return;
 						}
 						if(!virtualSlotModel.ActorModel.MaxLevel) {
 							string title = TextManager.Instance["ReinforceCompose.pop_selectTarget"];
-							string mgs = TextManager.Instance["ReinforceCompose.selectLimit_NotLvMax"];
-							PopupUtil.ShowAlertPopup(title, mgs);
+							string message = TextManager.Instance["ReinforceCompose.selectLimit_NotLvMax"];
+							PopupUtil.ShowAlertPopup(title, message);
 							return;
 						}
 						if(virtualSlotModel.ActorModel.ReinforceVal < 5) {
 							string title = TextManager.Instance["ReinforceCompose.pop_selectTarget"];
-							string mgs = TextManager.Instance["ReinforceCompose.selectLimit_NoteReinforceMax"];
-							PopupUtil.ShowAlertPopup(title, mgs);
+							string message = TextManager.Instance["ReinforceCompose.selectLimit_NoteReinforceMax"];
+							PopupUtil.ShowAlertPopup(title, message);
 							return;
 						}
 					}
@@ -587,44 +587,44 @@ namespace Telreto.FxR.GUI
 					for(int i = 0; i < inventoryStorage.SlotList.Count;i++) {
 						if(virtualSlotModel.ActorModel == inventoryStorage.SlotList[i].ActorModel) {
 							string title = TextManager.Instance["ReinforceCompose.pop_selectTarget"];
-							string mgs = TextManager.Instance["ReinforceCompose.selectLimit_slot"];
-							PopupUtil.ShowAlertPopup(title, mgs);
+							string message = TextManager.Instance["ReinforceCompose.selectLimit_slot"];
+							PopupUtil.ShowAlertPopup(title, message);
 							return;
 						}
 					}
 					// The same item cannot be both first and second target.
 					if(virtualSlotModel.ActorModel.InventoryKey.Equals(inventoryStorage.selectState.selectTarget1_Id)) {
 						string title = TextManager.Instance["ReinforceCompose.pop_selectTarget"];
-						string mgs = TextManager.Instance["ReinforceCompose.selectLimit_selected"];
-						PopupUtil.ShowAlertPopup(title, mgs);
+						string message = TextManager.Instance["ReinforceCompose.selectLimit_selected"];
+						PopupUtil.ShowAlertPopup(title, message);
 						return;
 					}
 					// For reinforcement the material's rank must be equal to or above the first
 					// target's: S takes only S, A takes S or A, B takes S, A or B, C takes any.
 					// Any other rank is refused.
 					if(inventoryStorage.selectState.selectTargetState == 0) {
-						string r1 = inventoryStorage.GetActorByKey(inventoryStorage.selectState.selectTarget1_Id).Rank;
-						string r2 = virtualSlotModel.ActorModel.Rank;
-						bool bl = false;
-						if(r1.Equals("S")) {
-							if(r2.Equals("S")) {
-								bl = true;
+						string targetRank = inventoryStorage.GetActorByKey(inventoryStorage.selectState.selectTarget1_Id).Rank;
+						string materialRank = virtualSlotModel.ActorModel.Rank;
+						bool rankAllowed = false;
+						if(targetRank.Equals("S")) {
+							if(materialRank.Equals("S")) {
+								rankAllowed = true;
 							}
-						} else if (r1.Equals("A")) {
-							if(r2.Equals("S") || r2.Equals("A")) {
-								bl = true;
+						} else if (targetRank.Equals("A")) {
+							if(materialRank.Equals("S") || materialRank.Equals("A")) {
+								rankAllowed = true;
 							}
-						} else if (r1.Equals("B")) {
-							if(r2.Equals("S") || r2.Equals("A") || r2.Equals("B")) {
-								bl = true;
+						} else if (targetRank.Equals("B")) {
+							if(materialRank.Equals("S") || materialRank.Equals("A") || materialRank.Equals("B")) {
+								rankAllowed = true;
 							}
-						} else if (r1.Equals("C")) {
-							bl = true;
+						} else if (targetRank.Equals("C")) {
+							rankAllowed = true;
 						}
-						if(!bl) {
+						if(!rankAllowed) {
 							string title = TextManager.Instance["ReinforceCompose.pop_selectTarget"];
-							string mgs = TextManager.Instance["ReinforceCompose.selectLimit_NotR"];
-							PopupUtil.ShowAlertPopup(title, mgs);
+							string message = TextManager.Instance["ReinforceCompose.selectLimit_NotR"];
+							PopupUtil.ShowAlertPopup(title, message);
 							return;
 						}
 						
@@ -633,20 +633,20 @@ namespace Telreto.FxR.GUI
 						// exactly the same rank as the first target.
 						if(!virtualSlotModel.ActorModel.MaxLevel) {
 							string title = TextManager.Instance["ReinforceCompose.pop_selectTarget"];
-							string mgs = TextManager.Instance["ReinforceCompose.selectLimit_NotLvMax"];
-							PopupUtil.ShowAlertPopup(title, mgs);
+							string message = TextManager.Instance["ReinforceCompose.selectLimit_NotLvMax"];
+							PopupUtil.ShowAlertPopup(title, message);
 							return;
 						}
 						if(virtualSlotModel.ActorModel.ReinforceVal < 5) {
 							string title = TextManager.Instance["ReinforceCompose.pop_selectTarget"];
-							string mgs = TextManager.Instance["ReinforceCompose.selectLimit_NoteReinforceMax"];
-							PopupUtil.ShowAlertPopup(title, mgs);
+							string message = TextManager.Instance["ReinforceCompose.selectLimit_NoteReinforceMax"];
+							PopupUtil.ShowAlertPopup(title, message);
 							return;
 						}
 						if(!virtualSlotModel.ActorModel.Rank.Equals(inventoryStorage.GetActorByKey(inventoryStorage.selectState.selectTarget1_Id).Rank)) {
 							string title = TextManager.Instance["ReinforceCompose.pop_selectTarget"];
-							string mgs = TextManager.Instance["ReinforceCompose.selectLimit_NotSame"];
-							PopupUtil.ShowAlertPopup(title, mgs);
+							string message = TextManager.Instance["ReinforceCompose.selectLimit_NotSame"];
+							PopupUtil.ShowAlertPopup(title, message);
 							return;
 						}
 					}
@@ -661,8 +661,8 @@ namespace Telreto.FxR.GUI
 					if(inventoryStorage.selectState.selectTargetState == 0) {
 						if(virtualSlotModel.WeaponModel.ReinforceVal >= 5) {
 							string title = TextManager.Instance["ReinforceCompose.pop_selectTarget"];
-							string mgs = TextManager.Instance["ReinforceCompose.selectLimit_Maxreinforce"];
-							PopupUtil.ShowAlertPopup(title, mgs);
+							string message = TextManager.Instance["ReinforceCompose.selectLimit_Maxreinforce"];
+							PopupUtil.ShowAlertPopup(title, message);
 							return;
 						} 
 					} else {
@@ -670,28 +670,28 @@ namespace Telreto.FxR.GUI
 						for(int i = 0; i < inventoryStorage.SlotList.Count;i++) {
 							if(virtualSlotModel.WeaponModel == inventoryStorage.SlotList[i].WeaponModel) {
 								string title = TextManager.Instance["ReinforceCompose.pop_selectTarget"];
-								string mgs = TextManager.Instance["ReinforceCompose.selectLimit_slot"];
-								PopupUtil.ShowAlertPopup(title, mgs);
+								string message = TextManager.Instance["ReinforceCompose.selectLimit_slot"];
+								PopupUtil.ShowAlertPopup(title, message);
 								return;
 							}
 						}
 						
 						if(virtualSlotModel.WeaponModel.Rank.Equals("S")) {
 							string title = TextManager.Instance["ReinforceCompose.pop_selectTarget"];
-							string mgs = TextManager.Instance["ReinforceCompose.selectLimit_NotS"];
-							PopupUtil.ShowAlertPopup(title, mgs);
+							string message = TextManager.Instance["ReinforceCompose.selectLimit_NotS"];
+							PopupUtil.ShowAlertPopup(title, message);
 							return;
 						}
 						if(!virtualSlotModel.WeaponModel.MaxLevel) {
 							string title = TextManager.Instance["ReinforceCompose.pop_selectTarget"];
-							string mgs = TextManager.Instance["ReinforceCompose.selectLimit_NotLvMax"];
-							PopupUtil.ShowAlertPopup(title, mgs);
+							string message = TextManager.Instance["ReinforceCompose.selectLimit_NotLvMax"];
+							PopupUtil.ShowAlertPopup(title, message);
 							return;
 						}
 						if(virtualSlotModel.WeaponModel.ReinforceVal < 5) {
 							string title = TextManager.Instance["ReinforceCompose.pop_selectTarget"];
-							string mgs = TextManager.Instance["ReinforceCompose.selectLimit_NoteReinforceMax"];
-							PopupUtil.ShowAlertPopup(title, mgs);
+							string message = TextManager.Instance["ReinforceCompose.selectLimit_NoteReinforceMax"];
+							PopupUtil.ShowAlertPopup(title, message);
 							return;
 						}
 						
@@ -709,62 +709,62 @@ namespace Telreto.FxR.GUI
 					for(int i = 0; i < inventoryStorage.SlotList.Count;i++) {
 						if(virtualSlotModel.WeaponModel == inventoryStorage.SlotList[i].WeaponModel) {
 							string title = TextManager.Instance["ReinforceCompose.pop_selectTarget"];
-							string mgs = TextManager.Instance["ReinforceCompose.selectLimit_slot"];
-							PopupUtil.ShowAlertPopup(title, mgs);
+							string message = TextManager.Instance["ReinforceCompose.selectLimit_slot"];
+							PopupUtil.ShowAlertPopup(title, message);
 							return;
 						}
 					}
 					
 					if(virtualSlotModel.WeaponModel.InventoryKey.Equals(inventoryStorage.selectState.selectTarget1_Id)) {
 						string title = TextManager.Instance["ReinforceCompose.pop_selectTarget"];
-						string mgs = TextManager.Instance["ReinforceCompose.selectLimit_selected"];
-						PopupUtil.ShowAlertPopup(title, mgs);
+						string message = TextManager.Instance["ReinforceCompose.selectLimit_selected"];
+						PopupUtil.ShowAlertPopup(title, message);
 						return;
 					}
 					
 					if(inventoryStorage.selectState.selectTargetState == 0) {
-						string r1 = inventoryStorage.GetWeaponByKey(inventoryStorage.selectState.selectTarget1_Id).Rank;
-						string r2 = virtualSlotModel.WeaponModel.Rank;
-						bool bl = false;
-						if(r1.Equals("S")) {
-							if(r2.Equals("S")) {
-								bl = true;
+						string targetRank = inventoryStorage.GetWeaponByKey(inventoryStorage.selectState.selectTarget1_Id).Rank;
+						string materialRank = virtualSlotModel.WeaponModel.Rank;
+						bool rankAllowed = false;
+						if(targetRank.Equals("S")) {
+							if(materialRank.Equals("S")) {
+								rankAllowed = true;
 							}
-						} else if (r1.Equals("A")) {
-							if(r2.Equals("S") || r2.Equals("A")) {
-								bl = true;
+						} else if (targetRank.Equals("A")) {
+							if(materialRank.Equals("S") || materialRank.Equals("A")) {
+								rankAllowed = true;
 							}
-						} else if (r1.Equals("B")) {
-							if(r2.Equals("S") || r2.Equals("A") || r2.Equals("B")) {
-								bl = true;
+						} else if (targetRank.Equals("B")) {
+							if(materialRank.Equals("S") || materialRank.Equals("A") || materialRank.Equals("B")) {
+								rankAllowed = true;
 							}
-						} else if (r1.Equals("C")) {
-							bl = true;
+						} else if (targetRank.Equals("C")) {
+							rankAllowed = true;
 						}
-						if(!bl) {
+						if(!rankAllowed) {
 							string title = TextManager.Instance["ReinforceCompose.pop_selectTarget"];
-							string mgs = TextManager.Instance["ReinforceCompose.selectLimit_NotR"];
-							PopupUtil.ShowAlertPopup(title, mgs);
+							string message = TextManager.Instance["ReinforceCompose.selectLimit_NotR"];
+							PopupUtil.ShowAlertPopup(title, message);
 							return;
 						}
 						
 					} else {
 						if(!virtualSlotModel.WeaponModel.MaxLevel) {
 							string title = TextManager.Instance["ReinforceCompose.pop_selectTarget"];
-							string mgs = TextManager.Instance["ReinforceCompose.selectLimit_NotLvMax"];
-							PopupUtil.ShowAlertPopup(title, mgs);
+							string message = TextManager.Instance["ReinforceCompose.selectLimit_NotLvMax"];
+							PopupUtil.ShowAlertPopup(title, message);
 							return;
 						}
 						if(virtualSlotModel.WeaponModel.ReinforceVal < 5) {
 							string title = TextManager.Instance["ReinforceCompose.pop_selectTarget"];
-							string mgs = TextManager.Instance["ReinforceCompose.selectLimit_NoteReinforceMax"];
-							PopupUtil.ShowAlertPopup(title, mgs);
+							string message = TextManager.Instance["ReinforceCompose.selectLimit_NoteReinforceMax"];
+							PopupUtil.ShowAlertPopup(title, message);
 							return;
 						}
 						if(!virtualSlotModel.WeaponModel.Rank.Equals(inventoryStorage.GetWeaponByKey(inventoryStorage.selectState.selectTarget1_Id).Rank)) {
 							string title = TextManager.Instance["ReinforceCompose.pop_selectTarget"];
-							string mgs = TextManager.Instance["ReinforceCompose.selectLimit_NotSame"];
-							PopupUtil.ShowAlertPopup(title, mgs);
+							string message = TextManager.Instance["ReinforceCompose.selectLimit_NotSame"];
+							PopupUtil.ShowAlertPopup(title, message);
 							return;
 						}
 						
