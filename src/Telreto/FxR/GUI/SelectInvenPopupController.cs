@@ -233,7 +233,7 @@ namespace Telreto.FxR.GUI
 			if(inventoryStorage != null)
 			{
 				// 캐릭터 강화
-				if ((int)inventoryListController.InventoryTypeToUse == (int)InventoryItemType.ACTOR)
+				if (inventoryListController.InventoryTypeToUse == InventoryItemType.ACTOR)
 				{	// 영웅일경우
 					ActorModel actorModel = inventoryStorage.GetActorByKey(this.tracedTrainInventorykey);
 					virtualSlotModel.ActorModel = actorModel;
@@ -430,7 +430,7 @@ namespace Telreto.FxR.GUI
 		{
 			if (inventoryStorage != null)
 			{
-				if ((int)inventoryListController.InventoryTypeToUse == (int)InventoryItemType.ACTOR)
+				if (inventoryListController.InventoryTypeToUse == InventoryItemType.ACTOR)
 				{
 
 					ActorModel targetActor = inventoryStorage.GetActorByKey(inventoryKey);
@@ -784,7 +784,7 @@ namespace Telreto.FxR.GUI
 		/// a weapon is shown only when one is selected.
 		/// </summary>
 		public void OnCharacterPressed(GameObject sender) {		// 인보 팝업창에서 이미지를 눌렀을 때
-			if ((int)inventoryListController.InventoryTypeToUse == (int)InventoryItemType.ACTOR)	
+			if (inventoryListController.InventoryTypeToUse == InventoryItemType.ACTOR)	
 			{	// virtualSlotModel.ActorModel에 대한 정보를 담은 정보 팝업창을 엽니다
 				var metaData = new GotchaPopupEntityMetaData()
 				{
@@ -914,7 +914,7 @@ namespace Telreto.FxR.GUI
 		public void OnTrainButtonPressed()
 		{
             // Nothing opens when no item is selected in the active list.
-            if ((int)inventoryListController.InventoryTypeToUse == (int)InventoryItemType.ACTOR) {						// 강화 버튼을 무기나 강모 중 눌렸는가 판단 강모일때
+            if (inventoryListController.InventoryTypeToUse == InventoryItemType.ACTOR) {						// 강화 버튼을 무기나 강모 중 눌렸는가 판단 강모일때
                 if (virtualSlotModel.ActorModel != null) {
 					OpenTrainPopup(virtualSlotModel.ActorModel.InventoryKey);		// 강화하는 모델을 열었다 강화 팝업을
                 }
