@@ -303,7 +303,7 @@ namespace Telreto.FxR.GUI
 			GUIController.Instance.CloseEntityAllOverlayPanels();
 			// 206 is the code handled here as too few rubies; every other code goes to the generic
 			// API error handler.
-			if(errorCode == 206)
+			if(errorCode == ApiManager.NOT_ENOUGH_PAYMENT)
 			{	// 루비가 부족할경우
 				ErrorHandleUtil.Call_NOT_ENOUGH_PAYMENT("ruby");		// 루비가 없을때 처리
 			}
