@@ -85,9 +85,9 @@ namespace Telreto.FxR.GUI
         /// <summary>
         /// SoldOut keeps the slot visible but disabled, while Empty hides it.
         /// </summary>
-        public void SetSlot(SlotType dis)
+        public void SetSlot(SlotType slotType)
         {
-            switch (dis) 
+            switch (slotType) 
             {
                 case SlotType.Empty:
                     shopSlotView.SetActiveSlot(false);
