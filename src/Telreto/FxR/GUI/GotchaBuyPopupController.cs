@@ -244,13 +244,13 @@ namespace Telreto.FxR.GUI
                 ArrayList InvenIdxList = new ArrayList();
                 for (int i = 0; i < GotchaList.Count; i++)
                 {
-                    Hashtable GotchaHashet = GotchaList[i] as Hashtable;
+                    Hashtable gotchaEntry = GotchaList[i] as Hashtable;
 
                     InvenTypeList.Add(
-                        int.Parse(GotchaHashet["GotchaType"].ToString())
+                        int.Parse(gotchaEntry["GotchaType"].ToString())
                         );
                     InvenIdxList.Add(
-                        int.Parse(GotchaHashet["InventoryIdx"].ToString())
+                        int.Parse(gotchaEntry["InventoryIdx"].ToString())
                         );
 
                 }
