@@ -53,9 +53,9 @@ namespace Telreto.FxR.GUI {
                     strTags[i].StrTag = memberKey;
 
                     // A member with no slot model leaves that portrait as it was.
-                    SlotModel ctm = guidebookStorage.GetInstantSlotModel(memberKey);
-                    if (ctm != null) {
-                        guidebookPartyItemView.SetTargetItem(i, ctm.ActorModel, ModelManager.Instance.GuidebookStorage.checkCollectItem(InventoryType.character, memberKey));
+                    SlotModel memberSlot = guidebookStorage.GetInstantSlotModel(memberKey);
+                    if (memberSlot != null) {
+                        guidebookPartyItemView.SetTargetItem(i, memberSlot.ActorModel, ModelManager.Instance.GuidebookStorage.checkCollectItem(InventoryType.character, memberKey));
                     }
                 }
 
