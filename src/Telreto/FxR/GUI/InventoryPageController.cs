@@ -920,13 +920,13 @@ namespace Telreto.FxR.GUI
 				}
 				this.virtualSelectModel.WeaponModel = this.inventoryStorage.Weapons[previousModelIndex];
 			}
-			// ListRefresh2 keeps the selection set above, because it skips setFocus, which would
+			// ListRefreshKeepingSelection keeps the selection set above, because it skips setFocus, which would
 			// reset the selection to the slot's items.
-			ListRefresh2();
+			ListRefreshKeepingSelection();
 			// The gotcha view may be absent. Its previews are refreshed only when one is found.
-			GotchaView gvi = transform.root.GetComponentInChildren<GotchaView> ();
-			if (gvi != null)
-				gvi.SetInvenPreviews ();
+			GotchaView gotchaView = transform.root.GetComponentInChildren<GotchaView> ();
+			if (gotchaView != null)
+				gotchaView.SetInvenPreviews ();
 		}
 		private void OnSellFailed(int errorCode, string errorMsg, Hashtable param)
 		{
@@ -1116,7 +1116,7 @@ namespace Telreto.FxR.GUI
 	/// Refresh that keeps the current selection. It redraws the slot view from the models as they
 	/// stand.
 	/// </summary>
-	public void ListRefresh2()
+	public void ListRefreshKeepingSelection()
 	{
 		SetMakeList();
 		setSlotView();
