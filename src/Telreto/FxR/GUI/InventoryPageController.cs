@@ -506,7 +506,7 @@ namespace Telreto.FxR.GUI
 		{
 			// The price is stored before the popup opens, because OpenChangeOptionPopup reads
 			// OptionChangePrice from storage.
-			ModelManager.Instance.InventoryStorage.OptionChangePrice = ModelManager.Instance.LocalDataStorage.GetPruductItemPrice(19);
+			ModelManager.Instance.InventoryStorage.OptionChangePrice = ModelManager.Instance.LocalDataStorage.GetPruductItemPrice(LocalDataStorage.ProductTable_change_option);
 			if(this.inventoryListController.InventoryTypeToUse == InventoryItemType.ACTOR)
 			{
 				if(this.virtualSelectModel.ActorModel != null)
