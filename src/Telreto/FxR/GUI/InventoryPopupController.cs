@@ -1462,7 +1462,7 @@ namespace Telreto.FxR.GUI
         public void ChangeOptionButton()
         {
             // The price is refreshed on every press so the popup shows the current value.
-            ModelManager.Instance.InventoryStorage.OptionChangePrice = ModelManager.Instance.LocalDataStorage.GetPruductItemPrice(19);
+            ModelManager.Instance.InventoryStorage.OptionChangePrice = ModelManager.Instance.LocalDataStorage.GetPruductItemPrice(LocalDataStorage.ProductTable_change_option);
 
             if (inventoryListController.InventoryTypeToUse == InventoryItemType.ACTOR)
             {
