@@ -611,7 +611,7 @@ namespace Telreto.FxR.GUI
 			
 			// On error 206 from level-up the player is told they lack ruby. For option change the
 			// same code means crystal.
-			if (errorCode == 206)
+			if (errorCode == ApiManager.NOT_ENOUGH_PAYMENT)
 			{
 				ErrorHandleUtil.Call_NOT_ENOUGH_PAYMENT("ruby");
 			}
@@ -693,7 +693,7 @@ namespace Telreto.FxR.GUI
 			GUIController.Instance.CloseEntityAllOverlayPanels();
 			
 			// On error 206 here the player is told they lack crystal.
-			if (errorCode == 206)
+			if (errorCode == ApiManager.NOT_ENOUGH_PAYMENT)
 			{
 				ErrorHandleUtil.Call_NOT_ENOUGH_PAYMENT("crystal");
 			}
