@@ -255,7 +255,7 @@ namespace Telreto.FxR.GUI
 					}
                     else if (code == 212)
 					{
-						Action acAct = new Action(()=>{
+						Action openInventoryExpansion = new Action(()=>{
                             if (id == GotchaStatic.HighGotchaC || id == GotchaStatic.LowGotchaC)
                             {
                                 if (ModelManager.Instance.InventoryStorage.Actors.Count >= ModelManager.Instance.InventoryStorage.MaxActor)
@@ -273,7 +273,7 @@ namespace Telreto.FxR.GUI
                                 }
 							}
 						});
-                        ErrorHandleUtil.ApiErrorHandler(code, null, null,  acAct);
+                        ErrorHandleUtil.ApiErrorHandler(code, null, null,  openInventoryExpansion);
 					}
                     else
                     {
