@@ -353,8 +353,7 @@ namespace Telreto.FxR.GUI
 
         private void ShopTutorial()
         {
-            int tutoCheck = TutorialManager.Instance.currentPhase;
-            switch (tutoCheck)
+            switch (TutorialManager.Instance.currentPhase)
             {
                 case 0:
                     // The tooltip text is cached before EndScene and StartTooltips so the tooltips
