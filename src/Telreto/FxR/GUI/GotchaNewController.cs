@@ -239,7 +239,7 @@ namespace Telreto.FxR.GUI
                     GUIController.Instance.CloseEntityAllOverlayPanels();
                     // 206 means the player lacks the stone for this draw, so the matching currency
                     // name is passed to the not-enough-payment handler.
-                    if (code == 206)
+                    if (code == ApiManager.NOT_ENOUGH_PAYMENT)
 					{
 						string currencyName = null;
 						if (id == GotchaStatic.HighGotchaC || id == GotchaStatic.HighGotchaW)
@@ -253,7 +253,7 @@ namespace Telreto.FxR.GUI
 
 						ErrorHandleUtil.Call_NOT_ENOUGH_PAYMENT(currencyName);
 					}
-                    else if (code == 212)
+                    else if (code == ApiManager.INVENTORY_MAX)
 					{
 						Action openInventoryExpansion = new Action(()=>{
                             if (id == GotchaStatic.HighGotchaC || id == GotchaStatic.LowGotchaC)
