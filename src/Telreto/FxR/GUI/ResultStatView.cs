@@ -399,8 +399,8 @@ namespace Telreto.FxR.GUI{
             totalRubyValue += (int)(baseAddScore + itemBonus);
             resultBot.cumulRuby.text = string.Format(TextManager.Instance["GameResult.Cumul"], totalRubyValue.ToString());
 
-            long totalRun2 = totalRubyScore + itemBonus;
-            resultBot.valueRuby.text = string.Format("{0}" , totalRun2.ToString());
+            long rubyWithBonus = totalRubyScore + itemBonus;
+            resultBot.valueRuby.text = string.Format("{0}" , rubyWithBonus.ToString());
         }
 
         /// <summary>
