@@ -12,43 +12,43 @@ public static class ErrorHandleUtil {
 
 		switch (errorCode) {
 			case 206:
-				return ErrHandle00(param, callback);
+				return ShowNotEnoughPayment(param, callback);
 			case 212:
-				return ErrHandle01(callback);
+				return ShowInventoryFull(callback);
 			case 218:
-				return ErrHandle02();
+				return ShowNoEquip();
 			case 102:
-				return ErrHandle03();
+				return ShowInvalidPresent();
 			case 103:
-				return ErrHandle04();
+				return ShowInvalidCoupon();
 			case 104:
-				return ErrHandle05();
+				return ShowUserIdSettingFailed();
 			case 105:
-				return ErrHandle06();
+				return ShowCouponAlreadyUsed();
 			case 107:
-				return ErrHandle07();
+				return ShowCouponUseCountOver();
 			case 108:
-				return ErrHandle08();
+				return ShowCouponOwnerOnly();
 			case 109:
-				return ErrHandle09();
+				return ShowCouponNotUsableNow();
 			case 110:
-				return ErrHandle10();
+				return ShowBackupAlreadyTaken();
 			case 101:
-				return ErrHandle_101();
+				return ShowSaveDataInNumberFailed();
 			case 112:
-				return ErrHandle_112();
+				return ShowUserInfoLoadingFailed();
 			case -1:
-				return ErrHandle_1();
+				return ShowNetworkFailed();
 			case 300:
-				return ErrHandle300();
+				return ShowSaveDataOutFailed();
 			case 999:
 				return true;
 			default:
-				return ErrHandle_default(errorCode, callback);
+				return ShowUnknownErrorCode(errorCode, callback);
 		}
 	}
 
-	private static bool ErrHandle_1() {
+	private static bool ShowNetworkFailed() {
 		PopupUtil.ShowAlertPopupTextKey("Error.NetworkFailed", null);
 		return true;
 	}
@@ -57,7 +57,7 @@ public static class ErrorHandleUtil {
 	/// param must hold NotEnoughType, otherwise ToString on the missing entry throws; types not
 	/// listed show no popup.
 	/// </summary>
-	private static bool ErrHandle00(Hashtable param, Action action) {
+	private static bool ShowNotEnoughPayment(Hashtable param, Action action) {
 		if (param == null || action == null) {
 			PopupUtil.ShowAlertPopupTextKey("Error.NotEnoughErrorPopup.", null);
 			return true;
@@ -96,7 +96,7 @@ public static class ErrorHandleUtil {
 		return true;
 	}
 
-	private static bool ErrHandle01(Action action) {
+	private static bool ShowInventoryFull(Action action) {
 
 		string title = TextManager.Instance["Error.InventoryFullErrorPopup.Title"];
 		string massage = string.Format(TextManager.Instance["Error.InventoryFullErrorPopup.Contents"]);
@@ -105,7 +105,7 @@ public static class ErrorHandleUtil {
 		return true;
 	}
 
-	private static bool ErrHandle02() {
+	private static bool ShowNoEquip() {
 		string title = TextManager.Instance["Inventory.NoEquipPopup.Title"];
 		string massage = string.Format(TextManager.Instance["Inventory.NoEquipPopup.Contents"]);
 		PopupUtil.ShowAlertPopup(title, massage, null);
@@ -113,66 +113,66 @@ public static class ErrorHandleUtil {
 		return true;
 	}
 
-	private static bool ErrHandle03() {
+	private static bool ShowInvalidPresent() {
 		PopupUtil.ShowAlertPopupTextKey("Error.InvalidPresentErrorPopup", null);
 
 		return true;
 	}
 
-	private static bool ErrHandle04() {
+	private static bool ShowInvalidCoupon() {
 		PopupUtil.ShowAlertPopupTextKey("Error.InvalidCouponErrorPopup", null);
 
 		return true;
 	}
 
-	private static bool ErrHandle05() {
+	private static bool ShowUserIdSettingFailed() {
 		PopupUtil.ShowAlertPopupTextKey("Settings.UserIdSettingFailed", null);
 		return true;
 	}
 
-	private static bool ErrHandle06() {
+	private static bool ShowCouponAlreadyUsed() {
 		PopupUtil.ShowAlertPopupTextKey("Error.COUPON_ALREADY_USING_COUPON", null);
 		return true;
 	}
 
-	private static bool ErrHandle07() {
+	private static bool ShowCouponUseCountOver() {
 		PopupUtil.ShowAlertPopupTextKey("Error.COUPON_USING_COUNT_OVER", null);
 		return true;
 	}
 
 
-	private static bool ErrHandle08() {
+	private static bool ShowCouponOwnerOnly() {
 		PopupUtil.ShowAlertPopupTextKey("Error.COUPON_USING_ONLY_OWNER", null);
 		return true;
 	}
 
 
-	private static bool ErrHandle09() {
+	private static bool ShowCouponNotUsableNow() {
 		PopupUtil.ShowAlertPopupTextKey("Error.COUPON_NOT_USING_TIME", null);
 		return true;
 	}
 
-	private static bool ErrHandle10() {
+	private static bool ShowBackupAlreadyTaken() {
 		PopupUtil.ShowAlertPopupTextKey("Error.ALREADY_TAKE_BACKUP_DATA", null);
 		return true;
 	}
 
-	private static bool ErrHandle_101() {
+	private static bool ShowSaveDataInNumberFailed() {
 		PopupUtil.ShowAlertPopupTextKey("Settings.SaveDataInNumberFailedPop", null);
 		return true;
 	}
 
-	private static bool ErrHandle_112() {
+	private static bool ShowUserInfoLoadingFailed() {
 		PopupUtil.ShowAlertPopupTextKey("UserinformationMessage.UserInfoLoadingFailedPopup", null);
 		return true;
 	}
 
-	private static bool ErrHandle300() {
+	private static bool ShowSaveDataOutFailed() {
 		PopupUtil.ShowAlertPopupTextKey("Error.SaveDataOutFailedPop", null);
 		return true;
 	}
 
-	private static bool ErrHandle_default(int errorCode, Action action) {
+	private static bool ShowUnknownErrorCode(int errorCode, Action action) {
 		PopupUtil.ShowAlertPopup("Err Code not fix", "code index : " + errorCode, action);
 		return true;
 	}
