@@ -67,16 +67,16 @@ public static class ErrorHandleUtil {
 
 		if (NotEnoughType.Equals("mileage")) {
 			string title = TextManager.Instance["Error.NotEnougMileagePopup.Title"];
-			string massage = string.Format(TextManager.Instance["Error.NotEnougMileagePopup.Contents"]);
+			string message = string.Format(TextManager.Instance["Error.NotEnougMileagePopup.Contents"]);
 
-			PopupUtil.ShowAlertPopup(title, massage);
+			PopupUtil.ShowAlertPopup(title, message);
 		} else if (NotEnoughType.Equals("ruby") || NotEnoughType.Equals("crystal")) {
 			// Only ruby and crystal pass the action as the OK handler, so the player can be sent
 			// to the shop.
 			string title = TextManager.Instance[NotEnoughType.Equals("ruby") ? "Error.NotEnoughErrorPopupRuby.Title" : "Error.NotEnoughErrorPopupCrystal.Title"];
-			string massage = string.Format(TextManager.Instance[NotEnoughType.Equals("ruby") ? "Error.NotEnoughErrorPopupRuby.Contents" : "Error.NotEnoughErrorPopupCrystal.Contents"]);
+			string message = string.Format(TextManager.Instance[NotEnoughType.Equals("ruby") ? "Error.NotEnoughErrorPopupRuby.Contents" : "Error.NotEnoughErrorPopupCrystal.Contents"]);
 
-			PopupUtil.ShowAlertPopupOKCancel(title, massage, action);
+			PopupUtil.ShowAlertPopupOKCancel(title, message, action);
 		} else if (NotEnoughType.Equals("SummonStone_Ruby") || NotEnoughType.Equals("SummonStone_Silver") || NotEnoughType.Equals("SummonStone_Gold")) {
 			string SummonStoneName = null;
 			if (NotEnoughType.Equals("SummonStone_Ruby")) {
@@ -88,9 +88,9 @@ public static class ErrorHandleUtil {
 			}
 
 			string title = TextManager.Instance["Error.NotEnoughErrorPopupSummonStone.Title"];
-			string massage = string.Format(TextManager.Instance["Error.NotEnoughErrorPopupSummonStone.Contents"], SummonStoneName);
+			string message = string.Format(TextManager.Instance["Error.NotEnoughErrorPopupSummonStone.Contents"], SummonStoneName);
 
-			PopupUtil.ShowAlertPopupOKCancel(title, massage, action);
+			PopupUtil.ShowAlertPopupOKCancel(title, message, action);
 		}
 	
 		return true;
@@ -99,16 +99,16 @@ public static class ErrorHandleUtil {
 	private static bool ShowInventoryFull(Action action) {
 
 		string title = TextManager.Instance["Error.InventoryFullErrorPopup.Title"];
-		string massage = string.Format(TextManager.Instance["Error.InventoryFullErrorPopup.Contents"]);
-		PopupUtil.ShowAlertPopup(title, massage, action);
+		string message = string.Format(TextManager.Instance["Error.InventoryFullErrorPopup.Contents"]);
+		PopupUtil.ShowAlertPopup(title, message, action);
 
 		return true;
 	}
 
 	private static bool ShowNoEquip() {
 		string title = TextManager.Instance["Inventory.NoEquipPopup.Title"];
-		string massage = string.Format(TextManager.Instance["Inventory.NoEquipPopup.Contents"]);
-		PopupUtil.ShowAlertPopup(title, massage, null);
+		string message = string.Format(TextManager.Instance["Inventory.NoEquipPopup.Contents"]);
+		PopupUtil.ShowAlertPopup(title, message, null);
 
 		return true;
 	}
@@ -183,11 +183,11 @@ public static class ErrorHandleUtil {
 	/// </summary>
 	/// <param name="val">Value.</param>
 	public static bool Call_NOT_ENOUGH_PAYMENT(string val) {
-		int errorCde = 206;
+		int errorCode = 206;
 		Hashtable param = new Hashtable();
 		param.Add("NotEnoughType", val);
 
-		return ErrorHandleUtil.ApiErrorHandler(errorCde, null, param, () => {
+		return ErrorHandleUtil.ApiErrorHandler(errorCode, null, param, () => {
 			// crystal, ruby
 			if (val.Equals("ruby") || val.Equals("crystal")) {
 				PopupEntityMetaData popupEntityMetaData = new PopupEntityMetaData();
