@@ -1,4 +1,5 @@
 using Telreto.FxR;
+using Telreto.FxR.Api;
 using Telreto.FxR.GUI;
 using System;
 using System.Collections;
@@ -11,37 +12,37 @@ public static class ErrorHandleUtil {
 	public static bool ApiErrorHandler(int errorCode, string message = null, Hashtable param = null, Action callback = null) {
 
 		switch (errorCode) {
-			case 206:
+			case ApiManager.NOT_ENOUGH_PAYMENT:
 				return ShowNotEnoughPayment(param, callback);
-			case 212:
+			case ApiManager.INVENTORY_MAX:
 				return ShowInventoryFull(callback);
-			case 218:
+			case ApiManager.INVALID_VALUE:
 				return ShowNoEquip();
-			case 102:
+			case ApiManager.FIND_NOT_FOUND_POST:
 				return ShowInvalidPresent();
-			case 103:
+			case ApiManager.COUPON_NOT_FOUND_COUPON_CODE:
 				return ShowInvalidCoupon();
-			case 104:
+			case ApiManager.WRONG_WORD_USING:
 				return ShowUserIdSettingFailed();
-			case 105:
+			case ApiManager.COUPON_ALREADY_USING_COUPON:
 				return ShowCouponAlreadyUsed();
-			case 107:
+			case ApiManager.COUPON_USING_COUNT_OVER:
 				return ShowCouponUseCountOver();
-			case 108:
+			case ApiManager.COUPON_USING_ONLY_OWNER:
 				return ShowCouponOwnerOnly();
-			case 109:
+			case ApiManager.COUPON_NOT_USING_TIME:
 				return ShowCouponNotUsableNow();
-			case 110:
+			case ApiManager.ALREADY_TAKE_BACKUP_DATA:
 				return ShowBackupAlreadyTaken();
-			case 101:
+			case ApiManager.FIND_NOT_FOUND_USER_DATA:
 				return ShowSaveDataInNumberFailed();
-			case 112:
+			case ApiManager.FIND_NOT_FOUND_FRIEND_DATA:
 				return ShowUserInfoLoadingFailed();
-			case -1:
+			case ApiManager.COUDE_NOT_CONNECT_TO_HOST:
 				return ShowNetworkFailed();
-			case 300:
+			case ApiManager.SAVE_DATA_OUT_FAILED:
 				return ShowSaveDataOutFailed();
-			case 999:
+			case ApiManager.NOT_MESSAGE:
 				return true;
 			default:
 				return ShowUnknownErrorCode(errorCode, callback);
@@ -183,7 +184,7 @@ public static class ErrorHandleUtil {
 	/// </summary>
 	/// <param name="val">Value.</param>
 	public static bool Call_NOT_ENOUGH_PAYMENT(string val) {
-		int errorCode = 206;
+		int errorCode = ApiManager.NOT_ENOUGH_PAYMENT;
 		Hashtable param = new Hashtable();
 		param.Add("NotEnoughType", val);
 
