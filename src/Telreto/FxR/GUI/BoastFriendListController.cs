@@ -111,8 +111,8 @@ namespace Telreto.FxR.GUI
                 if((x.Score < myScore) && (x.Score >= prvScore) && (x.CheckBoast == false))
                 {
                     RankingItem item = new RankingItem();
-                    item.UserId = (string)x.UserId;
-                    item.Score = (int)x.Score;
+                    item.UserId = x.UserId;
+                    item.Score = x.Score;
                     rankingItems.Add(item);
                 }
             }
@@ -120,8 +120,8 @@ namespace Telreto.FxR.GUI
             // The player's own entry is added for sorting and then removed again, so it never
             // reaches the list.
             RankingItem myitem = new RankingItem();
-            myitem.UserId = (string)ModelManager.Instance.UserDataStorage.UserId;
-            myitem.Score = (int)ModelManager.Instance.UserDataStorage.Score;
+            myitem.UserId = ModelManager.Instance.UserDataStorage.UserId;
+            myitem.Score = ModelManager.Instance.UserDataStorage.Score;
             myitem.ismine = true;
             rankingItems.Add (myitem);
             
