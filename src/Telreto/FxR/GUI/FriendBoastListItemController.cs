@@ -62,8 +62,8 @@ namespace Telreto.FxR.GUI
             // Each call adds another player entry, so a reused item collects duplicates, which can
             // shift the computed rank.
             RankingItem myitem = new RankingItem();
-            myitem.UserId = (string)ModelManager.Instance.UserDataStorage.UserId;
-            myitem.Score = (int)prvscore;
+            myitem.UserId = ModelManager.Instance.UserDataStorage.UserId;
+            myitem.Score = prvscore;
             myitem.ismine = true;
             rankingItems.Add (myitem);
             
