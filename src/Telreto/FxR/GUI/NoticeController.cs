@@ -91,8 +91,6 @@ namespace Telreto.FxR.GUI
 
             NoticeItemController viewItemController = notice.GetComponent<NoticeItemController>();
 
-            int iTile = ModelManager.Instance.NoticeStorage.NoticeDataList.Count - 1;
-
             string title = ModelManager.Instance.NoticeStorage.NoticeDataList[idx].Title;
             string shortMsg = ModelManager.Instance.NoticeStorage.NoticeDataList[idx].ShortMsg;
 
