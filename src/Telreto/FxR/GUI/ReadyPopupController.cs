@@ -325,7 +325,7 @@ namespace Telreto.FxR.GUI
 			ModelManager.Instance.SettingStorage.hellModeActive = true;
 			string selectedFriend = ModelManager.Instance.SettingStorage.SelectedFriend;
 			FriendModel friendModel = ModelManager.Instance.FriendsStorage[selectedFriend];
-			if(inventoryListController.CenteredFriend != friendModel && inventoryListController.CenteredFriend.FriendType != 4)
+			if(inventoryListController.CenteredFriend != friendModel && inventoryListController.CenteredFriend.FriendType != (int)FriendsStorage.FriendsType.RECOMMEND_FRIEND)
 			{
 				if(inventoryListController.CenteredFriend.ActorRank.Equals("S"))  // 초월사 전용
 				{
@@ -476,7 +476,7 @@ namespace Telreto.FxR.GUI
 			ModelManager.Instance.SettingStorage.hellModeActive = false;
 			string selectedFriend = ModelManager.Instance.SettingStorage.SelectedFriend;
 			FriendModel friendModel = ModelManager.Instance.FriendsStorage[selectedFriend];
-			if(inventoryListController.CenteredFriend != friendModel && inventoryListController.CenteredFriend.FriendType != 4)
+			if(inventoryListController.CenteredFriend != friendModel && inventoryListController.CenteredFriend.FriendType != (int)FriendsStorage.FriendsType.RECOMMEND_FRIEND)
 			{
 				if(inventoryListController.CenteredFriend.ActorRank.Equals("S"))  // 초월사 전용
 				{
