@@ -330,7 +330,7 @@ namespace Telreto.FxR.GUI
 				if(inventoryListController.CenteredFriend.ActorRank.Equals("S"))  // 초월사 전용
 				{
 
-					float npcUnlockCost = ModelManager.Instance.LocalDataStorage.GetPruductItemPrice(20);
+					float npcUnlockCost = ModelManager.Instance.LocalDataStorage.GetPruductItemPrice(LocalDataStorage.ProductTable_init_Sfriend_cooltime);
 					if(OfflineManager.Instance.Crystal < npcUnlockCost)
 					{
 					    if(ModelManager.Instance.ShopStorage.currentStoreName.Equals("chinatelecom") || ModelManager.Instance.ShopStorage.currentStoreName.Equals("chinatelecomofficial")) 
@@ -395,7 +395,7 @@ namespace Telreto.FxR.GUI
 							ApiManager.Instance.CallApi("ReqInitJoinRaceCoolTimeProcessor", new Hashtable {
 								{ "FriendType", friendType },
 								{ "FriendUID", targetUserId.Split('_')[1] },
-								{ "ProductIdx", 20 },
+								{ "ProductIdx", LocalDataStorage.ProductTable_init_Sfriend_cooltime },
 								{ "Ruby", OfflineManager.Instance.Ruby },
 								{ "UID", ModelManager.Instance.UserDataStorage.UID },
 							},
@@ -480,7 +480,7 @@ namespace Telreto.FxR.GUI
 			{
 				if(inventoryListController.CenteredFriend.ActorRank.Equals("S"))  // 초월사 전용
 				{
-					float npcUnlockCost = ModelManager.Instance.LocalDataStorage.GetPruductItemPrice(20);
+					float npcUnlockCost = ModelManager.Instance.LocalDataStorage.GetPruductItemPrice(LocalDataStorage.ProductTable_init_Sfriend_cooltime);
 					if(OfflineManager.Instance.Crystal < npcUnlockCost)
 					{
 					    if(ModelManager.Instance.ShopStorage.currentStoreName.Equals("chinatelecom") || ModelManager.Instance.ShopStorage.currentStoreName.Equals("chinatelecomofficial")) 
@@ -545,7 +545,7 @@ namespace Telreto.FxR.GUI
 							ApiManager.Instance.CallApi("ReqInitJoinRaceCoolTimeProcessor", new Hashtable {
 								{ "FriendType", friendType },
 								{ "FriendUID", targetUserId.Split('_')[1] },
-								{ "ProductIdx", 20 },
+								{ "ProductIdx", LocalDataStorage.ProductTable_init_Sfriend_cooltime },
 								{ "Ruby", OfflineManager.Instance.Ruby },
 								{ "UID", ModelManager.Instance.UserDataStorage.UID },
 							},
