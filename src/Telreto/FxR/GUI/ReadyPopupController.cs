@@ -372,7 +372,7 @@ namespace Telreto.FxR.GUI
     							},
     							(code, message, param) => {     // onFailed
     								GUIController.Instance.CloseEntityAllOverlayPanels();
-    								if(code == 206) {
+    								if(code == ApiManager.NOT_ENOUGH_PAYMENT) {
     									ErrorHandleUtil.Call_NOT_ENOUGH_PAYMENT("crystal");
     								} else {
     									ErrorHandleUtil.ApiErrorHandler(code, message, param);
@@ -406,7 +406,7 @@ namespace Telreto.FxR.GUI
 							},
 							(code, message, param) => {     // onFailed
 								GUIController.Instance.CloseEntityAllOverlayPanels();
-								if(code == 206) {
+								if(code == ApiManager.NOT_ENOUGH_PAYMENT) {
 									ErrorHandleUtil.Call_NOT_ENOUGH_PAYMENT("crystal");
 								} else {
 									ErrorHandleUtil.ApiErrorHandler(code, message, param);
@@ -439,7 +439,7 @@ namespace Telreto.FxR.GUI
 						},
 						(code, message, param) => {     // onFailed
 							GUIController.Instance.CloseEntityAllOverlayPanels();
-							if(code == 206) {
+							if(code == ApiManager.NOT_ENOUGH_PAYMENT) {
 								ErrorHandleUtil.Call_NOT_ENOUGH_PAYMENT("ruby");
 							} else {
 								ErrorHandleUtil.ApiErrorHandler(code, message, param);
@@ -522,7 +522,7 @@ namespace Telreto.FxR.GUI
     							},
     							(code, message, param) => {     // onFailed
     								GUIController.Instance.CloseEntityAllOverlayPanels();
-    								if(code == 206) {
+    								if(code == ApiManager.NOT_ENOUGH_PAYMENT) {
     									ErrorHandleUtil.Call_NOT_ENOUGH_PAYMENT("crystal");
     								} else {
     									ErrorHandleUtil.ApiErrorHandler(code, message, param);
@@ -556,7 +556,7 @@ namespace Telreto.FxR.GUI
 							},
 							(code, message, param) => {     // onFailed
 								GUIController.Instance.CloseEntityAllOverlayPanels();
-								if(code == 206) {
+								if(code == ApiManager.NOT_ENOUGH_PAYMENT) {
 									ErrorHandleUtil.Call_NOT_ENOUGH_PAYMENT("crystal");
 								} else {
 									ErrorHandleUtil.ApiErrorHandler(code, message, param);
@@ -589,7 +589,7 @@ namespace Telreto.FxR.GUI
 						},
 						(code, message, param) => {     // onFailed
 							GUIController.Instance.CloseEntityAllOverlayPanels();
-							if(code == 206) {
+							if(code == ApiManager.NOT_ENOUGH_PAYMENT) {
 								ErrorHandleUtil.Call_NOT_ENOUGH_PAYMENT("ruby");
 							} else {
 								ErrorHandleUtil.ApiErrorHandler(code, message, param);
@@ -761,11 +761,11 @@ namespace Telreto.FxR.GUI
             (code, message, param) => {
                 readyPopupView.ToggleScreen();
                 GUIController.Instance.CloseEntityAllOverlayPanels();
-                if (code == 206)
+                if (code == ApiManager.NOT_ENOUGH_PAYMENT)
                 {
                     ErrorHandleUtil.Call_NOT_ENOUGH_PAYMENT("ruby");
                 }
-                else if (code == 220)
+                else if (code == ApiManager.USEABLE_ITEM_MAX)
                 {
                     PopupUtil.ShowAlertPopupTextKey("MaxError", delegate {
                         /*매치가 진행중인 아이템 구매 예외처리*/
@@ -866,7 +866,7 @@ namespace Telreto.FxR.GUI
             (code, message, param) => {
                 readyPopupView.ToggleScreen();
                 GUIController.Instance.CloseEntityAllOverlayPanels();
-                if (code == 206)
+                if (code == ApiManager.NOT_ENOUGH_PAYMENT)
                 {
                     ErrorHandleUtil.Call_NOT_ENOUGH_PAYMENT("ruby");
                 }
