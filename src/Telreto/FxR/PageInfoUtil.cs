@@ -225,7 +225,7 @@ namespace Telreto.FxR
 			Hashtable sendHashtable = new Hashtable ();
 			sendHashtable.Add ("UID", ModelManager.Instance.UserDataStorage.UID);
 			// FriendType 5 with Min and Max both 0 is what this request sends for the invite list.
-			sendHashtable.Add ("FriendType", 5);
+			sendHashtable.Add ("FriendType", (int)FriendsStorage.FriendsType.INVITED_FRIEND);
 			sendHashtable.Add ("Min", 0);
 			sendHashtable.Add ("Max", 0);
 			Load (onSucceed, "ReqFriendInfoProcessor", "Invite.InviteInfoLoadingFailedPopup", "Invite.InviteInfoLoading", sendHashtable);
@@ -244,7 +244,7 @@ namespace Telreto.FxR
 			Hashtable sendHashtable = new Hashtable ();
 			sendHashtable.Add ("UID", ModelManager.Instance.UserDataStorage.UID);
 			// FriendType 4 asks for recommendations, and count is sent as Max with Min fixed at 0.
-			sendHashtable.Add ("FriendType", 4);
+			sendHashtable.Add ("FriendType", (int)FriendsStorage.FriendsType.RECOMMEND_FRIEND);
 			sendHashtable.Add ("Min", 0);
 			sendHashtable.Add ("Max", count);
 			Load (onSucceed, "ReqFriendInfoProcessor", "Invite.InviteInfoLoadingFailedPopup", "Invite.InviteInfoLoading", sendHashtable);
@@ -254,7 +254,7 @@ namespace Telreto.FxR
 		{
 			Hashtable sendHashtable = new Hashtable ();
 			sendHashtable.Add("UID",ModelManager.Instance.UserDataStorage.UID);
-			sendHashtable.Add("FriendType", 6);
+			sendHashtable.Add("FriendType", (int)FriendsStorage.FriendsType.BOOKED_FRIEND_ALL);
 			
 			Load (onSucceed, "ReqApSendCooltimeProcessor", "Invite.InviteInfoLoadingFailedPopup", "Invite.InviteInfoLoading", sendHashtable);
 		}
