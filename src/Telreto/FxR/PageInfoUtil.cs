@@ -146,7 +146,7 @@ namespace Telreto.FxR
 			
 							// Code 206 is shown as a not-enough-payment error for "crystal". Every
 							// other code goes to the generic handler.
-							if(code == 206)
+							if(code == ApiManager.NOT_ENOUGH_PAYMENT)
 							{
 								ErrorHandleUtil.Call_NOT_ENOUGH_PAYMENT("crystal");
 							}
@@ -201,7 +201,7 @@ namespace Telreto.FxR
 						}, delegate (int code, string message, Hashtable param) {
 							GUIController.Instance.CloseEntityAllOverlayPanels();
 							
-							if(code == 206)
+							if(code == ApiManager.NOT_ENOUGH_PAYMENT)
 							{
 								ErrorHandleUtil.Call_NOT_ENOUGH_PAYMENT("crystal");
 							}
