@@ -1055,9 +1055,9 @@ namespace Telreto.FxR.GUI
             var req = new Hashtable
             {
                 { "UID", ModelManager.Instance.UserDataStorage.UID},
-                { "FriendType", 6},
+                { "FriendType", (int)FriendsStorage.FriendsType.BOOKED_FRIEND_ALL},
                 { "Min", 0},
-                { "Max", ModelManager.Instance.UserDataStorage.FriendTotalCount[6]-1},
+                { "Max", ModelManager.Instance.UserDataStorage.FriendTotalCount[(int)FriendsStorage.FriendsType.BOOKED_FRIEND_ALL]-1},
             };
 
             ApiManager.Instance.CallApi("ReqFriendInfoProcessor", req, OnReqFriendInfoProcResponse, OnApiFailed);
