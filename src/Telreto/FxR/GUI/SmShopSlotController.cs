@@ -212,7 +212,7 @@ namespace Telreto.FxR.GUI
 					);
 				},
 				(int code, string message, Hashtable param) => {
-					if(code == 206) {
+					if(code == ApiManager.NOT_ENOUGH_PAYMENT) {
 						// A price_type of 0 is reported as missing ruby, and anything else as
 						// missing crystal.
 						ErrorHandleUtil.Call_NOT_ENOUGH_PAYMENT((price_type==0)?"ruby":"crystal");
@@ -279,7 +279,7 @@ namespace Telreto.FxR.GUI
 					);
 				},
 				(int code, string message, Hashtable param) => {
-					if(code == 206) {
+					if(code == ApiManager.NOT_ENOUGH_PAYMENT) {
 						ErrorHandleUtil.Call_NOT_ENOUGH_PAYMENT("crystal");
 					} else 
 						ErrorHandleUtil.ApiErrorHandler(code,message,param);
