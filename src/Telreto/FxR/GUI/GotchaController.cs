@@ -507,7 +507,7 @@ namespace Telreto.FxR.GUI{
 					GUIController.Instance.CloseEntityAllOverlayPanels();
 
 					// Code 206 is reported as missing crystals, whatever refresh button was used.
-					if(code == 206){
+					if(code == ApiManager.NOT_ENOUGH_PAYMENT){
 						ErrorHandleUtil.Call_NOT_ENOUGH_PAYMENT("crystal");
 					}else{
 						ErrorHandleUtil.ApiErrorHandler(code, message, param);
@@ -624,7 +624,7 @@ namespace Telreto.FxR.GUI{
 
 					// Code 206 is treated as missing payment. The stone key passed on follows the
 					// draw id, and an unknown id passes null.
-					if(code == 206){
+					if(code == ApiManager.NOT_ENOUGH_PAYMENT){
                         string gachaType = null;
                         if(id=="gotcha")
                             gachaType ="SummonStone_Ruby";
@@ -633,7 +633,7 @@ namespace Telreto.FxR.GUI{
                         else if(id=="SpecialPremium_gotcha")
 						    gachaType = "SummonStone_Gold";
                         ErrorHandleUtil.Call_NOT_ENOUGH_PAYMENT(gachaType);
-					}else if(code == 212){
+					}else if(code == ApiManager.INVENTORY_MAX){
 						System.Action visitFunc =  delegate()
 						{
 							if(ModelManager.Instance.InventoryStorage.Actors.Count >= ModelManager.Instance.InventoryStorage.MaxActor){
