@@ -95,9 +95,9 @@ public class OtherCharacterInfoView : ViewBase
             var speedText = string.Format("{0:0.##}", speed);
             // Each attack part is truncated on its own before the sum, so 10.9 + 5.9 + 0 gives 15,
             // not 16.
-            var ad = string.Format("{0}", (int) actorAttack + (int) weaponAttack + (int) slotEquipedModel.BonusAttack);
+            var attackText = string.Format("{0}", (int) actorAttack + (int) weaponAttack + (int) slotEquipedModel.BonusAttack);
 
-            SetStatInfoView(ad, speedText);
+            SetStatInfoView(attackText, speedText);
 
             SetOptionInfoView(slotEquipedModel);
         }
