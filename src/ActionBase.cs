@@ -321,7 +321,7 @@ public class ActionBase : MonoBehaviour
 
     /// <summary>
     /// Ignored while applying, while cooling, or when not available. A target position requirement
-    /// that fails leaves isApplying true with nothing scheduled to clear it.
+    /// that fails leaves the action idle, so a later call can apply it.
     /// </summary>
     public void ApplyAction(ObjectActorInteractive target)
     {
@@ -354,7 +354,6 @@ public class ActionBase : MonoBehaviour
             }
         }
 
-        isApplying = true;
         isCooling = false;
 
         // With no target, the position requirement is skipped entirely.
@@ -449,6 +448,7 @@ public class ActionBase : MonoBehaviour
     /// </summary>
     private void ProcessApplyingAfter(float after)
     {
+        isApplying = true;
         if (after == 0)
         {
             if (globalSettingBoolCarrier != null && ((!globalSettingBoolCarrier.value && !checkSettingIfNot) || (globalSettingBoolCarrier.value && checkSettingIfNot)))
