@@ -32,8 +32,8 @@ public class OtherDummyActorModel
 	}
 	
 	/// <summary>
-	/// Level and reinforce value must be numeric strings and id must exist in the base actor table,
-	/// or this throws. An empty rank falls back to the base-table rank.
+	/// Level must be a numeric string and id must exist in the base actor table, or this throws.
+	/// An empty reinforce value counts as 0 and an empty rank falls back to the base-table rank.
 	/// </summary>
 	public  void CalcActorData(string id, string level, string reinforceVal, string rank, string options)
 	{
@@ -42,17 +42,17 @@ public class OtherDummyActorModel
 		
 		this.id = id;
 		this.level = level;
-		this.reinforceVal = reinforceVal;
+		this.reinforceVal = reinforceVal == string.Empty ? "0" : reinforceVal;
 		// The final argument selects the attack calculation; actors pass 0 and weapons pass 1.
-		this.attack = OfflineManager.Instance.GetCalcAttack(id, Convert.ToInt32(level), Convert.ToInt32(reinforceVal), 0);
-		this.speed = OfflineManager.Instance.GetCalcSpeed(id, Convert.ToInt32(level), Convert.ToInt32(reinforceVal));
+		this.attack = OfflineManager.Instance.GetCalcAttack(id, Convert.ToInt32(level), Convert.ToInt32(this.reinforceVal), 0);
+		this.speed = OfflineManager.Instance.GetCalcSpeed(id, Convert.ToInt32(level), Convert.ToInt32(this.reinforceVal));
 		this.rank = rank == string.Empty ? baseInfo["Rank"].ToString() : rank;
 		
-		// Options are ';'-separated. A null string keeps the previous list, and an empty string
-		// becomes a single empty entry.
+		// Options are ';'-separated. A null string gives no options, and an empty string becomes
+		// a single empty entry.
+		optionList.Clear();
 		if(options != null)
 		{
-			optionList.Clear();
 			optionList.AddRange(options.Split(';'));
 		}
 		

@@ -32,8 +32,8 @@ public class OtherDummyWeaponModel
 	}
 	
 	/// <summary>
-	/// Follows the same input rules as the actor version: numeric level and reinforce value, a
-	/// known id, and an empty rank meaning the base-table rank.
+	/// Follows the same input rules as the actor version: a numeric level, a known id, an empty
+	/// reinforce value meaning 0 and an empty rank meaning the base-table rank.
 	/// </summary>
 	public void CalcWeaponData(string id, string level, string reinforceVal, string rank, string options)
 	{
@@ -42,15 +42,15 @@ public class OtherDummyWeaponModel
 		
 		this.id = id;
 		this.level = level;
-		this.reinforceVal = reinforceVal;
-		this.attack = OfflineManager.Instance.GetCalcAttack(id, Convert.ToInt32(level), Convert.ToInt32(reinforceVal), 1);
+		this.reinforceVal = reinforceVal == string.Empty ? "0" : reinforceVal;
+		this.attack = OfflineManager.Instance.GetCalcAttack(id, Convert.ToInt32(level), Convert.ToInt32(this.reinforceVal), 1);
 		this.cooltime = Convert.ToDouble(baseInfo["Cooltime"]);
 		this.rank = rank == string.Empty ? baseInfo["Rank"].ToString() : rank;
 		
-		// A null options string keeps the list from the previous call.
+		// A null options string gives no options.
+		optionList.Clear();
 		if(options != null)
 		{
-			optionList.Clear();
 			optionList.AddRange(options.Split(';'));
 		}
 		
