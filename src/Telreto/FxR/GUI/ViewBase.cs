@@ -72,14 +72,14 @@ namespace Telreto.FxR.GUI {
             }
         }
         /// <summary>
-        /// Showing sets alpha to 0 and hiding sets it to 1.
+        /// Showing sets alpha to 1 and hiding sets it to 0.
         /// </summary>
         public void SetLabelVisibility(UILabel2 target, bool show) {
             if (target != null) {
                 if (show) {
-                    target.alpha = 0.0f;
-                } else {
                     target.alpha = 1.0f;
+                } else {
+                    target.alpha = 0.0f;
                 }
             }
         }
