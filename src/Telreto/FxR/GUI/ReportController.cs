@@ -27,13 +27,12 @@ namespace Telreto.FxR.GUI {
 		/// </summary>
 		/// <param name="reportScoreCompleteAction">Report score complete action.</param>
 		public void ReportScore(Action reportScoreCompleteAction) {
-			// AddLast runs before the null check, so a null score model throws here and the
-			// fallback branch cannot be reached.
+			// Without a score model the fallback reports nothing and only calls the action.
 			ScoreModel scoreModel = ModelManager.Instance.GamePlayStorage.ScoreModel;
-			scoreModel.AddLast();
 			string friendId = ModelManager.Instance.SettingStorage.SelectedFriend;
 
 			if(scoreModel != null) {
+				scoreModel.AddLast();
 				GamePlayStorage gamePlayStroage = ModelManager.Instance.GamePlayStorage;
 				GamePlayController gamePlayController = GamePlayController.Instance;
 				// The same action is used for both success and failure, so the caller continues
