@@ -34,10 +34,9 @@ namespace Telreto.FxR.GUI
 
             // The badge is refreshed once immediately, then kept current through
             // PresentListChanged. The handler is removed again in OnDestroy.
-            OnChangedMailboxCount();
-
             if ( ModelManager.Instance.PresentStorage != null )
             {
+                OnChangedMailboxCount();
                 ModelManager.Instance.PresentStorage.PresentListChanged += OnChangedMailboxCount;
             }
         }
@@ -54,8 +53,7 @@ namespace Telreto.FxR.GUI
         }
 
         private void OnChangedMailboxCount() {
-            // This dereferences PresentStorage without a null check, even though Init checks it
-            // before subscribing.
+            // Runs only once Init has found PresentStorage.
             int mailCount = ModelManager.Instance.PresentStorage.Present_count;
             // A count of zero or less hides the badge instead of showing "0".
             if( mailCount <= 0 )
