@@ -412,9 +412,8 @@ namespace Telreto.FxR.GUI
         {
             Init();
 
-            if (_popupPanelList.Count <= 0) return;
-            // Closes the newest popup that is not a tooltip; throws if every open popup is a
-            // tooltip.
+            // Closes the newest popup that is not a tooltip; with only tooltips open, none.
+            if (_popupPanelList.All(n => _tooltipPanelList.Contains(n))) return;
             CloseEntityPopup(_popupPanelList.Last(n => _tooltipPanelList.Contains(n) == false));
         }
 
