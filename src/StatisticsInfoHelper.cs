@@ -135,7 +135,7 @@ public class StatisticsInfoHelper
 	private static object GetTotalFriendCount()
 	{
 		int totalFriendCount = ModelManager.Instance.FriendsStorage.Friends.Count
-			+ ModelManager.Instance.FriendsStorage.Friends.Count;
+			+ ModelManager.Instance.FriendsStorage.InviteFriends.Count;
 		return CreateRangedString( totalFriendCount, 30 );
 	}
 	
