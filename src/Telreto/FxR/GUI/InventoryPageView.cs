@@ -437,18 +437,19 @@ namespace Telreto.FxR.GUI
 						_attack_total = _attack + _attack_weapon;
 						_speed_total = _speed_weapon / (_speed / 100.0f);
 
-						// Without a candidate weapon, the equip flags carry over from the base
-						// computation even if the candidate hero prefers another type.
-						if (_selectModel.WeaponModel != null)
+						// Without a candidate weapon, the bonus and the equip flags come from the
+						// slot's current weapon.
+						WeaponModel _weapon = _selectModel.WeaponModel != null ? _selectModel.WeaponModel : _BaseModel.WeaponModel;
+						if (_weapon != null)
 						{
 							_equipFlag = false;
 							_weponSkillFlag = false;
 
-							if (_equipType == _selectModel.WeaponModel.type)
+							if (_equipType == _weapon.type)
 							{
 								_equipFlag = true;
 
-								if (_best.Equals(_selectModel.WeaponModel.Id))
+								if (_best.Equals(_weapon.Id))
 								{
 									_weponSkillFlag = true;
 									_attack_total += (_attack_total * 0.75f);
