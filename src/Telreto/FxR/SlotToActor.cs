@@ -145,10 +145,10 @@ namespace Telreto.FxR
 			
 			#region WeaponModel
 			Dictionary<string,string> skinName = new Dictionary<string, string> ();
-			// Without a weapon, the left hand keeps the actor's skin and the right hand is given
-			// empty skin names. No weapon strings or floats are added, and the left-hand names
-			// are null when there is no actor model.
-			if (slotModelToUse.WeaponModel == null) 
+			// Without a weapon, or without an actor to hold one, the left hand keeps the actor's
+			// skin and the right hand is given empty skin names. No weapon strings or floats are
+			// added, and the left-hand names are null when there is no actor model.
+			if (slotModelToUse.WeaponModel == null || slotModelToUse.ActorModel == null) 
 			{
 				skinName.Add ("handL_in", slotModelToUse.ActorModel != null ? slotModelToUse.ActorModel.handL_in : null);
 				skinName.Add ("handL_out", slotModelToUse.ActorModel != null ? slotModelToUse.ActorModel.handL_out : null);
