@@ -80,12 +80,17 @@ public class ActionAddActor : ActionBase
 	}
 	
 	private void FireAfter(float after) {
-		StartCoroutine(FireAfterCoroutine(after));
+		StartCoroutine(FireAfterCoroutine(after, multishotAmount));
 	}
 	
-	private IEnumerator FireAfterCoroutine(float after) {
+	private IEnumerator FireAfterCoroutine(float after, int multishot) {
 		yield return new WaitForSeconds(after);
+		// A burst shot fires as many actors as the shot that began the burst, even after a
+		// subclass has restored its own amount.
+		int currentMultishotAmount = multishotAmount;
+		multishotAmount = multishot;
 		Fire();
+		multishotAmount = currentMultishotAmount;
 	}
 
 	/// <summary>
