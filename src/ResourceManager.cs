@@ -130,9 +130,9 @@ public class ResourceManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Each bundle is fetched only when a version is given (-1 means skip) and it is newer than the
-    /// stored one. The stored version is raised only on success, so a failed download is retried on
-    /// the next call with the same version.
+    /// Each bundle is fetched only when a version is given (-1 means skip) and it is no older than
+    /// the stored one; a version already stored comes from the cache. The stored version is raised
+    /// only on success, so a failed download is retried on the next call with the same version.
     /// </summary>
     private IEnumerator DownloadTextCoroutine(string dataPath, int dataVersion, string plainPath, int plainVersion)
     {
@@ -140,7 +140,7 @@ public class ResourceManager : MonoBehaviour
 
         // Data text is fetched before plain text; with both due, the plain-text download waits
         // until this one finishes.
-        if (dataVersion != -1 && ModelManager.Instance.SettingStorage.Version.DataText < dataVersion)
+        if (dataVersion != -1 && ModelManager.Instance.SettingStorage.Version.DataText <= dataVersion)
         {
             www = WWW.LoadFromCacheOrDownload(dataPath, dataVersion);
             yield return www;
@@ -161,7 +161,7 @@ public class ResourceManager : MonoBehaviour
             }
         }
 
-        if (plainVersion != -1 && ModelManager.Instance.SettingStorage.Version.PlainText < plainVersion)
+        if (plainVersion != -1 && ModelManager.Instance.SettingStorage.Version.PlainText <= plainVersion)
         {
             www = WWW.LoadFromCacheOrDownload(plainPath, plainVersion);
             yield return www;
@@ -196,14 +196,14 @@ public class ResourceManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Same version rule as the text downloads; -1 or a version no newer than the stored one leaves
+    /// Same version rule as the text downloads; -1 or a version older than the stored one leaves
     /// textureBundle untouched.
     /// </summary>
     private IEnumerator DownloadTextureCoroutine(string texturePath, int textureVersion)
     {
         isDownloadingUpdate = true;
 
-        if (textureVersion != -1 && ModelManager.Instance.SettingStorage.Version.Texture < textureVersion)
+        if (textureVersion != -1 && ModelManager.Instance.SettingStorage.Version.Texture <= textureVersion)
         {
             www = WWW.LoadFromCacheOrDownload(texturePath, textureVersion);
             yield return www;
@@ -241,7 +241,7 @@ public class ResourceManager : MonoBehaviour
     {
         isDownloadingUpdate = true;
 
-        if (soundVersion != -1 && ModelManager.Instance.SettingStorage.Version.Sound < soundVersion)
+        if (soundVersion != -1 && ModelManager.Instance.SettingStorage.Version.Sound <= soundVersion)
         {
             www = WWW.LoadFromCacheOrDownload(soundPath, soundVersion);
             yield return www;
