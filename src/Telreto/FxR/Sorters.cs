@@ -326,10 +326,13 @@ namespace Telreto.FxR
                                     AddTenIfNotSendable(GetTotalSpeed(b.Slot), b)));
             }
 
+            /// <summary>
+            /// A friend without a slot or an actor ranks as an unknown rank, below C.
+            /// </summary>
             public static int SortByRank(FriendModel a, FriendModel b)
             {
-                return ifZero(a, b, GetVal(Sorters.RankToInt(b.Slot.ActorModel.Rank), b) -
-                                 GetVal(Sorters.RankToInt(a.Slot.ActorModel.Rank), a));
+                return ifZero(a, b, GetVal(Sorters.RankToInt(b.Slot != null && b.Slot.ActorModel != null ? b.Slot.ActorModel.Rank : string.Empty), b) -
+                                 GetVal(Sorters.RankToInt(a.Slot != null && a.Slot.ActorModel != null ? a.Slot.ActorModel.Rank : string.Empty), a));
             }
 
             private static int GetVal(int val, FriendModel a)
@@ -569,8 +572,12 @@ namespace Telreto.FxR
             var cooltimeScore = (baseCoolTIme / 0.1f) * 1;
 
             var optionScore = 0f;
-            // optionList still holds whatever the previous call left, so the no-weapon score
-            // depends on the actor scored before this one.
+            // Without a weapon only the actor's own options count.
+            optionList.Clear();
+            foreach (var actorOption in _actor.OptionList)
+            {
+                OptionCheck(actorOption);
+            }
             foreach (string s in this.optionList)
             {
                 optionScore += this.OptionPoint(s);
