@@ -1,3 +1,6 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
 using Start;
 using Telreto.FxR;
 using UnityEngine;
@@ -74,6 +77,39 @@ namespace Tests
                 launch.Host.Frames(5);
                 launch.Host.Press("PauseMenu/MainButton");
                 Assert.True(launch.Host.FramesUntil(() => launch.PagePath == "Page/Result/ResultStatPanel", 600), launch.Host.Show());
+            }
+        }
+
+        [Fact]
+        public void TheFirstHerosBurstFiresEveryShotWithItsMultishot()
+        {
+            using (var launch = new Launch())
+            {
+                // The first slot's weapon made a bow, and its hero given the Burst and Multishot options, in the save.
+                launch.LoginAsGuest(returning: true);
+                var weapon = (Hashtable)((Hashtable)((ArrayList)OfflineManager.Instance.WeaponInventory["WeaponInventory"])[0])["Value"];
+                weapon["Name"] = "Weapon_2";
+                var hero = (Hashtable)((Hashtable)((ArrayList)OfflineManager.Instance.CharacterInventory["CharacterInventory"])[0])["Value"];
+                hero["Options"] = new ArrayList { "Burst", "Multishot" };
+                OfflineManager.Instance.SaveOfflieData("WeaponInventory.json", OfflineManager.Instance.WeaponInventory);
+                OfflineManager.Instance.SaveOfflieData("CharacterInventory.json", OfflineManager.Instance.CharacterInventory);
+                launch.LoginAgain();
+                launch.OpenReadyPopup();
+                launch.StartRun();
+
+                // Three shots of three arrows each, the later two shots 0.2 s apart.
+                var pools = Object.FindObjectsOfType<SpawnPool>();
+                var flying = new HashSet<Transform>();
+                int fired = 0;
+                launch.Host.Touch(1000, 100, TouchPhase.Began);
+                for (int frame = 0; frame < 30; frame++)
+                {
+                    launch.Host.Frames(1);
+                    var arrows = pools.SelectMany(p => p).Where(t => t.name == "Attack_Arrow").ToList();
+                    fired += arrows.Count(t => !flying.Contains(t));
+                    flying = new HashSet<Transform>(arrows);
+                }
+                Assert.Equal(9, fired);
             }
         }
 

@@ -78,6 +78,12 @@ namespace Tests
             if (!tutorials) Telreto.FxR.ModelManager.Instance.SettingStorage.UserRecord.SetAllTutorialComplete();
             OfflineManager.Instance.Ruby = ruby;
             Telreto.FxR.ModelManager.Instance.SettingStorage.UserRecord.BestStage = bestStage;
+            LoginAgain();
+        }
+
+        /// <summary>The game started again and a returning guest's login to the main page; a notice that queues on entry is closed.</summary>
+        public void LoginAgain()
+        {
             Relaunch();
             WaitForPage("Page/Login/LoginPanel");
             Host.Press("LoginPanel/GuestButton");

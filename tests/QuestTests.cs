@@ -273,12 +273,12 @@ namespace Tests
             }
         }
 
-        /// <summary>Another player, on another device, with a nickname, a team and a best score on the server.</summary>
-        static long Rival(Launch launch, string nickName, long score)
+        /// <summary>Another player, on another device, with a nickname, a team (its EquipItemInfo entries) and a best score on the server.</summary>
+        internal static long Rival(Launch launch, string nickName, long score,
+            string equip = "{\"Type\":0,\"Level\":3,\"ItemID\":\"Hero_3\",\"Rank\":\"B\",\"SlotNum\":0,\"Grade\":0,\"Options\":\"Step\"}," +
+                "{\"Type\":1,\"Level\":1,\"ItemID\":\"Weapon_3\",\"Rank\":\"B\",\"SlotNum\":0,\"Grade\":0,\"Options\":\"\"}")
         {
-            string device = "{\"UserData\":{\"UserKey\":\"" + nickName + "-device\",\"EquipItemInfo\":[" +
-                "{\"Type\":0,\"Level\":3,\"ItemID\":\"Hero_3\",\"Rank\":\"B\",\"SlotNum\":0,\"Grade\":0,\"Options\":\"Step\"}," +
-                "{\"Type\":1,\"Level\":1,\"ItemID\":\"Weapon_3\",\"Rank\":\"B\",\"SlotNum\":0,\"Grade\":0,\"Options\":\"\"}]}";
+            string device = "{\"UserData\":{\"UserKey\":\"" + nickName + "-device\",\"EquipItemInfo\":[" + equip + "]}";
             Post(launch, "ReqChangeNickNameProcessor", device + ",\"NickName\":\"" + nickName + "\"}");
             var ranking = (System.Collections.ArrayList)Post(launch, "ReqSetRankingProcessor", device + ",\"Score\":" + score + "}")["MyRankingList"];
             return System.Convert.ToInt64(ranking.Cast<System.Collections.Hashtable>().First(row => (bool)row["IsMine"])["UID"]);

@@ -168,6 +168,26 @@ namespace Tests
         }
 
         [Fact]
+        public void WithoutWeaponsAutoTeamRanksTheHeroesWithTheirOwnOptions()
+        {
+            using (var launch = new Launch())
+            {
+                // A save without weapons: Cole (attack 20, Step 10) and Dara (attack 18, Evade 15), each scored alone.
+                launch.LoginAsGuest(returning: true);
+                ((ArrayList)OfflineManager.Instance.WeaponInventory["WeaponInventory"]).Clear();
+                foreach (Hashtable slot in (ArrayList)OfflineManager.Instance.SlotData["SlotList"]) slot["WeaponIdx"] = -1;
+                OfflineManager.Instance.SaveOfflieData("WeaponInventory.json", OfflineManager.Instance.WeaponInventory);
+                OfflineManager.Instance.SaveOfflieData("Slot.json", OfflineManager.Instance.SlotData);
+                launch.LoginAgain();
+
+                Press(launch, "BottomBar/Hidable/TeamSettingButton", 60);
+                Press(launch, "InventoryPanel/Page/Team/TeamMatchButton", 60);
+                Assert.Equal(new[] { "Dara", "Cole", "Finn" }, new[] { SlotHero(0), SlotHero(1), SlotHero(2) });
+                Assert.Equal(new string[3], new[] { SlotWeapon(0), SlotWeapon(1), SlotWeapon(2) });
+            }
+        }
+
+        [Fact]
         public void SellingRefusesAnItemInTheTeamAndSellsAFreeOneForRubies()
         {
             using (var launch = new Launch())
@@ -379,13 +399,7 @@ namespace Tests
                 saved.Add(new Hashtable { { "Key", keys[i] }, { "Value", value } });
             }
             OfflineManager.Instance.SaveOfflieData("CharacterInventory.json", OfflineManager.Instance.CharacterInventory);
-            launch.Relaunch();
-            launch.WaitForPage("Page/Login/LoginPanel");
-            launch.Host.Press("LoginPanel/GuestButton");
-            Assert.True(launch.Host.FramesUntil(() => launch.PagePath == "Page/Main/MainPanel", 300), launch.Host.Show());
-            launch.Host.Frames(30);
-            if (launch.PopupOpen("NoticePopupPanel")) launch.Host.Press("NoticePopupPanel/CloseButton");
-            launch.WaitForPage("Page/Main/MainPanel");
+            launch.LoginAgain();
             return keys;
         }
 
@@ -517,6 +531,44 @@ namespace Tests
                 Assert.Equal("Cole", SlotHero(0));
                 Press(launch, "UserInformation/Popup/CloseButton");
                 Assert.False(launch.PopupOpen("UserInformation"));
+            }
+        }
+
+        /// <summary>The option icons shown in the first slot of another player's team.</summary>
+        static string[] OptionIcons() =>
+            Enumerable.Range(1, 4).Select(i => GameHost.Find("UserInformation/Popup/Slot0/Options/Option" + i).GetComponent<UISprite>())
+                .Where(s => s.enabled).Select(s => s.spriteName).ToArray();
+
+        [Fact]
+        public void AnotherPlayersTeamSentWithoutGradeOrOptionsShowsAtPlusZeroWithNoOptions()
+        {
+            using (var launch = new Launch())
+            {
+                long rival = QuestTests.Rival(launch, "Rival", 5000,
+                    "{\"Type\":0,\"Level\":3,\"ItemID\":\"Hero_3\",\"Rank\":\"B\",\"SlotNum\":0,\"Grade\":2,\"Options\":\"Step\"}," +
+                    "{\"Type\":1,\"Level\":1,\"ItemID\":\"Weapon_3\",\"Rank\":\"B\",\"SlotNum\":0,\"Grade\":0,\"Options\":\"Burst\"}");
+                long plain = QuestTests.Rival(launch, "Plain", 4000,
+                    "{\"Type\":0,\"Level\":3,\"ItemID\":\"Hero_3\",\"Rank\":\"B\",\"SlotNum\":0}," +
+                    "{\"Type\":1,\"Level\":1,\"ItemID\":\"Weapon_3\",\"Rank\":\"B\",\"SlotNum\":0}");
+                launch.LoginAsGuest(returning: true);
+                void OpenTeam(long uid)
+                {
+                    RankingRows().First(r => r.uid == uid.ToString()).row.gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+                    Assert.True(launch.Host.FramesUntil(() => launch.PopupOpen("UserInformation"), 120), launch.Host.Show());
+                    launch.Host.Frames(10);
+                }
+                string hero = TextManager.Instance["Hero.Hero_3.Name"];
+
+                OpenTeam(rival);
+                Assert.Equal(hero + " +2", Launch.Label("UserInformation/Popup/Slot0/ActorName"));
+                Assert.Equal(new[] { "pop_gotcha_icon_option_step", "pop_gotcha_icon_option_burst" }, OptionIcons());
+                Press(launch, "UserInformation/Popup/CloseButton");
+
+                // Without Grade the items are at +0; without Options none of the options shown before stays.
+                OpenTeam(plain);
+                Assert.Equal(hero, Launch.Label("UserInformation/Popup/Slot0/ActorName"));
+                Assert.Equal(TextManager.Instance["Weapon.Weapon_3.Name"], Launch.Label("UserInformation/Popup/Slot0/WeaponName"));
+                Assert.Empty(OptionIcons());
             }
         }
     }
